@@ -1,0 +1,8 @@
+namespace Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil.TelasGeraisDeConfiguracao;
+
+public enum EnumDoseFertil : byte
+{
+    Dose1,
+    Dose2,
+    Dose3
+}

@@ -1,0 +1,10 @@
+namespace Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil.Utils
+{
+    public enum TypeOfCommand
+    {
+        Inicializar,
+        AlterarStatus,
+        AlterarCorteSecao,
+        AlterarStatusSecao
+    }
+}
