@@ -1,0 +1,6 @@
+namespace Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil.DependencyInversion;
+
+public interface ConfiguracaoTemporaria
+{
+    string NomePorta { get; }
+}

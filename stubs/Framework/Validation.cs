@@ -1,0 +1,11 @@
+// Stand-in for the maker's Solribex.Validation guard helpers.
+namespace Solribex.Validation;
+
+public static class Verify
+{
+    public static void Operation(bool condition, string message)
+    {
+        if (!condition)
+            throw new InvalidOperationException(message);
+    }
+}
