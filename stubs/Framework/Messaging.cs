@@ -1,0 +1,105 @@
+// Stand-in for the maker's message bus: commands and queries go to the handler registered for their type, events to their subscribers.
+namespace Solribex.Framework.Aplicacao.Messaging
+{
+    public interface Message<TResult>
+    {
+    }
+
+    public readonly struct Result<TValue, TAvisos>
+    {
+        private readonly TValue? value;
+
+        public Result(TValue value, TAvisos avisos)
+        {
+            this.value = value;
+            Avisos = avisos;
+            HasValue = true;
+        }
+
+        public Result(TAvisos avisos)
+        {
+            value = default;
+            Avisos = avisos;
+        }
+
+        public bool HasValue { get; }
+
+        public TAvisos Avisos { get; }
+
+        public TValue Value => HasValue ? value! : throw new InvalidOperationException(Avisos?.ToString());
+
+        public bool TryGetValue(out TValue value, out TAvisos avisos)
+        {
+            value = this.value!;
+            avisos = Avisos;
+            return HasValue;
+        }
+
+        public static implicit operator Result<TValue, TAvisos>(TAvisos avisos) => new(avisos);
+    }
+
+    public interface EventMessageHandler<TEvent>
+    {
+        Task Handle(TEvent notification, CancellationToken cancellationToken);
+    }
+
+    public sealed class TransientEventMessageHandler<TEvent>(Func<TEvent, CancellationToken, Task> handler) : EventMessageHandler<TEvent>
+    {
+        public Task Handle(TEvent notification, CancellationToken cancellationToken) => handler(notification, cancellationToken);
+    }
+
+    public class Bus
+    {
+        private readonly Dictionary<Type, Func<object, CancellationToken, Task<object?>>> handlers = [];
+        private readonly Dictionary<Type, List<Func<object, CancellationToken, Task>>> subscribers = [];
+
+        public IDisposable RegisterHandler<TMessage, TResult>(Func<TMessage, CancellationToken, Task<TResult>> handler)
+            where TMessage : Message<TResult>
+        {
+            lock (handlers)
+                handlers[typeof(TMessage)] = async (message, token) => await handler((TMessage)message, token).ConfigureAwait(false);
+            return new Disposable(() => { lock (handlers) handlers.Remove(typeof(TMessage)); });
+        }
+
+        public IDisposable RegisterHandler<TMessage, TResult>(Func<TMessage, TResult> handler)
+            where TMessage : Message<TResult> =>
+            RegisterHandler<TMessage, TResult>((message, _) => Task.FromResult(handler(message)));
+
+        public async Task<TResult> Send<TResult>(Message<TResult> message, CancellationToken cancellationToken = default)
+        {
+            Func<object, CancellationToken, Task<object?>>? handler;
+            lock (handlers)
+                handlers.TryGetValue(message.GetType(), out handler);
+            if (handler is null)
+                throw new InvalidOperationException($"Nenhum handler registrado para {message.GetType().Name}");
+            return (TResult)(await handler(message, cancellationToken).ConfigureAwait(false))!;
+        }
+
+        public Task<TResult> ConsultarAsync<TResult>(Message<TResult> message, CancellationToken cancellationToken = default) =>
+            Send(message, cancellationToken);
+
+        public IDisposable RegisterEventHandler<TEvent>(Func<TEvent, CancellationToken, Task> handler)
+        {
+            Func<object, CancellationToken, Task> entrada = (notification, token) => handler((TEvent)notification, token);
+            lock (subscribers)
+            {
+                if (!subscribers.TryGetValue(typeof(TEvent), out var lista))
+                    subscribers[typeof(TEvent)] = lista = [];
+                lista.Add(entrada);
+            }
+            return new Disposable(() => { lock (subscribers) subscribers[typeof(TEvent)].Remove(entrada); });
+        }
+
+        public IDisposable RegisterEventHandler<TEvent>(EventMessageHandler<TEvent> handler) =>
+            RegisterEventHandler<TEvent>(handler.Handle);
+
+        public async Task Publish<TEvent>(TEvent notification, CancellationToken cancellationToken = default)
+        {
+            List<Func<object, CancellationToken, Task>> lista;
+            lock (subscribers)
+                lista = subscribers.TryGetValue(typeof(TEvent), out var registrados) ? [.. registrados] : [];
+            foreach (var subscriber in lista)
+                await subscriber(notification!, cancellationToken).ConfigureAwait(false);
+        }
+    }
+}
