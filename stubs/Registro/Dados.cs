@@ -1,0 +1,173 @@
+// Stand-in for the terminal registry's stored data (device session, jobs, jobs per application, operators, vehicles, clients).
+using System.Text.Json;
+
+namespace Solribex.Mathematics.Model.TimeDate
+{
+    public readonly record struct CoarseSolribexEpochDateTime(long Segundos)
+    {
+        private static readonly DateTime Epoca = new(2000, 1, 1);
+
+        public static CoarseSolribexEpochDateTime FromDateTime(DateTime data) => new((long)(data - Epoca).TotalSeconds);
+
+        public DateTime ToDateTime() => Epoca.AddSeconds(Segundos);
+    }
+}
+
+namespace Solribex.Maquina.Mensagens.ModuloControlador.Sensores.Dados
+{
+    public sealed class ColecaoMetaSensor : Dictionary<string, float>;
+}
+
+namespace Solribex.Maquina.Mensagens.ModuloControlador.Alarmes.Dados
+{
+    public sealed class ColecaoMetaAlarme : Dictionary<string, float>;
+}
+
+namespace Solribex.Maquina.Mensagens.ModuloControlador.Indicadores.Dados
+{
+    public sealed class ColecaoMetaIndicador : Dictionary<string, float>;
+}
+
+namespace Solribex.Maquina.Mensagens.ModuloCapacidade.TrabalhosPorAplicacao.Dados
+{
+    using Solribex.Mathematics.Model.TimeDate;
+    using Solribex.Maquina.Mensagens.ModuloCapacidade.Clientes.Dados;
+    using Solribex.Maquina.Mensagens.ModuloControlador.Alarmes.Dados;
+    using Solribex.Maquina.Mensagens.ModuloControlador.Indicadores.Dados;
+    using Solribex.Maquina.Mensagens.ModuloControlador.Sensores.Dados;
+
+    public sealed class InformacaoSerializada(string conteudo = "")
+    {
+        public string Conteudo => conteudo;
+
+        public static InformacaoSerializada Serializar<T>(T valor) => new(JsonSerializer.Serialize(valor));
+
+        public T? Desserializar<T>() => conteudo.Length == 0 ? default : JsonSerializer.Deserialize<T>(conteudo);
+
+        public InformacaoSerializada Clone() => new(conteudo);
+    }
+
+    public enum AvisosTrabalhoPorAplicacao
+    {
+        Nenhum,
+        TrabalhoPorAplicacaoNaoEncontrado,
+        TrabalhoPorAplicacaoJaCadastrado
+    }
+
+    public class TrabalhoPorAplicacao(
+        IdentidadeTrabalhoPorAplicacao identidade,
+        IdentidadeCliente? identidadeCliente,
+        InformacaoSerializada informacaoPlanejamento,
+        InformacaoSerializada informacaoExecucao,
+        CoarseSolribexEpochDateTime dataInicio,
+        CoarseSolribexEpochDateTime dataFim,
+        ColecaoMetaSensor metaSensor,
+        ColecaoMetaAlarme metaAlarme,
+        ColecaoMetaIndicador metaIndicador,
+        ColecaoMetaSensor resumoSensor,
+        ColecaoMetaAlarme resumoAlarme,
+        ColecaoMetaIndicador resumoIndicador)
+    {
+        public IdentidadeTrabalhoPorAplicacao Identidade => identidade;
+        public IdentidadeCliente? IdentidadeCliente => identidadeCliente;
+        public InformacaoSerializada InformacaoPlanejamento => informacaoPlanejamento;
+        public InformacaoSerializada InformacaoExecucao => informacaoExecucao;
+        public CoarseSolribexEpochDateTime DataInicio => dataInicio;
+        public CoarseSolribexEpochDateTime DataFim => dataFim;
+        public ColecaoMetaSensor MetaSensor => metaSensor;
+        public ColecaoMetaAlarme MetaAlarme => metaAlarme;
+        public ColecaoMetaIndicador MetaIndicador => metaIndicador;
+        public ColecaoMetaSensor ResumoSensor => resumoSensor;
+        public ColecaoMetaAlarme ResumoAlarme => resumoAlarme;
+        public ColecaoMetaIndicador ResumoIndicador => resumoIndicador;
+    }
+}
+
+namespace Solribex.Maquina.Mensagens.ModuloCapacidade.Trabalhos.Dados
+{
+    using Solribex.Maquina.Mensagens.ModuloCapacidade.Clientes.Dados;
+
+    public enum AvisosTrabalho
+    {
+        Nenhum,
+        TrabalhoNaoEncontrado
+    }
+
+    public sealed class Trabalho(IdentidadeTrabalho identidade, string nome, IdentidadeCliente? identidadeCliente = null)
+    {
+        public IdentidadeTrabalho Identidade => identidade;
+        public string Nome => nome;
+        public IdentidadeCliente? IdentidadeCliente => identidadeCliente;
+    }
+}
+
+namespace Solribex.Maquina.Mensagens.ModuloCapacidade.Operadores.Dados
+{
+    public enum AvisosOperador
+    {
+        Nenhum,
+        OperadorNaoEncontrado
+    }
+
+    public sealed record Operador(IdentidadeOperador Identidade, string Nome);
+}
+
+namespace Solribex.Maquina.Mensagens.ModuloCapacidade.Veiculos.Dados
+{
+    public enum AvisosVeiculo
+    {
+        Nenhum,
+        VeiculoNaoEncontrado
+    }
+
+    public sealed record Veiculo(IdentidadeVeiculo Identidade, string Nome);
+}
+
+namespace Solribex.Maquina.Mensagens.ModuloCapacidade.Clientes.Dados
+{
+    public enum AvisosCliente
+    {
+        Nenhum,
+        ClienteNaoEncontrado
+    }
+
+    public sealed record Cliente(IdentidadeCliente Identidade, string Nome);
+}
+
+namespace Solribex.Maquina.Mensagens.ModuloOperacao.SessoesDoDispositivo.Dados
+{
+    using Solribex.Maquina.Mensagens.ModuloCapacidade.Clientes.Dados;
+    using Solribex.Maquina.Mensagens.ModuloCapacidade.Operadores.Dados;
+    using Solribex.Maquina.Mensagens.ModuloCapacidade.Trabalhos.Dados;
+    using Solribex.Maquina.Mensagens.ModuloCapacidade.Veiculos.Dados;
+
+    public enum AvisosSessaoDoDispositivo
+    {
+        Nenhum = 0,
+        Sucesso = 0,
+        NENHUM = 0,
+        SessaoDoDispositivoNaoEncontrada,
+        RedeEletronicaIndisponivel
+    }
+
+    public sealed class ComandoSessaoDoDispositivo
+    {
+        public IdentidadeOperador? IdentidadeOperador { get; set; }
+        public IdentidadeVeiculo? IdentidadeVeiculo { get; set; }
+        public IdentidadeTrabalho? IdentidadeTrabalho { get; set; }
+
+        public ComandoSessaoDoDispositivo Clone() => (ComandoSessaoDoDispositivo)MemberwiseClone();
+    }
+
+    public sealed class ConfiguracaoSessaoDoDispositivo
+    {
+        public IdentidadeCliente? IdentidadeCliente { get; set; }
+    }
+
+    public sealed class SessaoDoDispositivo(IdentidadeSessaoDoDispositivo identidade, ConfiguracaoSessaoDoDispositivo configuracao, ComandoSessaoDoDispositivo comando)
+    {
+        public IdentidadeSessaoDoDispositivo Identidade => identidade;
+        public ConfiguracaoSessaoDoDispositivo Configuracao => configuracao;
+        public ComandoSessaoDoDispositivo Comando => comando;
+    }
+}

@@ -1,0 +1,65 @@
+// Stand-in for the terminal registry's messages (queries and commands sent over the bus).
+namespace Solribex.Maquina.Mensagens.ModuloOperacao.SessoesDoDispositivo
+{
+    using Solribex.Dominio.Mensagens.ModuloCapacidade.Dados;
+    using Solribex.Framework.Aplicacao.Messaging;
+    using Solribex.Maquina.Mensagens.ModuloOperacao.SessoesDoDispositivo.Dados;
+
+    public sealed record ObterSessaoDoDispositivo(IdentidadeDispositivo? IdentidadeDispositivo = null, IdentidadeSessaoDoDispositivo? Identidade = null)
+        : Message<Result<SessaoDoDispositivo, AvisosSessaoDoDispositivo>>;
+
+    public sealed record AlterarComandoSessaoDoDispositivo(IdentidadeDispositivo Solicitante, IdentidadeSessaoDoDispositivo Identidade, ComandoSessaoDoDispositivo Comando)
+        : Message<AvisosSessaoDoDispositivo>;
+}
+
+namespace Solribex.Maquina.Mensagens.ModuloCapacidade.Trabalhos
+{
+    using Solribex.Dominio.Mensagens.ModuloCapacidade.Dados;
+    using Solribex.Framework.Aplicacao.Messaging;
+    using Solribex.Maquina.Mensagens.ModuloCapacidade.Trabalhos.Dados;
+
+    public sealed record ObterTrabalho(IdentidadeDispositivo Solicitante, IdentidadeTrabalho Identidade) : Message<Result<Trabalho, AvisosTrabalho>>;
+}
+
+namespace Solribex.Maquina.Mensagens.ModuloCapacidade.TrabalhosPorAplicacao
+{
+    using Solribex.Dominio.Mensagens.ModuloCapacidade.Dados;
+    using Solribex.Framework.Aplicacao.Messaging;
+    using Solribex.Maquina.Mensagens.ModuloCapacidade.TrabalhosPorAplicacao.Dados;
+
+    public sealed record ObterTrabalhoPorAplicacao(IdentidadeDispositivo Solicitante, IdentidadeTrabalhoPorAplicacao Identidade)
+        : Message<Result<TrabalhoPorAplicacao, AvisosTrabalhoPorAplicacao>>;
+
+    public sealed record CadastrarTrabalhoPorAplicacao(IdentidadeDispositivo Solicitante, TrabalhoPorAplicacao TrabalhoPorAplicacao)
+        : Message<AvisosTrabalhoPorAplicacao>;
+
+    public sealed record AlterarTrabalhoPorAplicacao(IdentidadeDispositivo Solicitante, TrabalhoPorAplicacao TrabalhoPorAplicacao)
+        : Message<AvisosTrabalhoPorAplicacao>;
+}
+
+namespace Solribex.Maquina.Mensagens.ModuloCapacidade.Operadores
+{
+    using Solribex.Dominio.Mensagens.ModuloCapacidade.Dados;
+    using Solribex.Framework.Aplicacao.Messaging;
+    using Solribex.Maquina.Mensagens.ModuloCapacidade.Operadores.Dados;
+
+    public sealed record ObterOperador(IdentidadeDispositivo Solicitante, IdentidadeOperador Identidade) : Message<Result<Operador, AvisosOperador>>;
+}
+
+namespace Solribex.Maquina.Mensagens.ModuloCapacidade.Veiculos
+{
+    using Solribex.Dominio.Mensagens.ModuloCapacidade.Dados;
+    using Solribex.Framework.Aplicacao.Messaging;
+    using Solribex.Maquina.Mensagens.ModuloCapacidade.Veiculos.Dados;
+
+    public sealed record ObterVeiculo(IdentidadeDispositivo Solicitante, IdentidadeVeiculo Identidade) : Message<Result<Veiculo, AvisosVeiculo>>;
+}
+
+namespace Solribex.Maquina.Mensagens.ModuloCapacidade.Clientes
+{
+    using Solribex.Dominio.Mensagens.ModuloCapacidade.Dados;
+    using Solribex.Framework.Aplicacao.Messaging;
+    using Solribex.Maquina.Mensagens.ModuloCapacidade.Clientes.Dados;
+
+    public sealed record ObterCliente(IdentidadeDispositivo Solicitante, IdentidadeCliente? Identidade) : Message<Result<Cliente, AvisosCliente>>;
+}
