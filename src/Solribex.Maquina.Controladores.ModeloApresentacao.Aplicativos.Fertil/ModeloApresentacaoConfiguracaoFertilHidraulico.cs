@@ -11,6 +11,8 @@ using Solribex;
 
 namespace Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil;
 
+using Mensagens = Solribex.Maquina.Mensagens;
+
 public class ModeloApresentacaoConfiguracaoFertilHidraulico : ModeloApresentacaoConfiguracaoFertil
 {
     public SynchronizationContext SynchronizationContext1 { get; }

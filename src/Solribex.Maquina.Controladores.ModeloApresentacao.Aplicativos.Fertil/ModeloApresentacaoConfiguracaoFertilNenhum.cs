@@ -7,6 +7,8 @@ using Solribex;
 
 namespace Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil;
 
+using Mensagens = Solribex.Maquina.Mensagens;
+
 public class ModeloApresentacaoConfiguracaoFertilNenhum : ModeloApresentacaoConfiguracaoFertil
 {
     public ModeloApresentacaoConfiguracaoFertilNenhum(Bus bus, Presentation.View.MessageDialog messageDialog, SynchronizationContext synchronizatonContext, NavigationController navigationController, MonitorDispositivos monitorDispositivos, ModeloAplicacaoControladorFertilNenhum fetilNenhum) : base(bus, messageDialog, synchronizatonContext, navigationController, monitorDispositivos, fetilNenhum)

@@ -13,6 +13,8 @@ using Solribex;
 
 namespace Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil;
 
+using Mensagens = Solribex.Maquina.Mensagens;
+
 public class ModeloApresentacaoOpcoesControladorFertil : AplicativoFertil<ModeloApresentacaoConfiguracaoFertilNenhum, ModeloApresentacaoConfiguracaoFertilHidraulico, ModeloApresentacaoSeletorFertilEletricoMapas>
 {
     private readonly Factory<PresenterBase<ModeloApresentacaoSelecaoTelaConfiguracao, Mensagens.ModuloCapacidade.Aplicativos.Dados.IdentidadeAplicativo, Void>> fabricaApresentacaoSelecaoTelaConfiguracao;

@@ -166,6 +166,10 @@ namespace Solribex.Maquina.Mensagens.ModuloOperacao.SessoesDoDispositivo.Dados
 
     public sealed class SessaoDoDispositivo(IdentidadeSessaoDoDispositivo identidade, ConfiguracaoSessaoDoDispositivo configuracao, ComandoSessaoDoDispositivo comando)
     {
+        public SessaoDoDispositivo() : this(new IdentidadeSessaoDoDispositivo(), new ConfiguracaoSessaoDoDispositivo(), new ComandoSessaoDoDispositivo())
+        {
+        }
+
         public IdentidadeSessaoDoDispositivo Identidade => identidade;
         public ConfiguracaoSessaoDoDispositivo Configuracao => configuracao;
         public ComandoSessaoDoDispositivo Comando => comando;

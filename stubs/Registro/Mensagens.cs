@@ -63,3 +63,15 @@ namespace Solribex.Maquina.Mensagens.ModuloCapacidade.Clientes
 
     public sealed record ObterCliente(IdentidadeDispositivo Solicitante, IdentidadeCliente? Identidade) : Message<Result<Cliente, AvisosCliente>>;
 }
+
+namespace Solribex.Maquina.Mensagens.ModuloCapacidade.Trabalhos
+{
+    using Solribex.Dominio.Mensagens.ModuloCapacidade.Dados;
+    using Solribex.Framework.Aplicacao.Messaging;
+    using Solribex.Maquina.Mensagens.ModuloCapacidade.Clientes.Dados;
+    using Solribex.Maquina.Mensagens.ModuloCapacidade.Trabalhos.Dados;
+
+    public sealed record ObterTodosTrabalhos(IdentidadeDispositivo Solicitante) : Message<List<Trabalho>>;
+
+    public sealed record CadastrarTrabalho(IdentidadeDispositivo Solicitante, string Nome, IdentidadeCliente? IdentidadeCliente) : Message<IdentidadeTrabalho>;
+}

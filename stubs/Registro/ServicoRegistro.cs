@@ -28,6 +28,7 @@ public sealed partial class ServicoRegistro
 
     public ServicoRegistro(Bus bus)
     {
+        RegistrarDispositivosAplicativo(bus);
         bus.RegisterHandler<ObterSessaoDoDispositivo, Result<SessaoDoDispositivo, AvisosSessaoDoDispositivo>>(ObterSessao);
         bus.RegisterHandler<AlterarComandoSessaoDoDispositivo, AvisosSessaoDoDispositivo>(AlterarComando);
         bus.RegisterHandler<ObterTrabalho, Result<Trabalho, AvisosTrabalho>>(m =>

@@ -13,7 +13,7 @@ using Solribex.Maquina.Mensagens.ModuloOperacao.SessoesDoDispositivo.Dados;
 using Solribex.Presentation.View;
 using Solribex.Validation;
 
-namespace FertilApp.ModeloApresentacao.InicializacaoDados
+namespace Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil.InicializacaoDados
 {
     public class SelecaoTipoSensorPosicao
     {

@@ -1,0 +1,91 @@
+// Stand-in for the spreader electronics (a device): network on one serial port, its TRC, position sensors and section motors.
+using System.Diagnostics;
+using Solribex.Framework.Aplicacao.Messaging;
+using Solribex.Maquina.Embarcado.Componentes.Mensagens;
+using Solribex.Maquina.Embarcado.Componentes.Mensagens.ModuloSimulado;
+using Solribex.Maquina.Embarcado.Componentes.Mensagens.ModuloSimulado.ModuloBasico;
+using Solribex.Maquina.Embarcado.Microcontroladores.Mensagens.ModuloTrc.Controle;
+using Solribex.Maquina.Embarcado.Microcontroladores.Mensagens.ModuloTrc.Controle.Dados;
+using Solribex.Maquina.Mensagens.ModuloOperacao.SessoesDoDispositivo;
+using Solribex.Maquina.Mensagens.ModuloOperacao.SessoesDoDispositivo.Dados;
+
+namespace Solribex.Maquina.Embarcado;
+
+public sealed class Eletronica
+{
+    private readonly string porta;
+    private readonly TrcControle trc = new(new IdentidadeMicrocontrolador(1), new ConfiguracaoTrcControle(new IdentidadeTrcControle(IdentidadeTrcControle.Tipo.Rubi)));
+    private readonly Dictionary<int, Motor> motores = [];
+    private bool conectada;
+
+    public Eletronica(Bus bus, string porta)
+    {
+        this.porta = porta;
+        bus.RegisterHandler<ConectarRedeEletronica, AvisosSessaoDoDispositivo>(m =>
+        {
+            conectada = m.Porta == this.porta;
+            return conectada ? AvisosSessaoDoDispositivo.Sucesso : AvisosSessaoDoDispositivo.RedeEletronicaIndisponivel;
+        });
+        bus.RegisterHandler<DesconectarRedeEletronica, AvisosSessaoDoDispositivo>(_ =>
+        {
+            conectada = false;
+            return AvisosSessaoDoDispositivo.Sucesso;
+        });
+        bus.RegisterHandler<ObterTodasTrcControle, Result<List<TrcControle>, AvisosTrcControle>>(_ =>
+            conectada ? new Result<List<TrcControle>, AvisosTrcControle>([trc], AvisosTrcControle.Sucesso) : AvisosTrcControle.RedeDesconectada);
+        bus.RegisterHandler<ConfigurarTrcControle, AvisosTrcControle>(m =>
+        {
+            if (!conectada)
+                return AvisosTrcControle.RedeDesconectada;
+            if (m.IdentidadeMicrocontrolador != trc.IdentidadeMicrocontrolador)
+                return AvisosTrcControle.TrcNaoEncontrado;
+            trc.Configuracao.Identidade = m.Configuracao.Identidade;
+            return AvisosTrcControle.Sucesso;
+        });
+        bus.RegisterHandler<AlterarSensorPosicaoSerial, AvisosComponenteSimulado>(AlterarSensor);
+        bus.RegisterHandler<AlterarSensorPosicaoPrecisoSerial, AvisosComponenteSimulado>(AlterarSensor);
+        bus.RegisterHandler<AlterarSensorPosicaoArquivo, AvisosComponenteSimulado>(AlterarSensor);
+        bus.RegisterHandler<AlterarSensorPosicaoPrecisoArquivo, AvisosComponenteSimulado>(AlterarSensor);
+        bus.RegisterHandler<AlterarSensorPosicaoFligthGear, AvisosComponenteSimulado>(AlterarSensor);
+        bus.RegisterHandler<AlterarSensorPosicaoPrecisoFligthGear, AvisosComponenteSimulado>(AlterarSensor);
+        bus.RegisterHandler<AlterarSensorPosicaoAnalogico, AvisosComponenteSimulado>(AlterarSensor);
+        bus.RegisterHandler<AcionarMotor, AvisosComponente>(m =>
+        {
+            if (!conectada)
+                return AvisosComponente.RedeDesconectada;
+            lock (motores)
+                motores[m.Secao] = new Motor(m.Rpm, m.Voltas, m.Tempo);
+            return AvisosComponente.Nenhum;
+        });
+        bus.RegisterHandler<ObterEstadoMotor, Result<EstadoMotor, AvisosComponente>>(m =>
+        {
+            if (!conectada)
+                return AvisosComponente.RedeDesconectada;
+            lock (motores)
+                return new Result<EstadoMotor, AvisosComponente>(motores.GetValueOrDefault(m.Secao)?.Estado() ?? new EstadoMotor(0, 0, false), AvisosComponente.Nenhum);
+        });
+    }
+
+    public AlterarSensorPosicao? SensorPosicao { get; private set; }
+
+    private AvisosComponenteSimulado AlterarSensor(AlterarSensorPosicao comando)
+    {
+        if (!conectada)
+            return AvisosComponenteSimulado.RedeDesconectada;
+        SensorPosicao = comando.Ligar ? comando : null;
+        return AvisosComponenteSimulado.Nenhum;
+    }
+
+    private sealed class Motor(float rpm, float? voltas, TimeSpan? tempo)
+    {
+        private readonly Stopwatch relogio = Stopwatch.StartNew();
+
+        public EstadoMotor Estado()
+        {
+            var duracao = tempo ?? (voltas is { } v && rpm > 0 ? TimeSpan.FromMinutes(v / rpm) : TimeSpan.MaxValue);
+            var decorrido = relogio.Elapsed < duracao ? relogio.Elapsed : duracao;
+            var ligado = rpm > 0 && relogio.Elapsed < duracao;
+            return new EstadoMotor(ligado ? rpm : 0, (float)(rpm * decorrido.TotalMinutes), ligado);
+        }
+    }
+}

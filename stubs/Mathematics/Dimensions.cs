@@ -1,0 +1,27 @@
+// Stand-in for the maker's Solribex.Mathematics dimension types (lengths, masses, times, speeds).
+namespace Solribex.Mathematics.Model.Dimensions.Length
+{
+    public readonly record struct Metre(double Value);
+}
+
+namespace Solribex.Mathematics.Model.Dimensions.Mass
+{
+    public readonly record struct Kilogram(float Value);
+}
+
+namespace Solribex.Mathematics.Model.Dimensions.Time
+{
+    public readonly record struct Second(float Value);
+}
+
+namespace Solribex.Mathematics.Model.Dimensions.Speed
+{
+    public readonly record struct KilometrePerHour(float Value);
+
+    public readonly record struct MetrePerSecond(float Value);
+
+    public static class Conversion
+    {
+        public static MetrePerSecond ToMetrePerSecond(KilometrePerHour velocidade) => new(velocidade.Value / 3.6f);
+    }
+}

@@ -1,0 +1,51 @@
+// Stand-in for the terminal registry server: device apps, stored and announced when they change.
+using Solribex.Framework.Aplicacao.Messaging;
+using Solribex.Maquina.Mensagens.ModuloCapacidade.DispositivosAplicativo;
+using Solribex.Maquina.Mensagens.ModuloCapacidade.DispositivosAplicativo.Eventos;
+using Solribex.Maquina.Mensagens.ModuloCapacidade.Trabalhos;
+using Solribex.Maquina.Mensagens.ModuloCapacidade.Trabalhos.Dados;
+using Solribex.Maquina.Mensagens.ModuloControlador.DispositivosControlando;
+using Solribex.Maquina.Mensagens.ModuloControlador.DispositivosControlando.Dados;
+
+namespace Solribex.Maquina.Cadastro;
+
+public sealed partial class ServicoRegistro
+{
+    private readonly Dictionary<IdentidadeDispositivoAplicativo, DispositivoAplicativo> dispositivosAplicativo = [];
+    private readonly Dictionary<IdentidadeDispositivoControlando, object> dispositivosControlando = [];
+
+    private void RegistrarDispositivosAplicativo(Bus bus)
+    {
+        bus.RegisterHandler<ObterDispositivoAplicativo, Result<DispositivoAplicativo, AvisosDispositivoAplicativo>>(m =>
+            Obter(dispositivosAplicativo, m.Identidade, AvisosDispositivoAplicativo.DispositivoAplicativoNaoEncontrado));
+        bus.RegisterHandler<CadastrarOuAlterarDispositivoAplicativo, AvisosDispositivoAplicativo>(async (m, token) =>
+        {
+            lock (dispositivosAplicativo)
+                dispositivosAplicativo[m.DispositivoAplicativo.Identidade] = m.DispositivoAplicativo;
+            await bus.Publish(new DispositivoAplicativoAlterado(m.DispositivoAplicativo.Identidade.IdentidadeDispositivo, m.DispositivoAplicativo), token);
+            return AvisosDispositivoAplicativo.Nenhum;
+        });
+        bus.RegisterHandler<ObterDispositivoControlando, Result<object, AvisosDispositivoControlando>>(m =>
+            Obter(dispositivosControlando, m.Identidade, AvisosDispositivoControlando.DispositivoControlandoNaoEncontrado));
+        bus.RegisterHandler<CadastrarOuAlterarDispositivoControlando, AvisosDispositivoControlando>(m =>
+        {
+            lock (dispositivosControlando)
+                dispositivosControlando[m.Identidade] = m.DispositivoControlando;
+            return AvisosDispositivoControlando.Nenhum;
+        });
+        bus.RegisterHandler<ObterTodosTrabalhos, List<Trabalho>>(_ =>
+        {
+            lock (trabalhos)
+                return [.. trabalhos.Values.OrderBy(t => t.Identidade.Valor)];
+        });
+        bus.RegisterHandler<CadastrarTrabalho, IdentidadeTrabalho>(m =>
+        {
+            lock (trabalhos)
+            {
+                var identidade = new IdentidadeTrabalho(m.Solicitante, trabalhos.Count + 1);
+                trabalhos[identidade] = new Trabalho(identidade, m.Nome, m.IdentidadeCliente);
+                return identidade;
+            }
+        });
+    }
+}
