@@ -165,3 +165,15 @@ namespace Solribex.Maquina.Embarcado.Componentes.Mensagens
 
     public sealed record ObterEstadoMotor(IdentidadeDispositivo Solicitante, int Secao) : Message<Result<EstadoMotor, AvisosComponente>>;
 }
+
+namespace Solribex.Maquina.Controladores.Mensagens.Controladores
+{
+    public enum AvisosControlador
+    {
+        Sucesso = 0,
+        ComandoExecutado = 0,
+        RedeDesconectada,
+        ControladorNaoInicializado,
+        EXCEPTION
+    }
+}

@@ -159,3 +159,13 @@ namespace Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloFertil.Di
             RepositorioDispositivoControlando.Alterar(bus, solicitante, dispositivoControlando);
     }
 }
+
+namespace Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloBase.ComponentesTeorico
+{
+    public enum LocalControlador
+    {
+        Principal,
+        Fertil,
+        AplicativoLocal
+    }
+}

@@ -1,0 +1,52 @@
+// Stand-in for the terminal registry's alarm records and the Fertil sensor and indicator data it keeps per job.
+using Solribex.Mathematics.Model.TimeDate;
+
+namespace Solribex.Maquina.Mensagens.ModuloControlador.Alarmes.Dados
+{
+    public sealed record IdentidadeAlarme(string Nome)
+    {
+        public override string ToString() => Nome;
+    }
+}
+
+namespace Solribex.Maquina.Mensagens.ModuloOperacao.ApontamentosAlarme.Dados
+{
+    using Solribex.Maquina.Mensagens.ModuloControlador.Alarmes.Dados;
+
+    public sealed record IdentidadeApontamentoAlarme(IdentidadeAlarme IdentidadeAlarme, CoarseSolribexEpochDateTime DataHora);
+
+    public sealed record ApontamentoAlarme(IdentidadeApontamentoAlarme Identidade);
+}
+
+namespace Solribex.Maquina.Mensagens.ModuloOperacao.ApontamentosAlarmeResumido.Dados
+{
+    using Solribex.Maquina.Mensagens.ModuloOperacao.ApontamentosAlarme.Dados;
+
+    public sealed record ApontamentoAlarmeResumido(IdentidadeApontamentoAlarme Identidade, int Quantidade);
+}
+
+namespace Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloFertil.Sensores
+{
+    public sealed class SensoresFertil
+    {
+        public float RpmRealUm { get; set; }
+        public float RpmRealDois { get; set; }
+        public float RpmRealTres { get; set; }
+        public float VelocidadeAtual { get; set; }
+    }
+}
+
+namespace Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloFertil.Indicadores
+{
+    public sealed class IndicadoresFertil
+    {
+        public float? QuantidadeProduto1 { get; set; }
+        public float? QuantidadeProduto2 { get; set; }
+        public float? QuantidadeProduto3 { get; set; }
+        public float ProdutoAplicado1 { get; set; }
+        public float Rendimento { get; set; }
+        public TimeSpan TempoProdutivo { get; set; }
+        public TimeSpan TempoOcioso { get; set; }
+        public TimeSpan TempoTransito { get; set; }
+    }
+}
