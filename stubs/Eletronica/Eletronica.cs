@@ -2,11 +2,14 @@
 using System.Diagnostics;
 using Solribex.Framework.Aplicacao.Messaging;
 using Solribex.Maquina.Embarcado.Componentes.Mensagens;
+using Solribex.Maquina.Embarcado.Componentes.Mensagens.ModuloFrequencia.ControladoresMotorEletrico;
+using Solribex.Maquina.Embarcado.Componentes.Mensagens.ModuloFrequencia.ControladoresMotorEletrico.Dados;
 using Solribex.Maquina.Embarcado.Componentes.Mensagens.ModuloSimulado;
 using Solribex.Maquina.Embarcado.Componentes.Mensagens.ModuloSimulado.ModuloBasico;
 using Solribex.Maquina.Embarcado.Microcontroladores.Mensagens.ModuloTrc.Controle;
 using Solribex.Maquina.Embarcado.Microcontroladores.Mensagens.ModuloTrc.Controle.Dados;
 using Solribex.Maquina.Mensagens.ModuloOperacao.SessoesDoDispositivo;
+using Solribex.Maquina.Mensagens.ModuloEmbarcado.Componentes.Dados;
 using Solribex.Maquina.Mensagens.ModuloOperacao.SessoesDoDispositivo.Dados;
 
 namespace Solribex.Maquina.Embarcado;
@@ -16,11 +19,13 @@ public sealed class Eletronica
     private readonly string porta;
     private readonly TrcControle trc = new(new IdentidadeMicrocontrolador(1), new ConfiguracaoTrcControle(new IdentidadeTrcControle(IdentidadeTrcControle.Tipo.Rubi)));
     private readonly Dictionary<int, Motor> motores = [];
+    private readonly Dictionary<IdentidadeComponente, ControladorMotorEletrico> controladoresMotor = [];
     private bool conectada;
 
     public Eletronica(Bus bus, string porta)
     {
         this.porta = porta;
+        RegistrarControladoresMotor(bus);
         bus.RegisterHandler<ConectarRedeEletronica, AvisosSessaoDoDispositivo>(m =>
         {
             conectada = m.Porta == this.porta;
@@ -65,6 +70,28 @@ public sealed class Eletronica
                 return new Result<EstadoMotor, AvisosComponente>(motores.GetValueOrDefault(m.Secao)?.Estado() ?? new EstadoMotor(0, 0, false), AvisosComponente.Nenhum);
         });
     }
+
+    private void RegistrarControladoresMotor(Bus bus)
+    {
+        bus.RegisterHandler<ObterControladorMotorEletrico, Result<ControladorMotorEletrico, AvisosControladorMotorEletrico>>(m =>
+        {
+            if (!conectada)
+                return AvisosControladorMotorEletrico.RedeDesconectada;
+            lock (controladoresMotor)
+                return new Result<ControladorMotorEletrico, AvisosControladorMotorEletrico>(controladoresMotor.GetValueOrDefault(m.IdentidadeComponente)
+                    ?? new ControladorMotorEletrico(new ConfiguracaoControladorMotorEletrico(RpmMaximoDoMotor, 100)), AvisosControladorMotorEletrico.Ok);
+        });
+        bus.RegisterHandler<ConfigurarControladorMotorEletrico, AvisosControladorMotorEletrico>(m =>
+        {
+            if (!conectada)
+                return AvisosControladorMotorEletrico.RedeDesconectada;
+            lock (controladoresMotor)
+                controladoresMotor[m.IdentidadeComponente] = new ControladorMotorEletrico(m.Configuracao);
+            return AvisosControladorMotorEletrico.Ok;
+        });
+    }
+
+    public const float RpmMaximoDoMotor = 1500;
 
     public AlterarSensorPosicao? SensorPosicao { get; private set; }
 

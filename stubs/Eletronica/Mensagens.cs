@@ -17,7 +17,8 @@ namespace Solribex.Maquina.Mensagens.ModuloCapacidade.Dispositivos.Dados
 namespace Solribex.Maquina.Mensagens.ModuloOperacao.SessoesDoDispositivo
 {
     using Solribex.Maquina.Mensagens.ModuloCapacidade.Dispositivos.Dados;
-    using Solribex.Maquina.Mensagens.ModuloOperacao.SessoesDoDispositivo.Dados;
+    using Solribex.Maquina.Mensagens.ModuloOperacao.SessoesDoDispositivo;
+using Solribex.Maquina.Mensagens.ModuloOperacao.SessoesDoDispositivo.Dados;
 
     public sealed record ConectarRedeEletronica(IdentidadeDispositivo Solicitante, RedeDispositivo Rede, string Porta, uint Baudrate, bool Reconectar)
         : Message<AvisosSessaoDoDispositivo>;
@@ -175,5 +176,44 @@ namespace Solribex.Maquina.Controladores.Mensagens.Controladores
         RedeDesconectada,
         ControladorNaoInicializado,
         EXCEPTION
+    }
+}
+
+namespace Solribex.Maquina.Mensagens.ModuloEmbarcado.Componentes.Dados
+{
+    public sealed record IdentidadeComponente(int Valor);
+}
+
+namespace Solribex.Maquina.Embarcado.Componentes.Mensagens.ModuloFrequencia.ControladoresMotorEletrico.Dados
+{
+    public sealed record ConfiguracaoControladorMotorEletrico(float RpmMaximo, float Aceleracao);
+
+    public sealed record ControladorMotorEletrico(ConfiguracaoControladorMotorEletrico Configuracao);
+
+    public enum AvisosControladorMotorEletrico
+    {
+        Ok,
+        ComponenteNaoEncontrado,
+        RedeDesconectada
+    }
+}
+
+namespace Solribex.Maquina.Embarcado.Componentes.Mensagens.ModuloFrequencia.ControladoresMotorEletrico
+{
+    using Solribex.Maquina.Embarcado.Componentes.Mensagens.ModuloFrequencia.ControladoresMotorEletrico.Dados;
+    using Solribex.Maquina.Mensagens.ModuloEmbarcado.Componentes.Dados;
+
+    public sealed record ObterControladorMotorEletrico(IdentidadeDispositivo Solicitante, IdentidadeComponente IdentidadeComponente, bool AtualizarDaRede, bool Aguardar)
+        : Message<Result<ControladorMotorEletrico, AvisosControladorMotorEletrico>>;
+
+    public sealed record ConfigurarControladorMotorEletrico(IdentidadeDispositivo Solicitante, IdentidadeComponente IdentidadeComponente,
+        ConfiguracaoControladorMotorEletrico Configuracao) : Message<AvisosControladorMotorEletrico>;
+}
+
+namespace Solribex.Framework.Infraestrutura.Native
+{
+    public class SerialPortFactory
+    {
+        public virtual string[] GetPortNames() => System.IO.Ports.SerialPort.GetPortNames();
     }
 }

@@ -41,11 +41,33 @@ namespace Solribex
     }
 }
 
+namespace Solribex.Framework.Infraestrutura
+{
+    public static class EnumerableExtensions
+    {
+        public static bool TryGetFirst<T>(this IEnumerable<T> itens, out T primeiro)
+        {
+            foreach (var item in itens)
+            {
+                primeiro = item;
+                return true;
+            }
+            primeiro = default!;
+            return false;
+        }
+    }
+}
+
 namespace Solribex.Threading
 {
     public static class SynchronizationContextExtensions
     {
         public static SwitchToAwaitable SwitchTo(this SynchronizationContext context) => new(context);
+    }
+
+    public static class ContextSwitcher
+    {
+        public static SwitchToAwaitable SwitchTo(SynchronizationContext context) => new(context);
     }
 
     public readonly struct SwitchToAwaitable(SynchronizationContext context) : INotifyCompletion

@@ -66,7 +66,17 @@ namespace Solribex.Infraestrutura.Dependency
         public object Resolve(Type tipo)
         {
             if (tipo.IsGenericType && tipo.GetGenericTypeDefinition() == typeof(Factory<>))
-                return CriarFabrica(tipo);
+            {
+                var criar = typeof(Container).GetMethod(nameof(Converter), BindingFlags.NonPublic | BindingFlags.Static)!
+                    .MakeGenericMethod(tipo.GetGenericArguments()[0]).Invoke(null, [(Func<object>)(() => Resolve(tipo.GetGenericArguments()[0]))])!;
+                return Activator.CreateInstance(tipo, criar)!;
+            }
+            if (tipo.IsGenericType && tipo.GetGenericTypeDefinition() == typeof(PresenterBase<,,>))
+            {
+                var criarModelo = typeof(Container).GetMethod(nameof(CriarFuncao), BindingFlags.NonPublic | BindingFlags.Instance)!
+                    .MakeGenericMethod(tipo.GetGenericArguments()[0]).Invoke(this, null)!;
+                return Activator.CreateInstance(tipo, criarModelo)!;
+            }
             if (!registros.TryGetValue(tipo, out var registro))
                 throw new InvalidOperationException($"Tipo não registrado: {tipo}");
             if (registro.Instancia is not null)
@@ -85,26 +95,6 @@ namespace Solribex.Infraestrutura.Dependency
         {
             var construtor = tipo.GetConstructors().OrderByDescending(c => c.GetParameters().Length).First();
             return construtor.Invoke([.. construtor.GetParameters().Select(p => Resolve(p.ParameterType))]);
-        }
-
-        private object CriarFabrica(Type tipoFabrica)
-        {
-            var produto = tipoFabrica.GetGenericArguments()[0];
-            Func<object> criar;
-            if (produto.IsGenericType && produto.GetGenericTypeDefinition() == typeof(PresenterBase<,,>))
-            {
-                var modelo = produto.GetGenericArguments()[0];
-                var criarModelo = typeof(Container).GetMethod(nameof(CriarFuncao), BindingFlags.NonPublic | BindingFlags.Instance)!
-                    .MakeGenericMethod(modelo).Invoke(this, null)!;
-                criar = () => Activator.CreateInstance(produto, criarModelo)!;
-            }
-            else
-            {
-                criar = () => Resolve(produto);
-            }
-            var criarTipado = typeof(Container).GetMethod(nameof(Converter), BindingFlags.NonPublic | BindingFlags.Static)!
-                .MakeGenericMethod(produto).Invoke(null, [criar])!;
-            return Activator.CreateInstance(tipoFabrica, criarTipado)!;
         }
 
         private Func<T> CriarFuncao<T>() => () => (T)Resolve(typeof(T));

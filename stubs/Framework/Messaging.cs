@@ -38,6 +38,17 @@ namespace Solribex.Framework.Aplicacao.Messaging
         public static implicit operator Result<TValue, TAvisos>(TAvisos avisos) => new(avisos);
     }
 
+    public static class ResultExtensions
+    {
+        public static bool TryGetValue<TValue, TAvisos>(this Result<TValue, TAvisos> resultado, out TValue value, out TAvisos? avisos)
+            where TAvisos : struct
+        {
+            var encontrado = resultado.TryGetValue(out value, out TAvisos lidos);
+            avisos = lidos;
+            return encontrado;
+        }
+    }
+
     public interface EventMessageHandler<TEvent>
     {
         Task Handle(TEvent notification, CancellationToken cancellationToken);
@@ -61,6 +72,13 @@ namespace Solribex.Framework.Aplicacao.Messaging
             return new Disposable(() => { lock (handlers) handlers.Remove(typeof(TMessage)); });
         }
 
+        public IDisposable RegisterGenericHandler(Type definicaoGenerica, Func<object, CancellationToken, Task<object?>> handler)
+        {
+            lock (handlers)
+                handlers[definicaoGenerica] = handler;
+            return new Disposable(() => { lock (handlers) handlers.Remove(definicaoGenerica); });
+        }
+
         public IDisposable RegisterHandler<TMessage, TResult>(Func<TMessage, TResult> handler)
             where TMessage : Message<TResult> =>
             RegisterHandler<TMessage, TResult>((message, _) => Task.FromResult(handler(message)));
@@ -68,8 +86,10 @@ namespace Solribex.Framework.Aplicacao.Messaging
         public async Task<TResult> Send<TResult>(Message<TResult> message, CancellationToken cancellationToken = default)
         {
             Func<object, CancellationToken, Task<object?>>? handler;
+            var tipo = message.GetType();
             lock (handlers)
-                handlers.TryGetValue(message.GetType(), out handler);
+                if (!handlers.TryGetValue(tipo, out handler) && tipo.IsGenericType)
+                    handlers.TryGetValue(tipo.GetGenericTypeDefinition(), out handler);
             if (handler is null)
                 throw new InvalidOperationException($"Nenhum handler registrado para {message.GetType().Name}");
             return (TResult)(await handler(message, cancellationToken).ConfigureAwait(false))!;

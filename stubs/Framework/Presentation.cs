@@ -20,7 +20,7 @@ namespace Solribex.Presentation.View.UseCase
 
         protected virtual Task OnRunFinishing() => Task.CompletedTask;
 
-        protected void Finish(TOut result) => conclusao.TrySetResult(result);
+        protected Task<bool> Finish(TOut result) => Task.FromResult(conclusao.TrySetResult(result));
 
         void PresentationModel.Sair() => conclusao.TrySetResult(default!);
 
@@ -88,6 +88,14 @@ namespace Solribex.Presentation.View
 
         public PresentationModel? Top => Stack.LastOrDefault();
 
+        public Task PushAsync<TModel>(PresenterBase<TModel, Void, Void> presenter)
+            where TModel : PresentationModelBase<Void, Void> =>
+            PushAsync(presenter, Void.Value);
+
+        public Task PushAsync<TModel, TIn>(PresenterBase<TModel, TIn, Void> presenter, TIn input)
+            where TModel : PresentationModelBase<TIn, Void> =>
+            RunAsync(presenter.CreateModel(), input);
+
         public Task<TOut> PushAsync<TModel, TOut>(PresenterBase<TModel, Void, TOut> presenter)
             where TModel : PresentationModelBase<Void, TOut> =>
             PushAsync(presenter, Void.Value);
@@ -127,6 +135,7 @@ namespace Solribex.Presentation.View
     public enum EventLevel
     {
         Informational,
+        Information,
         Warning,
         Error,
         Critical
@@ -180,7 +189,9 @@ namespace Solribex.Presentation.View
         QueueOnBusySkipIfQueuedLevel1,
         BackgroundThread,
         AwaitAsyncCompletionOnSamePersistentThread,
-        Background
+        Background,
+        WithHigherPriority,
+        Asynchronous
     }
 
     public sealed class SynchronizedCommand : ICommand

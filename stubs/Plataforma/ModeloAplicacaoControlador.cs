@@ -12,6 +12,8 @@ namespace Solribex.Maquina.Controladores.ModeloAplicacao
 
         public SessaoDoDispositivo SessaoDoDispositivo { get; private set; } = new();
 
+        public abstract ICommand ComandoInicializar { get; }
+
         public abstract ICommand ComandoAlterarComando { get; }
 
         public abstract ICommand ComandoAlterarStatus { get; }

@@ -1,11 +1,59 @@
-// Stand-in for the terminal's monitor of the devices working per application (host program: plain stand-in).
-using System.Collections.ObjectModel;
+// Stand-in for the terminal's monitor of the devices working per application, with their telemetry layers (host program: plain stand-in).
+namespace Solribex.Maquina.Cadastro.DominioOperacao.Mensagens.TelemetriasContinua
+{
+    using Solribex.Mathematics.Model.Drawing;
+    using Solribex.Maquina.Mensagens.ModuloControlador.Sensores.Dados;
+
+    public class ColecaoTelemetria
+    {
+        public LegendWithPaint? Legenda { get; set; }
+
+        public bool LegendaSecao { get; set; }
+
+        public bool Visivel { get; set; } = true;
+
+        public IdentidadeSensor? IdentidadeSensor { get; set; }
+    }
+
+    public sealed class ColecaoTelemetriaContinua : ColecaoTelemetria;
+}
+
+namespace Solribex.Maquina.Cadastro.DominioOperacao.Mensagens.TelemetriasContinuaResumida
+{
+    using Solribex.Maquina.Cadastro.DominioOperacao.Mensagens.TelemetriasContinua;
+
+    public sealed class ColecaoTelemetriaContinuaResumida : ColecaoTelemetria;
+}
+
+namespace Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloBase.DispositivosTrabalhandoPorAplicacao
+{
+    using Solribex.Maquina.Cadastro.DominioOperacao.Mensagens.TelemetriasContinua;
+    using Solribex.Maquina.Cadastro.DominioOperacao.Mensagens.TelemetriasContinuaResumida;
+
+    public sealed class DispositivoTrabalhandoPorAplicacao
+    {
+        public ColecaoTelemetriaContinua ColecaoTelemetriaContinua { get; } = new();
+        public ColecaoTelemetriaContinuaResumida ColecaoTelemetriaContinuaResumida { get; } = new();
+        public ColecaoTelemetria ColecaoTelemetriaIntermitente { get; } = new();
+        public ColecaoTelemetria ColecaoTelemetriaIntermitenteResumida { get; } = new();
+        public ColecaoTelemetria ColecaoTelemetriaPontual { get; } = new();
+        public ColecaoTelemetria ColecaoTelemetriaPontualResumida { get; } = new();
+        public ColecaoTelemetria ColecaoApontamentoAlarme { get; } = new();
+        public ColecaoTelemetria ColecaoApontamentoAlarmeResumido { get; } = new();
+    }
+}
+
 
 namespace Solribex.Maquina.Controladores.Mensagens.DispositivosTrabalhandoPorAplicacao
 {
+    using System.Collections.ObjectModel;
+    using Solribex.Mathematics.Model.Drawing;
+    using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloBase.DispositivosTrabalhandoPorAplicacao;
+    using Solribex.Maquina.Mensagens.ModuloControlador.Sensores.Dados;
+
     public sealed class MonitorDispositivosTrabalhandoPorAplicacao
     {
-        public ObservableCollection<object> DispositivosTrabalhandoPorAplicacao { get; } = [];
+        public ObservableCollection<DispositivoTrabalhandoPorAplicacao> DispositivosTrabalhandoPorAplicacao { get; } = [];
     }
 
     public sealed class MonitorDispositivosTrabalhando
@@ -18,6 +66,10 @@ namespace Solribex.Maquina.Controladores.Mensagens.DispositivosTrabalhandoPorApl
         public MonitorDispositivosTrabalhandoPorAplicacao MonitorDispositivosTrabalhandoPorAplicacao { get; } = new();
 
         public MonitorDispositivosTrabalhando MonitorDispositivosTrabalhando { get; } = new();
+
+        public IdentidadeSensor? IdentidadeSensor { get; set; }
+
+        public LegendWithPaint? Legenda { get; set; }
 
         public void Parar()
         {

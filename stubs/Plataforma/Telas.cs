@@ -22,6 +22,8 @@ namespace Solribex.Maquina.Apresentacao.ModeloApresentacao
         public SynchronizationContext SynchronizationContext => synchronizationContext;
         public NavigationController NavigationController => navigationController;
         public MonitorDispositivos MonitorDispositivos => monitorDispositivos;
+        public SynchronizedCommand ComandoInicializar { get; } = new(() => modeloAplicacaoControlador.ComandoInicializar.Execute(null));
+        public SynchronizedCommand ComandoAlterarComando { get; } = new(() => modeloAplicacaoControlador.ComandoAlterarComando.Execute(null));
         public SessaoDoDispositivo SessaoDoDispositivo { get; private set; } = new();
 
         protected abstract IdentidadeConfiguracaoAplicativo IdentidadeConfiguracaoAplicativo { get; }

@@ -27,6 +27,13 @@ namespace Solribex.Maquina.Mensagens.ModuloOperacao.ApontamentosAlarmeResumido.D
 
 namespace Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloFertil.Sensores
 {
+    using Solribex.Maquina.Mensagens.ModuloControlador.Sensores.Dados;
+
+    public static class FabricaIdentidadeSensorFertil
+    {
+        public static readonly IdentidadeSensor ErroDaDoseUm = new(nameof(ErroDaDoseUm));
+    }
+
     public sealed class SensoresFertil
     {
         public float RpmRealUm { get; set; }

@@ -13,8 +13,17 @@ namespace Solribex.Mathematics.Model.TimeDate
     }
 }
 
+namespace Solribex.Maquina.Mensagens.ModuloOperacao.SessoesDeTrabalho.Dados
+{
+    using Solribex.Mathematics.Model.Dimensions.Length;
+
+    public sealed record SessaoDeTrabalhoSecao(Metre Largura);
+}
+
 namespace Solribex.Maquina.Mensagens.ModuloControlador.Sensores.Dados
 {
+    public sealed record IdentidadeSensor(string Nome);
+
     public sealed class ColecaoMetaSensor : Dictionary<string, float>;
 }
 
@@ -36,15 +45,17 @@ namespace Solribex.Maquina.Mensagens.ModuloCapacidade.TrabalhosPorAplicacao.Dado
     using Solribex.Maquina.Mensagens.ModuloControlador.Indicadores.Dados;
     using Solribex.Maquina.Mensagens.ModuloControlador.Sensores.Dados;
 
-    public sealed class InformacaoSerializada(string conteudo = "")
+    public sealed class InformacaoSerializada(int code = 0, string conteudo = "")
     {
+        public int Code => code;
+
         public string Conteudo => conteudo;
 
-        public static InformacaoSerializada Serializar<T>(T valor) => new(JsonSerializer.Serialize(valor));
+        public static InformacaoSerializada Serializar<T>(int code, T valor) => new(code, JsonSerializer.Serialize(valor));
 
         public T? Desserializar<T>() => conteudo.Length == 0 ? default : JsonSerializer.Deserialize<T>(conteudo);
 
-        public InformacaoSerializada Clone() => new(conteudo);
+        public InformacaoSerializada Clone() => new(code, conteudo);
     }
 
     public enum AvisosTrabalhoPorAplicacao
@@ -134,13 +145,8 @@ namespace Solribex.Maquina.Mensagens.ModuloCapacidade.Clientes.Dados
     public sealed record Cliente(IdentidadeCliente Identidade, string Nome);
 }
 
-namespace Solribex.Maquina.Mensagens.ModuloOperacao.SessoesDoDispositivo.Dados
+namespace Solribex.Maquina.Mensagens.ModuloOperacao.SessoesDoDispositivo
 {
-    using Solribex.Maquina.Mensagens.ModuloCapacidade.Clientes.Dados;
-    using Solribex.Maquina.Mensagens.ModuloCapacidade.Operadores.Dados;
-    using Solribex.Maquina.Mensagens.ModuloCapacidade.Trabalhos.Dados;
-    using Solribex.Maquina.Mensagens.ModuloCapacidade.Veiculos.Dados;
-
     public enum AvisosSessaoDoDispositivo
     {
         Nenhum = 0,
@@ -149,6 +155,14 @@ namespace Solribex.Maquina.Mensagens.ModuloOperacao.SessoesDoDispositivo.Dados
         SessaoDoDispositivoNaoEncontrada,
         RedeEletronicaIndisponivel
     }
+}
+
+namespace Solribex.Maquina.Mensagens.ModuloOperacao.SessoesDoDispositivo.Dados
+{
+    using Solribex.Maquina.Mensagens.ModuloCapacidade.Clientes.Dados;
+    using Solribex.Maquina.Mensagens.ModuloCapacidade.Operadores.Dados;
+    using Solribex.Maquina.Mensagens.ModuloCapacidade.Trabalhos.Dados;
+    using Solribex.Maquina.Mensagens.ModuloCapacidade.Veiculos.Dados;
 
     public sealed class ComandoSessaoDoDispositivo
     {

@@ -111,9 +111,9 @@ namespace Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloSpreader.A
 
         public float? RpmCalibracao { get => LerNumero(nameof(RpmCalibracao)); set => EscreverNumero(nameof(RpmCalibracao), value); }
 
-        public float? QuantidadeDeGirosNoTesteMotor
+        public int? QuantidadeDeGirosNoTesteMotor
         {
-            get => LerNumero(nameof(QuantidadeDeGirosNoTesteMotor));
+            get => (int?)LerNumero(nameof(QuantidadeDeGirosNoTesteMotor));
             set => EscreverNumero(nameof(QuantidadeDeGirosNoTesteMotor), value);
         }
 

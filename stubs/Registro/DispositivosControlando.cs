@@ -3,14 +3,13 @@ using Solribex.Dominio.Mensagens.ModuloCapacidade.Dados;
 using Solribex.Framework.Aplicacao.Messaging;
 using Solribex.Mathematics.Model.Dimensions.Length;
 using Solribex.Maquina.Mensagens.ModuloControlador.DispositivosControlando.Dados;
+using Solribex.Maquina.Mensagens.ModuloEmbarcado.Componentes.Dados;
 using Solribex.Maquina.Mensagens.ModuloControlador.TiposAplicacao.Dados;
 using Solribex.Maquina.Mensagens.ModuloControlador.TiposControlador.Dados;
 
 namespace Solribex.Maquina.Mensagens.ModuloControlador.DispositivosControlando.Dados
 {
     public sealed record IdentidadeDispositivoControlando(IdentidadeDispositivo IdentidadeDispositivo, IdentidadeTipoControlador IdentidadeTipoControlador);
-
-    public sealed record IdentidadeComponente(int Valor);
 
     public sealed record ComponenteTeorico(IdentidadeComponente? IdentidadeComponente);
 
@@ -140,14 +139,19 @@ namespace Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloFertil.Di
             IdentidadeDispositivo solicitante, IdentidadeDispositivo identidadeDispositivo, IdentidadeTipoControladorFertil tipo) =>
             RepositorioDispositivoControlando.Obter<ParametroTipoAplicacaoFertil>(bus, solicitante, Identidade(identidadeDispositivo, tipo));
 
+        public static Task<Result<DispositivoControlando<ParametroTipoAplicacaoFertil>, AvisosDispositivoControlando>> ObterOuInicializar(Bus bus,
+            IdentidadeDispositivo solicitante, IdentidadeDispositivo identidadeDispositivo, IdentidadeTipoControladorFertil tipo, params Metre[] larguras) =>
+            ObterOuInicializar(bus, solicitante, identidadeDispositivo, tipo, larguras, CancellationToken.None);
+
         public static async Task<Result<DispositivoControlando<ParametroTipoAplicacaoFertil>, AvisosDispositivoControlando>> ObterOuInicializar(Bus bus,
-            IdentidadeDispositivo solicitante, IdentidadeDispositivo identidadeDispositivo, IdentidadeTipoControladorFertil tipo, Metre largura)
+            IdentidadeDispositivo solicitante, IdentidadeDispositivo identidadeDispositivo, IdentidadeTipoControladorFertil tipo, Metre[] larguras,
+            CancellationToken cancellationToken)
         {
             var consulta = await Obter(bus, solicitante, identidadeDispositivo, tipo).ConfigureAwait(false);
             if (consulta.HasValue)
                 return consulta;
             var dispositivo = new DispositivoControlando<ParametroTipoAplicacaoFertil>(Identidade(identidadeDispositivo, tipo),
-                [new Secao(largura, new ComponenteTeorico(new IdentidadeComponente(1)))], new ParametroTipoAplicacaoFertil());
+                [.. larguras.Select((largura, i) => new Secao(largura, new ComponenteTeorico(new IdentidadeComponente(i + 1))))], new ParametroTipoAplicacaoFertil());
             var avisos = await Alterar(bus, solicitante, dispositivo).ConfigureAwait(false);
             if (avisos != AvisosDispositivoControlando.Nenhum)
                 return avisos;
@@ -167,5 +171,31 @@ namespace Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloBase.Comp
         Principal,
         Fertil,
         AplicativoLocal
+    }
+}
+
+namespace Solribex.Maquina.Mensagens.ModuloControlador.DispositivosAplicando
+{
+    public enum AvisosDispositivoAplicando
+    {
+        Nenhum,
+        DispositivoAplicandoNaoEncontrado
+    }
+
+    public sealed record DispositivoAplicandoFertil(IdentidadeDispositivo IdentidadeDispositivo);
+
+    public sealed record ObterOuCadastrarDispositivoAplicando(IdentidadeDispositivo Solicitante, IdentidadeDispositivo IdentidadeDispositivo)
+        : Message<Result<DispositivoAplicandoFertil, AvisosDispositivoAplicando>>;
+}
+
+namespace Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloFertil.DispositivosAplicando
+{
+    using Solribex.Maquina.Mensagens.ModuloControlador.DispositivosAplicando;
+
+    public static class RepositorioDispositivoAplicandoFertil
+    {
+        public static Task<Result<DispositivoAplicandoFertil, AvisosDispositivoAplicando>> ObterOuInicializar(Bus bus, IdentidadeDispositivo solicitante,
+            IdentidadeDispositivo identidadeDispositivo) =>
+            bus.Send(new ObterOuCadastrarDispositivoAplicando(solicitante, identidadeDispositivo));
     }
 }

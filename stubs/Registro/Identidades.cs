@@ -63,16 +63,27 @@ namespace Solribex.Maquina.Mensagens.ModuloCapacidade.Trabalhos.Dados
 {
     using Solribex.Dominio.Mensagens.ModuloCapacidade.Dados;
 
-    public sealed record IdentidadeTrabalho(IdentidadeDispositivo IdentidadeDispositivo, int Valor)
+    public sealed class IdentidadeTrabalho(IdentidadeDispositivo identidadeDispositivo, int valor) : IEquatable<IdentidadeTrabalho>
     {
         public IdentidadeTrabalho() : this(IdentidadeDispositivo.Nenhum, 0)
         {
         }
-    }
 
-    public static class IdentidadeTrabalhoExtensions
-    {
-        public static IdentidadeTrabalho Clone(this IdentidadeTrabalho identidade) => identidade with { };
+        public IdentidadeDispositivo IdentidadeDispositivo => identidadeDispositivo;
+
+        public int Valor => valor;
+
+        public IdentidadeTrabalho Clone() => new(identidadeDispositivo, valor);
+
+        public bool Equals(IdentidadeTrabalho? outra) => outra is not null && outra.IdentidadeDispositivo == IdentidadeDispositivo && outra.Valor == Valor;
+
+        public override bool Equals(object? obj) => Equals(obj as IdentidadeTrabalho);
+
+        public override int GetHashCode() => HashCode.Combine(IdentidadeDispositivo, Valor);
+
+        public static bool operator ==(IdentidadeTrabalho? a, IdentidadeTrabalho? b) => a is null ? b is null : a.Equals(b);
+
+        public static bool operator !=(IdentidadeTrabalho? a, IdentidadeTrabalho? b) => !(a == b);
     }
 }
 
@@ -81,11 +92,21 @@ namespace Solribex.Maquina.Mensagens.ModuloCapacidade.TrabalhosPorAplicacao.Dado
     using Solribex.Maquina.Mensagens.ModuloCapacidade.Trabalhos.Dados;
     using Solribex.Maquina.Mensagens.ModuloControlador.TiposAplicacao.Dados;
 
-    public sealed record IdentidadeTrabalhoPorAplicacao(IdentidadeTrabalho IdentidadeTrabalho, IdentidadeTipoAplicacao IdentidadeTipoAplicacao);
-
-    public static class IdentidadeTrabalhoPorAplicacaoExtensions
+    public sealed class IdentidadeTrabalhoPorAplicacao(IdentidadeTrabalho identidadeTrabalho, IdentidadeTipoAplicacao identidadeTipoAplicacao)
+        : IEquatable<IdentidadeTrabalhoPorAplicacao>
     {
-        public static IdentidadeTrabalhoPorAplicacao Clone(this IdentidadeTrabalhoPorAplicacao identidade) => identidade with { };
+        public IdentidadeTrabalho IdentidadeTrabalho => identidadeTrabalho;
+
+        public IdentidadeTipoAplicacao IdentidadeTipoAplicacao => identidadeTipoAplicacao;
+
+        public IdentidadeTrabalhoPorAplicacao Clone() => new(identidadeTrabalho.Clone(), identidadeTipoAplicacao);
+
+        public bool Equals(IdentidadeTrabalhoPorAplicacao? outra) =>
+            outra is not null && outra.IdentidadeTrabalho == IdentidadeTrabalho && outra.IdentidadeTipoAplicacao == IdentidadeTipoAplicacao;
+
+        public override bool Equals(object? obj) => Equals(obj as IdentidadeTrabalhoPorAplicacao);
+
+        public override int GetHashCode() => HashCode.Combine(IdentidadeTrabalho, IdentidadeTipoAplicacao);
     }
 }
 

@@ -75,3 +75,37 @@ namespace Solribex.Maquina.Mensagens.ModuloCapacidade.Trabalhos
 
     public sealed record CadastrarTrabalho(IdentidadeDispositivo Solicitante, string Nome, IdentidadeCliente? IdentidadeCliente) : Message<IdentidadeTrabalho>;
 }
+
+namespace Solribex.Maquina.Mensagens.ModuloCapacidade.Dispositivos.Dados
+{
+    public enum AvisosDispositivo
+    {
+        Nenhum,
+        NumeroSerieNaoCadastrado
+    }
+
+    public sealed record NumeroSerieDoDispositivo(string NumeroSerie);
+}
+
+namespace Solribex.Maquina.Mensagens.ModuloCapacidade.Versionamento.Dados
+{
+    public enum AvisosVersao
+    {
+        Nenhum,
+        VersaoNaoCadastrada
+    }
+
+    public sealed record Versao(string UltimaAtualizacao);
+}
+
+namespace Solribex.Maquina.Mensagens.ModuloCapacidade.Versionamento
+{
+    using Solribex.Dominio.Mensagens.ModuloCapacidade.Dados;
+    using Solribex.Framework.Aplicacao.Messaging;
+    using Solribex.Maquina.Mensagens.ModuloCapacidade.Dispositivos.Dados;
+    using Solribex.Maquina.Mensagens.ModuloCapacidade.Versionamento.Dados;
+
+    public sealed record ObterVersao(IdentidadeDispositivo Solicitante) : Message<Result<Versao, AvisosVersao>>;
+
+    public sealed record ObterNumeroSerieDoDispositivo : Message<Result<NumeroSerieDoDispositivo, AvisosDispositivo>>;
+}

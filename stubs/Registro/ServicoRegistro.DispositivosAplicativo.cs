@@ -1,9 +1,11 @@
 // Stand-in for the terminal registry server: device apps, stored and announced when they change.
+using Solribex.Dominio.Mensagens.ModuloCapacidade.Dados;
 using Solribex.Framework.Aplicacao.Messaging;
 using Solribex.Maquina.Mensagens.ModuloCapacidade.DispositivosAplicativo;
 using Solribex.Maquina.Mensagens.ModuloCapacidade.DispositivosAplicativo.Eventos;
 using Solribex.Maquina.Mensagens.ModuloCapacidade.Trabalhos;
 using Solribex.Maquina.Mensagens.ModuloCapacidade.Trabalhos.Dados;
+using Solribex.Maquina.Mensagens.ModuloControlador.DispositivosAplicando;
 using Solribex.Maquina.Mensagens.ModuloControlador.DispositivosControlando;
 using Solribex.Maquina.Mensagens.ModuloControlador.DispositivosControlando.Dados;
 
@@ -13,6 +15,7 @@ public sealed partial class ServicoRegistro
 {
     private readonly Dictionary<IdentidadeDispositivoAplicativo, DispositivoAplicativo> dispositivosAplicativo = [];
     private readonly Dictionary<IdentidadeDispositivoControlando, object> dispositivosControlando = [];
+    private readonly Dictionary<IdentidadeDispositivo, DispositivoAplicandoFertil> dispositivosAplicando = [];
 
     private void RegistrarDispositivosAplicativo(Bus bus)
     {
@@ -32,6 +35,15 @@ public sealed partial class ServicoRegistro
             lock (dispositivosControlando)
                 dispositivosControlando[m.Identidade] = m.DispositivoControlando;
             return AvisosDispositivoControlando.Nenhum;
+        });
+        bus.RegisterHandler<ObterOuCadastrarDispositivoAplicando, Result<DispositivoAplicandoFertil, AvisosDispositivoAplicando>>(m =>
+        {
+            lock (dispositivosAplicando)
+            {
+                if (!dispositivosAplicando.TryGetValue(m.IdentidadeDispositivo, out var dispositivo))
+                    dispositivosAplicando[m.IdentidadeDispositivo] = dispositivo = new DispositivoAplicandoFertil(m.IdentidadeDispositivo);
+                return new Result<DispositivoAplicandoFertil, AvisosDispositivoAplicando>(dispositivo, AvisosDispositivoAplicando.Nenhum);
+            }
         });
         bus.RegisterHandler<ObterTodosTrabalhos, List<Trabalho>>(_ =>
         {

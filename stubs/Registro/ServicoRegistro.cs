@@ -11,6 +11,9 @@ using Solribex.Maquina.Mensagens.ModuloCapacidade.TrabalhosPorAplicacao;
 using Solribex.Maquina.Mensagens.ModuloCapacidade.TrabalhosPorAplicacao.Dados;
 using Solribex.Maquina.Mensagens.ModuloCapacidade.Veiculos;
 using Solribex.Maquina.Mensagens.ModuloCapacidade.Veiculos.Dados;
+using Solribex.Maquina.Mensagens.ModuloCapacidade.Dispositivos.Dados;
+using Solribex.Maquina.Mensagens.ModuloCapacidade.Versionamento;
+using Solribex.Maquina.Mensagens.ModuloCapacidade.Versionamento.Dados;
 using Solribex.Maquina.Mensagens.ModuloOperacao.SessoesDoDispositivo;
 using Solribex.Maquina.Mensagens.ModuloOperacao.SessoesDoDispositivo.Dados;
 
@@ -26,9 +29,14 @@ public sealed partial class ServicoRegistro
     private readonly Dictionary<IdentidadeCliente, Cliente> clientes = [];
     private SessaoDoDispositivo? sessaoAtual;
 
-    public ServicoRegistro(Bus bus)
+    public ServicoRegistro(Bus bus, NumeroSerieDoDispositivo? numeroSerie = null, Versao? versao = null)
     {
+        bus.RegisterHandler<ObterNumeroSerieDoDispositivo, Result<NumeroSerieDoDispositivo, AvisosDispositivo>>(_ =>
+            numeroSerie is null ? AvisosDispositivo.NumeroSerieNaoCadastrado : new Result<NumeroSerieDoDispositivo, AvisosDispositivo>(numeroSerie, AvisosDispositivo.Nenhum));
+        bus.RegisterHandler<ObterVersao, Result<Versao, AvisosVersao>>(_ =>
+            versao is null ? AvisosVersao.VersaoNaoCadastrada : new Result<Versao, AvisosVersao>(versao, AvisosVersao.Nenhum));
         RegistrarDispositivosAplicativo(bus);
+        RegistrarInformacoesTrabalho(bus);
         bus.RegisterHandler<ObterSessaoDoDispositivo, Result<SessaoDoDispositivo, AvisosSessaoDoDispositivo>>(ObterSessao);
         bus.RegisterHandler<AlterarComandoSessaoDoDispositivo, AvisosSessaoDoDispositivo>(AlterarComando);
         bus.RegisterHandler<ObterTrabalho, Result<Trabalho, AvisosTrabalho>>(m =>

@@ -18,6 +18,7 @@ using Solribex.Maquina.Mensagens.ModuloControlador.DispositivosControlando.Dados
 using Solribex.Maquina.Mensagens.ModuloControlador.TiposControlador.Dados;
 using Solribex.Maquina.Mensagens.ModuloOperacao.ApontamentosAlarme.Dados;
 using Solribex.Maquina.Mensagens.ModuloOperacao.ApontamentosAlarmeResumido.Dados;
+using Solribex.Maquina.Mensagens.ModuloOperacao.SessoesDeTrabalho.Dados;
 using Solribex.Presentation.View;
 
 namespace Solribex.Maquina.Controladores.ModeloAplicacao.Fertil.ModeloAplicacaoControlador;
@@ -27,10 +28,10 @@ public sealed class StatusControladorFertil
     public bool Status { get; set; }
 }
 
-public sealed class SessaoDeTrabalhoFertil(IdentidadeTrabalhoPorAplicacao identidadeTrabalhoPorAplicacaoApontado, List<Secao> secoes)
+public sealed class SessaoDeTrabalhoFertil(IdentidadeTrabalhoPorAplicacao identidadeTrabalhoPorAplicacaoApontado, List<SessaoDeTrabalhoSecao> secoes)
 {
     public IdentidadeTrabalhoPorAplicacao IdentidadeTrabalhoPorAplicacaoApontado => identidadeTrabalhoPorAplicacaoApontado;
-    public List<Secao> Secoes => secoes;
+    public List<SessaoDeTrabalhoSecao> Secoes => secoes;
 }
 
 public sealed class ConfiguracaoControladorFertil(SessaoDeTrabalhoFertil sessaoDeTrabalho)
@@ -101,7 +102,7 @@ public abstract class ModeloAplicacaoControladorFertil : Controladores.ModeloApl
 
     public ComandoFertilVolume ComandoFertilVolume { get; } = new();
 
-    public ICommand ComandoInicializar { get; }
+    public override ICommand ComandoInicializar { get; }
     public ICommand ComandoFinalizar { get; }
     public override ICommand ComandoAlterarComando { get; }
     public override ICommand ComandoAlterarStatus { get; }
@@ -124,7 +125,7 @@ public abstract class ModeloAplicacaoControladorFertil : Controladores.ModeloApl
         ParametrosEditavel = dispositivoControlando.Parametros.Clone();
         ((ComandoFertil)ComandoAtual).DoseProduto1 = Parametros.Dose1 ?? 0;
         var sessaoDeTrabalho = new SessaoDeTrabalhoFertil(new IdentidadeTrabalhoPorAplicacao(trabalho, FabricaIdentidadeTipoAplicacao.Fertil),
-            dispositivoControlando.Secoes);
+            [.. dispositivoControlando.Secoes.Select(secao => new SessaoDeTrabalhoSecao(secao.Largura))]);
         var controlador = new ControladorFertil(Identidade, new ConfiguracaoControladorFertil(sessaoDeTrabalho));
         Controlador = controlador;
         voltasMedidas = 0;

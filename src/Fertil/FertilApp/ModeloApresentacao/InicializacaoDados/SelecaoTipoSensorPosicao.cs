@@ -93,8 +93,15 @@ namespace Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil.I
                         break;
                 }
         }
+        public async Task SelecionarTipoSensorPosicao(Solribex.Dominio.Mensagens.ModuloCapacidade.Dados.IdentidadeDispositivo identidadeDispositivo,
+                                                      TipoSensorPosicao tipoSensorPosicao, bool inicializar = true, bool posicaoPreciso = true)
+        {
+            var consulta = await RepositorioDispositivoAplicativoSpreader.ObterOuInicializar(bus, identidadeDispositivo, identidadeDispositivo);
+            if (consulta.TryGetValue(out var dispositivoAplicativoObtido, out _))
+                await SelecionarTipoSensorPosicao(dispositivoAplicativoObtido, tipoSensorPosicao, inicializar, posicaoPreciso);
+        }
         public async Task SelecionarTipoSensorPosicao(DispositivoAplicativo<ParametrosAplicativoSpreader> dispositivoAplicativo,
-                                                      TipoSensorPosicao tipoSensorPosicao,bool inicializar=true)
+                                                      TipoSensorPosicao tipoSensorPosicao,bool inicializar=true, bool posicaoPreciso = true)
         {
             if (dispositivoAplicativo == null) return;
 

@@ -118,7 +118,7 @@ namespace Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil
         {
             //0. Validar parâmetros necessários.
             if (ModeloAplicacaoControladorFertilMotorEletrico.Controlador == null) return;
-            if (DispositivoControlando == null || DispositivoControlando == new())
+            if (DispositivoControlando == null || DispositivoControlando == new DispositivoControlando<ParametroTipoAplicacaoFertil>())
             {
                 //1. DispositivoControlando.
                 var obter = await RepositorioDispositivoControlando.Obter<ParametroTipoAplicacaoFertil>(Bus, ModeloAplicacaoControladorFertilMotorEletrico.Identidade.IdentidadeDispositivo, ModeloAplicacaoControladorFertilMotorEletrico.Identidade).WithSync();

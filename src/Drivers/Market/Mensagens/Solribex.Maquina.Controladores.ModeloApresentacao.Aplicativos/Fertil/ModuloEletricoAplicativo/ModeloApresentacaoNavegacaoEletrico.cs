@@ -15,6 +15,7 @@ using Solribex.Maquina.Mensagens.ModuloCapacidade.TrabalhosPorAplicacao.Dados;
 using Solribex.Mathematics.Model.Drawing;
 using Solribex.Mathematics.Model.GeoMapping;
 using Solribex.Mathematics.Model.Legends;
+using Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil.Utils;
 using Solribex.Presentation.View;
 using Solribex.Presentation.View.UseCase;
 using System.Collections.ObjectModel;

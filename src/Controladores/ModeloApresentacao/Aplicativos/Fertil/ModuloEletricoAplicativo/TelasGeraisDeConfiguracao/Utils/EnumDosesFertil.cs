@@ -1,4 +1,4 @@
-namespace Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil.TelasGeraisDeConfiguracao;
+namespace Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil.Utils;
 
 public enum EnumDoseFertil : byte
 {

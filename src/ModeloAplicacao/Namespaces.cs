@@ -1,0 +1,24 @@
+namespace Solribex.Maquina.Controladores.Mensagens.Fertil.Dados
+{
+    internal static class Marcador;
+}
+
+namespace Solribex.Maquina.Controladores.Mensagens.Fertil.DispositivosAplicando
+{
+    internal static class Marcador;
+}
+
+namespace Solribex.Maquina.Controladores.Mensagens.Fertil.Eventos
+{
+    internal static class Marcador;
+}
+
+namespace Solribex.Maquina.Controladores.Mensagens.Fertil.Telas
+{
+    internal static class Marcador;
+}
+
+namespace Solribex.Maquina.Controladores.ModeloAplicacao.Fertil.InicializacaoDados
+{
+    internal static class Marcador;
+}
