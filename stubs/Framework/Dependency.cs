@@ -31,7 +31,7 @@ namespace Solribex.Infraestrutura.Dependency
         }
 
         public static ContainerRegistration CreateInstance<T>(T instancia) where T : notnull =>
-            new ContainerRegistration(typeof(T), true, instancia).WithAbstractions();
+            new ContainerRegistration(instancia.GetType(), true, instancia).WithAbstractions();
     }
 
     public class ImmutableContainerBuilder : ContainerBuilder
@@ -60,6 +60,8 @@ namespace Solribex.Infraestrutura.Dependency
                 foreach (var abstracao in registro.Abstracoes)
                     registros[abstracao] = registro;
         }
+
+        public IEnumerable<Type> Tipos => registros.Keys;
 
         public T Resolve<T>() => (T)Resolve(typeof(T));
 

@@ -126,6 +126,7 @@ namespace Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloSpreader.D
     using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloBase.Aplicativos;
     using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloBase.DispositivosAplicativo;
     using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloSpreader.Aplicativos;
+    using Solribex.Maquina.Embarcado.Componentes.Mensagens.ModuloBasico.SensoresPosicao.Dados;
 
     public static class RepositorioDispositivoAplicativoSpreader
     {
@@ -136,7 +137,16 @@ namespace Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloSpreader.D
             var consulta = await bus.Send(new ObterDispositivoAplicativo(solicitante, identidade)).ConfigureAwait(false);
             if (!consulta.TryGetValue(out var armazenado, out _))
             {
-                armazenado = new DispositivoAplicativo(identidade, new IdentidadeConfiguracaoAplicativo(FabricaIdentidadeAplicativo.Spreader, 0), new ColecaoParametros([]));
+                var padrao = new ParametrosAplicativoSpreader
+                {
+                    TipoAntena = TipoSensorPosicao.PosicaoControlador,
+                    Baudrate = 115200,
+                    RpmCalibracao = 300,
+                    QuantidadeDeGirosNoTesteMotor = 50,
+                    VelocidadeTeorica = 10
+                };
+                armazenado = new DispositivoAplicativo(identidade, new IdentidadeConfiguracaoAplicativo(FabricaIdentidadeAplicativo.Spreader, 0),
+                    new ColecaoParametros(padrao.ListarParametros()));
                 var avisos = await bus.Send(new CadastrarOuAlterarDispositivoAplicativo(solicitante, armazenado)).ConfigureAwait(false);
                 if (avisos != AvisosDispositivoAplicativo.Nenhum)
                     return avisos;

@@ -1,0 +1,56 @@
+using System.Windows.Input;
+using Fertil.Example;
+using Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil;
+using Solribex.Presentation.View;
+using Solribex.Presentation.View.UseCase;
+
+namespace Fertil.Tests;
+
+public sealed class DialogoGravado : MessageDialog
+{
+    public List<string> Mensagens { get; } = [];
+
+    protected override Task<MessageDialogResult> Show(string? title, string message, EventLevel level, bool question)
+    {
+        Mensagens.Add($"{title}: {message}");
+        return Task.FromResult(MessageDialogResult.Ok);
+    }
+}
+
+public sealed class Ambiente
+{
+    public const string Porta = "/dev/ttyTeste0";
+
+    public Ambiente(string porta = Porta)
+    {
+        Composicao = new Composicao(porta, Dialogo, Porta);
+        var startup = Composicao.Container.Resolve<AplicativoFertilStartup>();
+        Executar(() => _ = startup.Iniciar(CancellationToken.None));
+    }
+
+    public DialogoGravado Dialogo { get; } = new();
+
+    public Composicao Composicao { get; }
+
+    public PresentationModel? Topo => Composicao.Navegacao.Top;
+
+    public T Tela<T>() where T : PresentationModel => Assert.IsType<T>(Topo);
+
+    public void Executar(Action acao)
+    {
+        Composicao.Contexto.Post(_ => acao(), null);
+        Composicao.Contexto.Settle(TimeSpan.FromMilliseconds(300));
+    }
+
+    public void Pressionar(ICommand comando, object? parametro = null) => Executar(() => comando.Execute(parametro));
+
+    public T Obter<T>(Func<Task<T>> consulta) => Composicao.Contexto.Run(consulta);
+
+    public void AguardarAte(Func<bool> condicao, int segundos = 10)
+    {
+        var limite = DateTime.UtcNow.AddSeconds(segundos);
+        while (!condicao() && DateTime.UtcNow < limite)
+            Composicao.Contexto.Pump(TimeSpan.FromMilliseconds(50));
+        Assert.True(condicao());
+    }
+}

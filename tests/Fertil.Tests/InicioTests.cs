@@ -1,0 +1,43 @@
+using Solribex.Maquina.Apresentacao.ModeloApresentacao.GerenciarTrabalho;
+using Solribex.Maquina.Apresentacao.ModeloApresentacaoAplicativos.ConfiguracaoAplicativo;
+using Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil;
+
+namespace Fertil.Tests;
+
+public class InicioTests
+{
+    [Fact]
+    public void SemTipoDeAplicativoAbreAConfiguracaoEDepoisMostraONome()
+    {
+        var ambiente = new Ambiente();
+        var inicial = ambiente.Tela<ModeloApresentacaoTelaInicialFertil>();
+        Assert.Empty(ambiente.Dialogo.Mensagens);
+
+        ambiente.Executar(inicial.ObterStrings);
+        var configuracao = ambiente.Tela<ModeloApresentacaoConfiguracaoAplicativoSpreader>();
+        Assert.False(inicial.IsAplicativoEnabled);
+
+        configuracao.TipoAplicativo = 2;
+        ambiente.Pressionar(configuracao.ComandoSalvar);
+        Assert.Same(inicial, ambiente.Topo);
+
+        ambiente.Executar(inicial.ObterStrings);
+        Assert.Equal("Fertil Elétrico", inicial.NomeDoAplicativo);
+        Assert.Equal("Operador", inicial.NomeOperador);
+        Assert.Equal("Trator", inicial.NomeVeiculo);
+        Assert.True(inicial.IsAplicativoEnabled);
+
+        ambiente.Pressionar(inicial.BtnNavegacao);
+        ambiente.Tela<ModeloApresentacaoGerenciamentoTrabalho>();
+    }
+
+    [Fact]
+    public void PortaSerialQueNaoEDaEletronicaAvisaPortaFechada()
+    {
+        var ambiente = new Ambiente();
+        var outra = new Ambiente("/dev/ttyOutra");
+
+        Assert.Empty(ambiente.Dialogo.Mensagens);
+        Assert.Equal(["Porta Fechada: /dev/ttyOutra"], outra.Dialogo.Mensagens);
+    }
+}
