@@ -96,6 +96,28 @@ namespace Solribex.Threading
             }
         }
 
+        public override void Send(SendOrPostCallback d, object? state)
+        {
+            if (Current == this)
+            {
+                d(state);
+                return;
+            }
+            using var feito = new ManualResetEventSlim();
+            Post(_ =>
+            {
+                try
+                {
+                    d(state);
+                }
+                finally
+                {
+                    feito.Set();
+                }
+            }, null);
+            feito.Wait();
+        }
+
         public override SynchronizationContext CreateCopy() => this;
 
         public bool Pump(TimeSpan espera)
