@@ -174,6 +174,7 @@ public sealed class Terminal(Container container, NavigationController navegacao
     {
         null => "null",
         string texto => $"\"{texto}\"",
+        Enum => valor.ToString()!,
         IEnumerable itens => $"[{string.Join(", ", itens.Cast<object?>().Take(10).Select(item => Formatar(item, nivel + 1)))}]",
         _ when nivel < 2 && valor.GetType().Namespace?.StartsWith("Solribex.Maquina") == true && valor is not PresentationModel =>
             $"{{{string.Join(", ", valor.GetType().GetProperties().Where(p => p.GetIndexParameters().Length == 0 && !typeof(ICommand).IsAssignableFrom(p.PropertyType))

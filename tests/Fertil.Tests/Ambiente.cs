@@ -1,5 +1,7 @@
 using System.Windows.Input;
 using Fertil.Example;
+using Solribex.Maquina.Apresentacao.ModeloApresentacao.GerenciarTrabalho;
+using Solribex.Maquina.Apresentacao.ModeloApresentacaoAplicativos.ConfiguracaoAplicativo;
 using Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil;
 using Solribex.Presentation.View;
 using Solribex.Presentation.View.UseCase;
@@ -45,6 +47,33 @@ public sealed class Ambiente
     public void Pressionar(ICommand comando, object? parametro = null) => Executar(() => comando.Execute(parametro));
 
     public T Obter<T>(Func<Task<T>> consulta) => Composicao.Contexto.Run(consulta);
+
+    public T Abrir<T>() where T : PresentationModel
+    {
+        var modelo = Composicao.Container.Resolve<T>();
+        var tipos = typeof(T);
+        while (!tipos.IsGenericType || tipos.GetGenericTypeDefinition() != typeof(PresentationModelBase<,>))
+            tipos = tipos.BaseType!;
+        var executar = typeof(NavigationController).GetMethod(nameof(NavigationController.RunAsync))!.MakeGenericMethod(tipos.GetGenericArguments());
+        Executar(() => executar.Invoke(Composicao.Navegacao, [modelo, tipos.GetGenericArguments()[0] == typeof(Solribex.Void) ? Solribex.Void.Value : null]));
+        return Tela<T>();
+    }
+
+    public ModeloApresentacaoTelaInicialFertil IniciarTrabalho(int tipoAplicativo)
+    {
+        var inicial = Tela<ModeloApresentacaoTelaInicialFertil>();
+        Executar(inicial.ObterStrings);
+        var configuracao = Tela<ModeloApresentacaoConfiguracaoAplicativoSpreader>();
+        configuracao.TipoAplicativo = tipoAplicativo;
+        Pressionar(configuracao.ComandoSalvar);
+        Executar(inicial.ObterStrings);
+        Pressionar(inicial.BtnNavegacao);
+        var trabalhos = Tela<ModeloApresentacaoGerenciamentoTrabalho>();
+        trabalhos.NomeNovoTrabalho = "Talhao";
+        Pressionar(trabalhos.ComandoCriar);
+        Pressionar(trabalhos.ComandoSelecionar);
+        return inicial;
+    }
 
     public void AguardarAte(Func<bool> condicao, int segundos = 10)
     {
