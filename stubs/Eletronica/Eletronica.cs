@@ -6,6 +6,7 @@ using Solribex.Maquina.Embarcado.Componentes.Mensagens.ModuloFrequencia.Controla
 using Solribex.Maquina.Embarcado.Componentes.Mensagens.ModuloFrequencia.ControladoresMotorEletrico.Dados;
 using Solribex.Maquina.Embarcado.Componentes.Mensagens.ModuloSimulado;
 using Solribex.Maquina.Embarcado.Componentes.Mensagens.ModuloSimulado.ModuloBasico;
+using Solribex.Maquina.Controladores.Mensagens.Controladores;
 using Solribex.Maquina.Embarcado.Microcontroladores.Mensagens.ModuloTrc.Controle;
 using Solribex.Maquina.Embarcado.Microcontroladores.Mensagens.ModuloTrc.Controle.Dados;
 using Solribex.Maquina.Mensagens.ModuloOperacao.SessoesDoDispositivo;
@@ -26,6 +27,20 @@ public sealed class Eletronica
     {
         this.porta = porta;
         RegistrarControladoresMotor(bus);
+        bus.RegisterHandler<IniciarTrabalhoControlador, AvisosControlador>(async (m, token) =>
+        {
+            if (!conectada)
+                return AvisosControlador.RedeDesconectada;
+            await bus.Publish(new ControladorTrabalhandoAlterado(m.Identidade, true), token);
+            return AvisosControlador.Sucesso;
+        });
+        bus.RegisterHandler<FinalizarTrabalhoControlador, AvisosControlador>(async (m, token) =>
+        {
+            lock (motores)
+                motores.Clear();
+            await bus.Publish(new ControladorTrabalhandoAlterado(m.Identidade, false), token);
+            return AvisosControlador.Sucesso;
+        });
         bus.RegisterHandler<ConectarRedeEletronica, AvisosSessaoDoDispositivo>(m =>
         {
             conectada = m.Porta == this.porta;

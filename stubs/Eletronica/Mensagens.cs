@@ -169,6 +169,14 @@ namespace Solribex.Maquina.Embarcado.Componentes.Mensagens
 
 namespace Solribex.Maquina.Controladores.Mensagens.Controladores
 {
+    using Solribex.Maquina.Mensagens.ModuloControlador.DispositivosControlando.Dados;
+
+    public sealed record IniciarTrabalhoControlador(IdentidadeDispositivo Solicitante, IdentidadeDispositivoControlando Identidade) : Message<AvisosControlador>;
+
+    public sealed record FinalizarTrabalhoControlador(IdentidadeDispositivo Solicitante, IdentidadeDispositivoControlando Identidade) : Message<AvisosControlador>;
+
+    public sealed record ControladorTrabalhandoAlterado(IdentidadeDispositivoControlando Identidade, bool Trabalhando);
+
     public enum AvisosControlador
     {
         Sucesso = 0,

@@ -46,6 +46,8 @@ namespace Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloBase.Dispo
 
 namespace Solribex.Maquina.Controladores.Mensagens.DispositivosTrabalhandoPorAplicacao
 {
+    using Solribex.Framework.Aplicacao.Messaging;
+    using Solribex.Maquina.Controladores.Mensagens.Controladores;
     using System.Collections.ObjectModel;
     using Solribex.Mathematics.Model.Drawing;
     using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloBase.DispositivosTrabalhandoPorAplicacao;
@@ -63,6 +65,22 @@ namespace Solribex.Maquina.Controladores.Mensagens.DispositivosTrabalhandoPorApl
 
     public sealed class MonitorDispositivos
     {
+        public MonitorDispositivos(Bus bus)
+        {
+            bus.RegisterEventHandler<ControladorTrabalhandoAlterado>((evento, _) =>
+            {
+                if (!evento.Trabalhando)
+                {
+                    Parar();
+                    return Task.CompletedTask;
+                }
+                var dispositivo = new DispositivoTrabalhandoPorAplicacao();
+                MonitorDispositivosTrabalhandoPorAplicacao.DispositivosTrabalhandoPorAplicacao.Add(dispositivo);
+                MonitorDispositivosTrabalhando.Selecionado = dispositivo;
+                return Task.CompletedTask;
+            });
+        }
+
         public MonitorDispositivosTrabalhandoPorAplicacao MonitorDispositivosTrabalhandoPorAplicacao { get; } = new();
 
         public MonitorDispositivosTrabalhando MonitorDispositivosTrabalhando { get; } = new();

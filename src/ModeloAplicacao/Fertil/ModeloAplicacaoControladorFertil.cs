@@ -9,6 +9,7 @@ using Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloFertil.Indica
 using Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloFertil.Sensores;
 using Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloFertil.TiposAplicacao;
 using Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloFertil.TiposControlador;
+using Solribex.Maquina.Controladores.Mensagens.Controladores;
 using Solribex.Maquina.Controladores.Mensagens.Fertil;
 using Solribex.Maquina.Controladores.ModeloAplicacao.Fertil.Utils;
 using Solribex.Maquina.Embarcado.Componentes.Mensagens;
@@ -127,6 +128,8 @@ public abstract class ModeloAplicacaoControladorFertil : Controladores.ModeloApl
         var sessaoDeTrabalho = new SessaoDeTrabalhoFertil(new IdentidadeTrabalhoPorAplicacao(trabalho, FabricaIdentidadeTipoAplicacao.Fertil),
             [.. dispositivoControlando.Secoes.Select(secao => new SessaoDeTrabalhoSecao(secao.Largura))]);
         var controlador = new ControladorFertil(Identidade, new ConfiguracaoControladorFertil(sessaoDeTrabalho));
+        if (await bus.Send(new IniciarTrabalhoControlador(dispositivo, controlador.Identidade)).WithSync() != AvisosControlador.Sucesso)
+            return;
         Controlador = controlador;
         voltasMedidas = 0;
         while (Controlador == controlador)
@@ -138,10 +141,10 @@ public abstract class ModeloAplicacaoControladorFertil : Controladores.ModeloApl
 
     private async Task Finalizar()
     {
-        if (Controlador is null)
+        if (Controlador is not { } controlador)
             return;
         Controlador = null;
-        await bus.Send(new AcionarMotor(SessaoDoDispositivo.Identidade.IdentidadeDispositivo, 0, 0, null, null)).WithSync();
+        await bus.Send(new FinalizarTrabalhoControlador(SessaoDoDispositivo.Identidade.IdentidadeDispositivo, controlador.Identidade)).WithSync();
     }
 
     private async Task AlterarStatus(object? parametro)
