@@ -151,7 +151,8 @@ namespace Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloFertil.Di
             if (consulta.HasValue)
                 return consulta;
             var dispositivo = new DispositivoControlando<ParametroTipoAplicacaoFertil>(Identidade(identidadeDispositivo, tipo),
-                [.. larguras.Select((largura, i) => new Secao(largura, new ComponenteTeorico(new IdentidadeComponente(i + 1))))], new ParametroTipoAplicacaoFertil());
+                [.. larguras.Select((largura, i) => new Secao(largura, new ComponenteTeorico(new IdentidadeComponente(i + 1))))],
+                new ParametroTipoAplicacaoFertil { Dose1 = 0, Dose2 = 0, Dose3 = 0 });
             var avisos = await Alterar(bus, solicitante, dispositivo).ConfigureAwait(false);
             if (avisos != AvisosDispositivoControlando.Nenhum)
                 return avisos;

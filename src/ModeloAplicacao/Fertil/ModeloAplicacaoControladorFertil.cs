@@ -4,6 +4,8 @@ using Solribex.Framework.Aplicacao.Messaging;
 using Solribex.Mathematics.Model.Dimensions.Length;
 using Solribex.Mathematics.Model.TimeDate;
 using Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloBase.TiposAplicacao;
+using Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloBase.TrabalhosPorAplicacao;
+using Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloFertil.Alarmes;
 using Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloFertil.DispositivosControlando;
 using Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloFertil.Indicadores;
 using Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloFertil.Sensores;
@@ -125,7 +127,12 @@ public abstract class ModeloAplicacaoControladorFertil : Controladores.ModeloApl
         Parametros = dispositivoControlando.Parametros.Clone();
         ParametrosEditavel = dispositivoControlando.Parametros.Clone();
         ((ComandoFertil)ComandoAtual).DoseProduto1 = Parametros.Dose1 ?? 0;
-        var sessaoDeTrabalho = new SessaoDeTrabalhoFertil(new IdentidadeTrabalhoPorAplicacao(trabalho, FabricaIdentidadeTipoAplicacao.Fertil),
+        var identidadeTrabalhoPorAplicacao = new IdentidadeTrabalhoPorAplicacao(trabalho, FabricaIdentidadeTipoAplicacao.Fertil);
+        var trabalhoPorAplicacao = await RepositorioTrabalhoPorAplicacao.ObterOuInicializar<MetasSensorFertil, MetasAlarmeFertil, MetasIndicadorFertil>(bus,
+            dispositivo, identidadeTrabalhoPorAplicacao).WithSync();
+        if (!trabalhoPorAplicacao.HasValue)
+            return;
+        var sessaoDeTrabalho = new SessaoDeTrabalhoFertil(identidadeTrabalhoPorAplicacao,
             [.. dispositivoControlando.Secoes.Select(secao => new SessaoDeTrabalhoSecao(secao.Largura))]);
         var controlador = new ControladorFertil(Identidade, new ConfiguracaoControladorFertil(sessaoDeTrabalho));
         if (await bus.Send(new IniciarTrabalhoControlador(dispositivo, controlador.Identidade)).WithSync() != AvisosControlador.Sucesso)
