@@ -3,7 +3,8 @@ using Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloFertil.TiposC
 using Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil;
 using Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil.Configuracao;
 using Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil.ModuloHidraulicoAplicativo;
-using Solribex.Maquina.Embarcado.Componentes.Mensagens;
+using Solribex.Maquina.Controladores.Mensagens.Fertil;
+using Solribex.Mathematics.Model.Dimensions.Speed;
 
 namespace Fertil.Tests;
 
@@ -60,5 +61,39 @@ public class HidraulicoTests
             IdentidadeTipoControladorFertil.Hidraulico));
         Assert.True(guardado.TryGetValue(out var dispositivoControlando, out _));
         Assert.Equal(0.5f, dispositivoControlando.Parametros.CalibracaoProdutoUm);
+    }
+
+    [Fact]
+    public void AplicacaoGiraNaRotacaoDaDoseGastaOTanqueEAvisaNivelBaixo()
+    {
+        var ambiente = new Ambiente();
+        ambiente.IniciarTrabalho(1);
+        var modelo = ambiente.Tela<ModeloApresentacaoConfiguracaoFertilHidraulico>().ModeloAplicacaoControladorFertilMotorHidraulico!;
+        modelo.ParametrosEditavel.CalibracaoProdutoUm = 5;
+        modelo.ParametrosEditavel.Dose1 = 6000;
+        modelo.ParametrosEditavel.CapacidadeDoTanqueP1 = 10;
+        modelo.ParametrosEditavel.NivelDoAlarme = 50;
+        ambiente.Pressionar(modelo.ComandoAlteraParametroFertil);
+
+        var quantidade = ambiente.Abrir<ModeloApresentacaoQuantidadeDeProdutoHidraulico>();
+        quantidade.Abastecer = -1;
+        ambiente.Pressionar(quantidade.ComandoAbastecer);
+        Assert.Equal(10f, modelo.Indicadores.QuantidadeProduto1);
+        ambiente.Pressionar(quantidade.ComandoBtnVoltar);
+
+        ambiente.Obter(() => ambiente.Composicao.Bus.Send(new ComandoFertilVelocidadeSimulada(modelo.Identidade.IdentidadeDispositivo, modelo.Identidade,
+            new KilometrePerHour(18), 6000, 0, 0)));
+        modelo.StatusSimulado = true;
+        var navegacao = ambiente.Abrir<ModeloApresentacaoNavegacaoHidraulico>();
+        ambiente.Pressionar(navegacao.ComandoAlterarStatus);
+
+        ambiente.AguardarAte(() => Math.Abs(modelo.Sensores.RpmRealUm - 108f) < 0.01f);
+        ambiente.AguardarAte(() => modelo.ListaApontamentoAlarmes.Count == 1);
+        Assert.True(modelo.Indicadores.QuantidadeProduto1 <= 5f);
+        Assert.Equal("NivelBaixoDoTanque", modelo.ListaApontamentoAlarmes[0].Identidade.IdentidadeAlarme.Nome);
+
+        ambiente.Pressionar(navegacao.ComandoAlterarStatus);
+        ambiente.AguardarAte(() => modelo.Sensores.RpmRealUm == 0);
+        Assert.Single(modelo.ListaApontamentoAlarmes);
     }
 }
