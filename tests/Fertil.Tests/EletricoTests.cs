@@ -1,0 +1,62 @@
+using Solribex.Maquina.Controladores.Mensagens.Fertil;
+using Solribex.Maquina.Controladores.ModeloAplicacao.Fertil.Utils;
+using Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil.ModuloEletricoAplicativo;
+
+namespace Fertil.Tests;
+
+public class EletricoTests
+{
+    [Fact]
+    public void TrabalhoAbreAOperacaoEletricaEAsDosesTrocamOComandoAtual()
+    {
+        var ambiente = new Ambiente();
+        ambiente.IniciarTrabalho(2);
+        var operacao = ambiente.Tela<ModeloApresentacaoSeletorFertilEletricoMapas>();
+        var modelo = operacao.ModeloAplicacaoControladorFertilMotorEletrico;
+        Assert.NotNull(modelo.Controlador);
+        Assert.Equal(2, modelo.IdentidadeTipoControlador.Valor);
+
+        var navegacao = ambiente.Abrir<ModeloApresentacaoNavegacaoEletrico>();
+        ambiente.Pressionar(navegacao.ComandoAlterarStatus);
+        Assert.True(modelo.Controlador!.StatusControlador.Status);
+        ambiente.Pressionar(navegacao.ComandoAlterarStatus);
+        Assert.False(modelo.Controlador!.StatusControlador.Status);
+        ambiente.Executar(() => ambiente.Composicao.Navegacao.PopAsync(navegacao));
+
+        (modelo.ParametrosEditavel.Dose1, modelo.ParametrosEditavel.Dose2, modelo.ParametrosEditavel.Dose3) = (100, 200, 300);
+        var doses = ambiente.Abrir<ModeloApresentacaoOperacaoEletrico>();
+        var comando = (ComandoFertil)modelo.ComandoAtual;
+        ambiente.Pressionar(doses.ComandoDoseDois);
+        Assert.Equal(200, comando.DoseProduto1);
+        ambiente.Pressionar(doses.ComandoDoseTres);
+        Assert.Equal(300, comando.DoseProduto1);
+        ambiente.Pressionar(doses.ComandoDoseUm);
+        Assert.Equal(100, comando.DoseProduto1);
+    }
+
+    [Fact]
+    public void ListaDeAlarmesPaginaSemPassarDasPontas()
+    {
+        var ambiente = new Ambiente();
+        ambiente.IniciarTrabalho(2);
+        var modelo = ambiente.Tela<ModeloApresentacaoSeletorFertilEletricoMapas>().ModeloAplicacaoControladorFertilMotorEletrico;
+        var alarmes = ambiente.Abrir<ModeloApresentacaoListaDeAlarmes>();
+        ambiente.Executar(() =>
+        {
+            for (var i = 0; i < 12; i++)
+                modelo.ListBibliotecaAlarme.Add(new BibliotecaAlarme($"Alarme{i}", DateTime.Now));
+        });
+        Assert.Equal(3, alarmes.TotalPages);
+
+        ambiente.Pressionar(alarmes.ComandoPreviousPage);
+        Assert.Equal(0, alarmes.CurrentPage);
+        ambiente.Pressionar(alarmes.ComandoLastPage);
+        Assert.Equal(2, alarmes.CurrentPage);
+        Assert.Equal(["Alarme10", "Alarme11"], alarmes.PaginacaoAlarmes.Select(a => a.Nome));
+        ambiente.Pressionar(alarmes.ComandoNextPage);
+        Assert.Equal(2, alarmes.CurrentPage);
+        ambiente.Pressionar(alarmes.ComandoFirstPage);
+        ambiente.Pressionar(alarmes.ComandoNextPage);
+        Assert.Equal(["Alarme5", "Alarme6", "Alarme7", "Alarme8", "Alarme9"], alarmes.PaginacaoAlarmes.Select(a => a.Nome));
+    }
+}
