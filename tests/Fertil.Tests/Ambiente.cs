@@ -59,7 +59,7 @@ public sealed class Ambiente
         return Tela<T>();
     }
 
-    public ModeloApresentacaoTelaInicialFertil IniciarTrabalho(int tipoAplicativo)
+    public ModeloApresentacaoTelaInicialFertil EscolherTipo(int tipoAplicativo)
     {
         var inicial = Tela<ModeloApresentacaoTelaInicialFertil>();
         Executar(inicial.ObterStrings);
@@ -67,6 +67,12 @@ public sealed class Ambiente
         configuracao.TipoAplicativo = tipoAplicativo;
         Pressionar(configuracao.ComandoSalvar);
         Executar(inicial.ObterStrings);
+        return inicial;
+    }
+
+    public ModeloApresentacaoTelaInicialFertil IniciarTrabalho(int tipoAplicativo)
+    {
+        var inicial = EscolherTipo(tipoAplicativo);
         Pressionar(inicial.BtnNavegacao);
         var trabalhos = Tela<ModeloApresentacaoGerenciamentoTrabalho>();
         trabalhos.NomeNovoTrabalho = "Talhao";

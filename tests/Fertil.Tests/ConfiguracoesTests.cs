@@ -1,0 +1,61 @@
+using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloSpreader.DispositivoAplicativos;
+using Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloFertil.DispositivosControlando;
+using Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloFertil.TiposControlador;
+using Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil.Configuracao;
+using Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil.Configuracao.Instalacao.Instalacao;
+using Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil.Configuracao.Manutencao;
+
+namespace Fertil.Tests;
+
+public class ConfiguracoesTests
+{
+    [Fact]
+    public void TelasDeInstalacaoEManutencaoCarregamESalvamNoRegistro()
+    {
+        var ambiente = new Ambiente();
+        var inicial = ambiente.EscolherTipo(1);
+        var bus = ambiente.Composicao.Bus;
+        var dispositivo = ambiente.Composicao.Registro.IdentidadeDispositivo;
+
+        ambiente.Pressionar(inicial.BtnInstalar);
+        var menu = ambiente.Tela<ModeloApresentacaoTelaSelecaoInstalacaoFertil>();
+        ambiente.Pressionar(menu.BtnInstalacao);
+        var instalacao = ambiente.Tela<ModeloApresentacaoTelaSelecaoInstalacaoInstalacaoFertil>();
+
+        ambiente.Pressionar(instalacao.BtnTanque);
+        var tanque = ambiente.Tela<ModeloApresentacaoConfiguracaoDoReservatorio>();
+        tanque.CapacidadeDoTanque = 500;
+        tanque.KgNivelAlarme = 100;
+        ambiente.Pressionar(tanque.ComandoSalvar);
+        ambiente.Pressionar(tanque.ComandoVoltar);
+
+        ambiente.Pressionar(instalacao.BtnAplicativo);
+        var aplicativo = ambiente.Tela<ModeloApresentacaoConfiguracaoDoAplicativo>();
+        Assert.Equal(300f, aplicativo.RpmNoTesteDoMotor);
+        Assert.Equal(1, aplicativo.QuantidadeSessao);
+        aplicativo.RpmNoTesteDoMotor = 250;
+        aplicativo.NomeProdutoP1 = "Ureia";
+        ambiente.Pressionar(aplicativo.ComandoSalvar);
+        ambiente.Pressionar(aplicativo.ComandoVoltar);
+        ambiente.Pressionar(instalacao.ComandoVoltar);
+
+        ambiente.Pressionar(menu.BtnManutencao);
+        ambiente.Pressionar(ambiente.Tela<ModeloApresentacaoTelaSelecaoInstalacaoManutencaoFertil>().BtnConfiguracaoMotor);
+        var motor = ambiente.Tela<ModeloApresentacaoConfiguracaoMotor>();
+        Assert.Equal(["Atenção: Todas as configurações do motor estão zeradas"], ambiente.Dialogo.Mensagens);
+        motor.Proporcional = 2;
+        motor.QuantidadePulsosPorVolta = 60;
+        ambiente.Pressionar(motor.ComandoSalvar);
+
+        var controlando = ambiente.Obter(() => RepositorioDispositivoControlandoFertil.Obter(bus, dispositivo, dispositivo, IdentidadeTipoControladorFertil.Hidraulico));
+        Assert.True(controlando.TryGetValue(out var dispositivoControlando, out _));
+        Assert.Equal(500f, dispositivoControlando.Parametros.CapacidadeDoTanqueP1);
+        Assert.Equal(20f, dispositivoControlando.Parametros.NivelDoAlarme);
+        Assert.Equal("Ureia", dispositivoControlando.Parametros.NomeProdutoP1);
+        Assert.Equal(2f, dispositivoControlando.Parametros.ProporcionalP1);
+        Assert.Equal(60f, dispositivoControlando.Parametros.QuantidadePulsosPorVoltaP1);
+        var aplicativoGuardado = ambiente.Obter(() => RepositorioDispositivoAplicativoSpreader.ObterOuInicializar(bus, dispositivo, dispositivo));
+        Assert.True(aplicativoGuardado.TryGetValue(out var dispositivoAplicativo, out _));
+        Assert.Equal(250f, dispositivoAplicativo.Parametros.RpmCalibracao);
+    }
+}
