@@ -4,6 +4,7 @@ using Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloFertil.TiposC
 using Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil.Configuracao;
 using Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil.Configuracao.Instalacao.Instalacao;
 using Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil.Configuracao.Manutencao;
+using Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil.ModuloHidraulicoAplicativo;
 
 namespace Fertil.Tests;
 
@@ -39,6 +40,14 @@ public class ConfiguracoesTests
         ambiente.Pressionar(aplicativo.ComandoVoltar);
         ambiente.Pressionar(instalacao.ComandoVoltar);
 
+        ambiente.Pressionar(menu.BtnOperacao);
+        ambiente.Pressionar(ambiente.Tela<ModeloApresentacaoTelaSelecaoInstalacaoOperacaoFertil>().BtnDoses);
+        var doses = ambiente.Tela<ModeloApresentacaoConfiguracaoDoseTeoricaHidraulico>();
+        (doses.Dose1, doses.Dose2, doses.Dose3) = (150, 0, 90);
+        ambiente.Pressionar(doses.ComandoSalvar);
+        ambiente.Pressionar(doses.ComandoVoltar);
+        ambiente.Pressionar(ambiente.Tela<ModeloApresentacaoTelaSelecaoInstalacaoOperacaoFertil>().ComandoVoltar);
+
         ambiente.Pressionar(menu.BtnManutencao);
         ambiente.Pressionar(ambiente.Tela<ModeloApresentacaoTelaSelecaoInstalacaoManutencaoFertil>().BtnConfiguracaoMotor);
         var motor = ambiente.Tela<ModeloApresentacaoConfiguracaoMotor>();
@@ -53,6 +62,7 @@ public class ConfiguracoesTests
         Assert.Equal(20f, dispositivoControlando.Parametros.NivelDoAlarme);
         Assert.Equal("Ureia", dispositivoControlando.Parametros.NomeProdutoP1);
         Assert.Equal(2f, dispositivoControlando.Parametros.ProporcionalP1);
+        Assert.Equal((150f, 0f, 90f), (dispositivoControlando.Parametros.Dose1, dispositivoControlando.Parametros.Dose2, dispositivoControlando.Parametros.Dose3));
         Assert.Equal(60f, dispositivoControlando.Parametros.QuantidadePulsosPorVoltaP1);
         var aplicativoGuardado = ambiente.Obter(() => RepositorioDispositivoAplicativoSpreader.ObterOuInicializar(bus, dispositivo, dispositivo));
         Assert.True(aplicativoGuardado.TryGetValue(out var dispositivoAplicativo, out _));

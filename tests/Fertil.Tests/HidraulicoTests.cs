@@ -96,4 +96,38 @@ public class HidraulicoTests
         ambiente.AguardarAte(() => modelo.Sensores.RpmRealUm == 0);
         Assert.Single(modelo.ListaApontamentoAlarmes);
     }
+
+    [Fact]
+    public void TestesDeRpmEDeVolumeGiramOMotorPeloTempoOuPelasVoltas()
+    {
+        var ambiente = new Ambiente();
+        ambiente.IniciarTrabalho(1);
+        var operacao = ambiente.Tela<ModeloApresentacaoConfiguracaoFertilHidraulico>();
+        var modelo = operacao.ModeloAplicacaoControladorFertilMotorHidraulico!;
+        modelo.ParametrosEditavel.CalibracaoProdutoUm = 0.5f;
+        ambiente.Pressionar(modelo.ComandoAlteraParametroFertil);
+        ambiente.Pressionar(operacao.ComandoNavegarTelaCalibracao);
+        var menu = ambiente.Tela<ModeloApresentacaoTelaSelecaoInstalacaoOperacaoCalibracaoFertil>();
+
+        ambiente.Pressionar(menu.BtnRpm);
+        var rpm = ambiente.Tela<ModeloApresentacaoTesteRPMMaximoHidraulico>();
+        ambiente.Pressionar(rpm.ComandoIniciarTesteFertilTestRpm);
+        Assert.True(modelo.TesteEmDesenvolvimentoRpm);
+        ambiente.AguardarAte(() => modelo.Sensores.RpmRealUm == 1000);
+        ambiente.Pressionar(rpm.ComandoPararTesteFertilTestRpm);
+        ambiente.AguardarAte(() => modelo.Sensores.RpmRealUm == 0);
+        Assert.False(modelo.TesteEmDesenvolvimentoRpm);
+        ambiente.Pressionar(rpm.ComandoVoltar);
+
+        ambiente.Pressionar(menu.BtnVolume);
+        var volume = ambiente.Tela<ModeloApresentacaoTesteVolumeHidraulico>();
+        ambiente.Executar(volume.InitializarParametrosAplicativoSpreader);
+        ambiente.AguardarAte(() => volume.ParametrosAplicativoSpreader is not null);
+        volume.PesoColetado = 5;
+        var aplicadoAntes = modelo.Indicadores.ProdutoAplicado1;
+        ambiente.Pressionar(volume.ComandoIniciarTesteFertilPeso);
+        ambiente.AguardarAte(() => modelo.Sensores.RpmRealUm == 300);
+        ambiente.AguardarAte(() => modelo.Sensores.RpmRealUm == 0);
+        Assert.InRange(modelo.Indicadores.ProdutoAplicado1 - aplicadoAntes, 4.9f, 5.1f);
+    }
 }
