@@ -59,4 +59,28 @@ public class EletricoTests
         ambiente.Pressionar(alarmes.ComandoNextPage);
         Assert.Equal(["Alarme5", "Alarme6", "Alarme7", "Alarme8", "Alarme9"], alarmes.PaginacaoAlarmes.Select(a => a.Nome));
     }
+
+    [Fact]
+    public void CalibracaoEletricaRecusaPesoVazioEGuardaOPesoPorVolta()
+    {
+        var ambiente = new Ambiente();
+        ambiente.IniciarTrabalho(2);
+        var modelo = ambiente.Tela<ModeloApresentacaoSeletorFertilEletricoMapas>().ModeloAplicacaoControladorFertilMotorEletrico;
+        var calibracao = ambiente.Abrir<ModeloApresentacaoTesteCalibracaoEletrico>();
+        ambiente.Executar(calibracao.InitializarParametrosAplicativoSpreader);
+        ambiente.AguardarAte(() => calibracao.ParametrosAplicativoSpreader is not null);
+
+        ambiente.Pressionar(calibracao.ComandoIniciarTesteFertilPeso);
+        ambiente.AguardarAte(() => modelo.Sensores.RpmRealUm == 300);
+
+        calibracao.PesoTotalColetado = "";
+        ambiente.Pressionar(calibracao.ComandoSalvarNovaCalibracao);
+        Assert.Equal([": Preencha o peso coletado"], ambiente.Dialogo.Mensagens);
+        Assert.Null(modelo.Parametros.CalibracaoProdutoUm);
+
+        calibracao.PesoTotalColetado = "30";
+        ambiente.Pressionar(calibracao.ComandoSalvarNovaCalibracao);
+        Assert.Equal(": Calibração alterada", ambiente.Dialogo.Mensagens[^1]);
+        Assert.Equal(0.6f, modelo.Parametros.CalibracaoProdutoUm);
+    }
 }
