@@ -87,7 +87,9 @@ public sealed class Terminal(Container container, NavigationController navegacao
             case "set" when topo is not null && partes.Length > 2:
                 var propriedade = topo.GetType().GetProperty(partes[1]) ?? throw new ArgumentException($"sem propriedade {partes[1]}");
                 var tipo = Nullable.GetUnderlyingType(propriedade.PropertyType) ?? propriedade.PropertyType;
-                object valor = tipo.IsEnum ? Enum.Parse(tipo, partes[2]) : Convert.ChangeType(partes[2], tipo, System.Globalization.CultureInfo.InvariantCulture);
+                object valor = tipo.IsEnum ? Enum.Parse(tipo, partes[2])
+                    : typeof(IConvertible).IsAssignableFrom(tipo) ? Convert.ChangeType(partes[2], tipo, System.Globalization.CultureInfo.InvariantCulture)
+                    : Activator.CreateInstance(tipo, partes[2])!;
                 contexto.Post(_ => propriedade.SetValue(topo, valor), null);
                 break;
             case "call" when topo is not null && partes.Length > 1:

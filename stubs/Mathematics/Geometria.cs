@@ -1,4 +1,4 @@
-// Stand-in for the maker's Solribex.Mathematics geometry and geographic model, handing area to NetTopologySuite and UTM to ProjNET.
+// Stand-in for the maker's Solribex.Mathematics geometry, geographic model and shape maps, handing area and shapefiles to NetTopologySuite and UTM to ProjNET.
 using NetTopologySuite.Geometries;
 using ProjNet.CoordinateSystems;
 using ProjNet.CoordinateSystems.Transformations;
@@ -56,6 +56,7 @@ namespace Solribex.Mathematics.Model.Geographic
 namespace Solribex.Mathematics.Model.GeoMapping
 {
     using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloBase.Trabalhos.Dados;
+    using Solribex.Mathematics.Model.Geographic;
 
     public enum ShapeType
     {
@@ -66,9 +67,34 @@ namespace Solribex.Mathematics.Model.GeoMapping
 
     public sealed class ShapeMap(ShapeType tipo = ShapeType.Polygon)
     {
+        public ShapeMap(string caminho) : this(ShapeType.Polygon)
+        {
+            foreach (var feicao in NetTopologySuite.IO.Esri.Shapefile.ReadAllFeatures(caminho))
+            {
+                var valores = feicao.Attributes.GetValues().Where(v => v is IConvertible and not string).Select(Convert.ToSingle).ToArray();
+                foreach (var poligono in Poligonos2D(feicao.Geometry))
+                    Poligonos.Add(new ShapePoligono
+                    {
+                        Poligono = new GeoPolygon2D(new GeoPolyLine2D([.. poligono.ExteriorRing.Coordinates.Select(c => new GeoPoint(c.Y, c.X))])),
+                        Coluna1 = valores.ElementAtOrDefault(0),
+                        Coluna2 = valores.ElementAtOrDefault(1),
+                        Coluna3 = valores.ElementAtOrDefault(2),
+                        Coluna4 = valores.ElementAtOrDefault(3),
+                        Coluna5 = valores.ElementAtOrDefault(4)
+                    });
+            }
+        }
+
         public ShapeType Tipo => tipo;
 
         public List<ShapePoligono> Poligonos { get; } = [];
+
+        private static IEnumerable<Polygon> Poligonos2D(NetTopologySuite.Geometries.Geometry geometria) => geometria switch
+        {
+            Polygon poligono => [poligono],
+            MultiPolygon multiplo => multiplo.Geometries.OfType<Polygon>(),
+            _ => []
+        };
 
         public InformacaoShapePoligono ToInformacaoShapePoligono() => new() { Poligonos = [.. Poligonos] };
     }

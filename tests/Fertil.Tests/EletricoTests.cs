@@ -1,3 +1,7 @@
+using NetTopologySuite.Features;
+using NetTopologySuite.Geometries;
+using NetTopologySuite.IO.Esri;
+using Solribex.Mathematics.Model.GeoMapping;
 using Solribex.Maquina.Controladores.Mensagens.Fertil;
 using Solribex.Maquina.Controladores.ModeloAplicacao.Fertil.Utils;
 using Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil.ModuloEletricoAplicativo;
@@ -82,5 +86,31 @@ public class EletricoTests
         ambiente.Pressionar(calibracao.ComandoSalvarNovaCalibracao);
         Assert.Equal(": Calibração alterada", ambiente.Dialogo.Mensagens[^1]);
         Assert.Equal(0.6f, modelo.Parametros.CalibracaoProdutoUm);
+    }
+
+    [Fact]
+    public void MapaDeDoseVariavelDoShapefileMostraAsFaixasDaLegenda()
+    {
+        var pasta = Directory.CreateTempSubdirectory();
+        var caminho = Path.Combine(pasta.FullName, "doses.shp");
+        var fabrica = new GeometryFactory();
+        Feature Quadrado(double x, double dose) => new(fabrica.CreatePolygon([new(x, -22), new(x + 0.001, -22), new(x + 0.001, -21.999),
+            new(x, -21.999), new(x, -22)]), new AttributesTable { { "DOSE", dose } });
+        Shapefile.WriteAllFeatures([Quadrado(-47, 100), Quadrado(-46.99, 300)], caminho);
+
+        var ambiente = new Ambiente();
+        ambiente.IniciarTrabalho(2);
+        var doses = ambiente.Abrir<ModeloApresentacaoConfiguracaoDoseTeoricaEletrico>();
+        doses.ShapeMap = new ShapeMap(caminho);
+        pasta.Delete(true);
+        ambiente.Pressionar(doses.VisualizarMapa);
+
+        var mapa = ambiente.Tela<ModeloApresentacaoDoseTaxaVariadaEletrico>();
+        Assert.Equal((100f, 200f, 300f), (mapa.DadoSensorMinimo, mapa.DadoSensorMedia, mapa.DadoSensorMaximo));
+        Assert.Equal([50f, 0f, 0f, 0f, 0f, 50f], mapa.DefaultInfoList.Select(faixa => faixa.TaxValue));
+        Assert.Equal(100f, mapa.DefaultInfoList[0].MinValue);
+        Assert.Null(mapa.DefaultInfoList[^1].MaxValue);
+        ambiente.Pressionar(mapa.VoltarTelaDoseTeorica);
+        Assert.Same(doses, ambiente.Topo);
     }
 }
