@@ -118,3 +118,8 @@ namespace Solribex.Validate
 {
     internal static class Marcador;
 }
+
+namespace Solribex.Maquina.Apresentacao.ModeloApresentacaoAplicativos.InicializacaoDados
+{
+    internal static class Marcador;
+}

@@ -31,7 +31,7 @@ public sealed class Eletronica
         {
             if (!conectada)
                 return AvisosControlador.RedeDesconectada;
-            await bus.Publish(new ControladorTrabalhandoAlterado(m.Identidade, true), token);
+            await bus.Publish(new ControladorTrabalhandoAlterado(m.Identidade, true, m.Trabalho), token);
             return AvisosControlador.Sucesso;
         });
         bus.RegisterHandler<FinalizarTrabalhoControlador, AvisosControlador>(async (m, token) =>

@@ -171,11 +171,13 @@ namespace Solribex.Maquina.Controladores.Mensagens.Controladores
 {
     using Solribex.Maquina.Mensagens.ModuloControlador.DispositivosControlando.Dados;
 
-    public sealed record IniciarTrabalhoControlador(IdentidadeDispositivo Solicitante, IdentidadeDispositivoControlando Identidade) : Message<AvisosControlador>;
+    public sealed record IniciarTrabalhoControlador(IdentidadeDispositivo Solicitante, IdentidadeDispositivoControlando Identidade,
+        Solribex.Maquina.Mensagens.ModuloCapacidade.TrabalhosPorAplicacao.Dados.IdentidadeTrabalhoPorAplicacao Trabalho) : Message<AvisosControlador>;
 
     public sealed record FinalizarTrabalhoControlador(IdentidadeDispositivo Solicitante, IdentidadeDispositivoControlando Identidade) : Message<AvisosControlador>;
 
-    public sealed record ControladorTrabalhandoAlterado(IdentidadeDispositivoControlando Identidade, bool Trabalhando);
+    public sealed record ControladorTrabalhandoAlterado(IdentidadeDispositivoControlando Identidade, bool Trabalhando,
+        Solribex.Maquina.Mensagens.ModuloCapacidade.TrabalhosPorAplicacao.Dados.IdentidadeTrabalhoPorAplicacao? Trabalho = null);
 
     public enum AvisosControlador
     {

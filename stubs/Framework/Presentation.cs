@@ -88,11 +88,11 @@ namespace Solribex.Presentation.View
 
         public PresentationModel? Top => Stack.LastOrDefault();
 
-        public Task PushAsync<TModel>(PresenterBase<TModel, Void, Void> presenter)
+        public Task<Void> PushAsync<TModel>(PresenterBase<TModel, Void, Void> presenter)
             where TModel : PresentationModelBase<Void, Void> =>
             PushAsync(presenter, Void.Value);
 
-        public Task PushAsync<TModel, TIn>(PresenterBase<TModel, TIn, Void> presenter, TIn input)
+        public Task<Void> PushAsync<TModel, TIn>(PresenterBase<TModel, TIn, Void> presenter, TIn input)
             where TModel : PresentationModelBase<TIn, Void> =>
             RunAsync(presenter.CreateModel(), input);
 

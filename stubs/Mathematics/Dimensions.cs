@@ -11,7 +11,12 @@ namespace Solribex.Mathematics.Model.Dimensions.Mass
 
 namespace Solribex.Mathematics.Model.Dimensions.Time
 {
-    public readonly record struct Second(float Value);
+    public readonly record struct Second(float Value)
+    {
+        public static readonly Second Zero = new(0);
+
+        public static Second operator +(Second a, Second b) => new(a.Value + b.Value);
+    }
 }
 
 namespace Solribex.Mathematics.Model.Dimensions.Speed

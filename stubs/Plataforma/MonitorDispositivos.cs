@@ -32,6 +32,8 @@ namespace Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloBase.Dispo
 
     public sealed class DispositivoTrabalhandoPorAplicacao
     {
+        public Solribex.Maquina.Mensagens.ModuloCapacidade.TrabalhosPorAplicacao.Dados.IdentidadeTrabalhoPorAplicacao? Trabalho { get; init; }
+
         public ColecaoTelemetriaContinua ColecaoTelemetriaContinua { get; } = new();
         public ColecaoTelemetriaContinuaResumida ColecaoTelemetriaContinuaResumida { get; } = new();
         public ColecaoTelemetria ColecaoTelemetriaIntermitente { get; } = new();
@@ -60,12 +62,12 @@ namespace Solribex.Maquina.Controladores.Mensagens.DispositivosTrabalhandoPorApl
 
     public sealed class MonitorDispositivosTrabalhando
     {
-        public object? Selecionado { get; set; }
+        public DispositivoTrabalhandoPorAplicacao? Selecionado { get; set; }
     }
 
     public sealed class MonitorDispositivos
     {
-        public MonitorDispositivos(Bus bus)
+        public MonitorDispositivos(Bus bus, SynchronizationContext? synchronizationContext = null)
         {
             bus.RegisterEventHandler<ControladorTrabalhandoAlterado>((evento, _) =>
             {
@@ -74,7 +76,7 @@ namespace Solribex.Maquina.Controladores.Mensagens.DispositivosTrabalhandoPorApl
                     Parar();
                     return Task.CompletedTask;
                 }
-                var dispositivo = new DispositivoTrabalhandoPorAplicacao();
+                var dispositivo = new DispositivoTrabalhandoPorAplicacao { Trabalho = evento.Trabalho };
                 MonitorDispositivosTrabalhandoPorAplicacao.DispositivosTrabalhandoPorAplicacao.Add(dispositivo);
                 MonitorDispositivosTrabalhando.Selecionado = dispositivo;
                 return Task.CompletedTask;

@@ -45,15 +45,16 @@ namespace Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloFertil.Se
 
 namespace Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloFertil.Indicadores
 {
+    using Solribex.Mathematics.Model.Dimensions.Time;
+
     public sealed class IndicadoresFertil
     {
         public float? QuantidadeProduto1 { get; set; }
         public float? QuantidadeProduto2 { get; set; }
         public float? QuantidadeProduto3 { get; set; }
-        public float ProdutoAplicado1 { get; set; }
-        public float Rendimento { get; set; }
-        public TimeSpan TempoProdutivo { get; set; }
-        public TimeSpan TempoOcioso { get; set; }
-        public TimeSpan TempoTransito { get; set; }
+        public float? Rendimento { get; set; }
+        public Second? TempoProdutivo { get; set; }
+        public Second? TempoImprodutivo { get; set; }
+        public Second? TempoEmTranslado { get; set; }
     }
 }

@@ -39,13 +39,19 @@ namespace Solribex.Maquina.Mensagens.ModuloCapacidade.DispositivosAplicativo
 {
     public enum AvisosDispositivoAplicativo
     {
-        Nenhum,
+        Nenhum = 0,
+        AlteradoComSucesso = 0,
         DispositivoAplicativoNaoEncontrado
     }
 
     public sealed record IdentidadeDispositivoAplicativo(IdentidadeDispositivo IdentidadeDispositivo, IdentidadeAplicativo IdentidadeAplicativo);
 
-    public sealed record ColecaoParametros(IReadOnlyList<Parametro> ListaParametros);
+    public sealed record ColecaoParametros(IReadOnlyList<Parametro> ListaParametros) : IEnumerable<Parametro>
+    {
+        public IEnumerator<Parametro> GetEnumerator() => ListaParametros.GetEnumerator();
+
+        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();
+    }
 
     public sealed record DispositivoAplicativo(IdentidadeDispositivoAplicativo Identidade, IdentidadeConfiguracaoAplicativo ConfiguracaoPadrao, ColecaoParametros ColecaoParametros);
 
@@ -131,10 +137,10 @@ namespace Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloSpreader.D
     public static class RepositorioDispositivoAplicativoSpreader
     {
         public static async Task<Result<DispositivoAplicativo<ParametrosAplicativoSpreader>, AvisosDispositivoAplicativo>> ObterOuInicializar(
-            Bus bus, IdentidadeDispositivo solicitante, IdentidadeDispositivo identidadeDispositivo)
+            Bus bus, IdentidadeDispositivo solicitante, IdentidadeDispositivo identidadeDispositivo, CancellationToken cancellationToken = default)
         {
             var identidade = new IdentidadeDispositivoAplicativo(identidadeDispositivo, FabricaIdentidadeAplicativo.Spreader);
-            var consulta = await bus.Send(new ObterDispositivoAplicativo(solicitante, identidade)).ConfigureAwait(false);
+            var consulta = await bus.Send(new ObterDispositivoAplicativo(solicitante, identidade), cancellationToken).ConfigureAwait(false);
             if (!consulta.TryGetValue(out var armazenado, out _))
             {
                 var padrao = new ParametrosAplicativoSpreader

@@ -61,7 +61,12 @@ namespace Solribex.Maquina.Mensagens.ModuloCapacidade.Clientes
     using Solribex.Framework.Aplicacao.Messaging;
     using Solribex.Maquina.Mensagens.ModuloCapacidade.Clientes.Dados;
 
-    public sealed record ObterCliente(IdentidadeDispositivo Solicitante, IdentidadeCliente? Identidade) : Message<Result<Cliente, AvisosCliente>>;
+    public sealed class ObterCliente(IdentidadeDispositivo identidadeDispositivo, IdentidadeCliente? identidadeCliente) : Message<Result<Cliente, AvisosCliente>>
+    {
+        public IdentidadeDispositivo Solicitante => identidadeDispositivo;
+
+        public IdentidadeCliente? Identidade => identidadeCliente;
+    }
 }
 
 namespace Solribex.Maquina.Mensagens.ModuloCapacidade.Trabalhos

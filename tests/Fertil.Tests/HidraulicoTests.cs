@@ -124,10 +124,11 @@ public class HidraulicoTests
         ambiente.Executar(volume.InitializarParametrosAplicativoSpreader);
         ambiente.AguardarAte(() => volume.ParametrosAplicativoSpreader is not null);
         volume.PesoColetado = 5;
-        var aplicadoAntes = modelo.Indicadores.ProdutoAplicado1;
+        modelo.ComandoFertilCapacidadeDoTanque.QuantidadeProduto = 100;
+        ambiente.Pressionar(modelo.ComandoAlterarCapacidadeDoTanque);
         ambiente.Pressionar(volume.ComandoIniciarTesteFertilPeso);
         ambiente.AguardarAte(() => modelo.Sensores.RpmRealUm == 300);
         ambiente.AguardarAte(() => modelo.Sensores.RpmRealUm == 0);
-        Assert.InRange(modelo.Indicadores.ProdutoAplicado1 - aplicadoAntes, 4.9f, 5.1f);
+        Assert.InRange(modelo.Indicadores.QuantidadeProduto1!.Value, 94.9f, 95.1f);
     }
 }

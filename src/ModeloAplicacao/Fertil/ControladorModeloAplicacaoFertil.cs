@@ -15,5 +15,8 @@ public sealed class ControladorModeloAplicacaoFertil : ImmutableContainerBuilder
         yield return CreateSingleton<ModeloAplicacaoControladorFertilNenhum>();
         yield return CreateSingleton<ModeloAplicacaoControladorFertilMotorHidraulico>();
         yield return CreateSingleton<ModeloAplicacaoControladorFertilMotorEletrico>();
+        yield return CreateSingleton<ModeloAplicacaoControladorFertilMotorEletricoTaxaFixa>();
+        yield return CreateSingleton<ModeloAplicacaoControladorFertilMotorHidraulicoTresProdutos>();
+        yield return CreateSingleton<ModeloAplicacaoControladorFertilMotorPosicional>();
     }
 }

@@ -2,6 +2,7 @@ using System.Collections.ObjectModel;
 using System.Windows.Input;
 using Solribex.Framework.Aplicacao.Messaging;
 using Solribex.Mathematics.Model.Dimensions.Length;
+using Solribex.Mathematics.Model.Dimensions.Time;
 using Solribex.Mathematics.Model.TimeDate;
 using Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloBase.TiposAplicacao;
 using Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloBase.TrabalhosPorAplicacao;
@@ -135,7 +136,7 @@ public abstract class ModeloAplicacaoControladorFertil : Controladores.ModeloApl
         var sessaoDeTrabalho = new SessaoDeTrabalhoFertil(identidadeTrabalhoPorAplicacao,
             [.. dispositivoControlando.Secoes.Select(secao => new SessaoDeTrabalhoSecao(secao.Largura))]);
         var controlador = new ControladorFertil(Identidade, new ConfiguracaoControladorFertil(sessaoDeTrabalho));
-        if (await bus.Send(new IniciarTrabalhoControlador(dispositivo, controlador.Identidade)).WithSync() != AvisosControlador.Sucesso)
+        if (await bus.Send(new IniciarTrabalhoControlador(dispositivo, controlador.Identidade, identidadeTrabalhoPorAplicacao)).WithSync() != AvisosControlador.Sucesso)
             return;
         Controlador = controlador;
         voltasMedidas = 0;
@@ -237,13 +238,12 @@ public abstract class ModeloAplicacaoControladorFertil : Controladores.ModeloApl
         var voltas = estado.Voltas < voltasMedidas ? estado.Voltas : estado.Voltas - voltasMedidas;
         voltasMedidas = estado.Voltas;
         var produto = voltas * (Parametros.CalibracaoProdutoUm ?? 0);
-        Indicadores.ProdutoAplicado1 += produto;
         if (Indicadores.QuantidadeProduto1 is { } quantidade)
             Indicadores.QuantidadeProduto1 = Math.Max(0, quantidade - produto);
         if (estado.Ligado && controlador.StatusControlador.Status)
-            Indicadores.TempoProdutivo += TimeSpan.FromMilliseconds(500);
+            Indicadores.TempoProdutivo = (Indicadores.TempoProdutivo ?? Second.Zero) + new Second(0.5f);
         else
-            Indicadores.TempoOcioso += TimeSpan.FromMilliseconds(500);
+            Indicadores.TempoImprodutivo = (Indicadores.TempoImprodutivo ?? Second.Zero) + new Second(0.5f);
         OnPropertyChanged(nameof(Indicadores));
         VerificarNivelDoTanque();
     }
@@ -269,3 +269,12 @@ public sealed class ModeloAplicacaoControladorFertilMotorHidraulico(Bus bus, Ser
 
 public sealed class ModeloAplicacaoControladorFertilMotorEletrico(Bus bus, ServicoComandoFertil servicoComandoFertil)
     : ModeloAplicacaoControladorFertil(bus, servicoComandoFertil, IdentidadeTipoControladorFertil.Eletrico);
+
+public sealed class ModeloAplicacaoControladorFertilMotorEletricoTaxaFixa(Bus bus, ServicoComandoFertil servicoComandoFertil)
+    : ModeloAplicacaoControladorFertil(bus, servicoComandoFertil, IdentidadeTipoControladorFertil.Eletrico);
+
+public sealed class ModeloAplicacaoControladorFertilMotorHidraulicoTresProdutos(Bus bus, ServicoComandoFertil servicoComandoFertil)
+    : ModeloAplicacaoControladorFertil(bus, servicoComandoFertil, IdentidadeTipoControladorFertil.Hidraulico);
+
+public sealed class ModeloAplicacaoControladorFertilMotorPosicional(Bus bus, ServicoComandoFertil servicoComandoFertil)
+    : ModeloAplicacaoControladorFertil(bus, servicoComandoFertil, IdentidadeTipoControladorFertil.Posicional);

@@ -50,6 +50,11 @@ public sealed class ComandoFertilPeso : ComandoMotorFertil
         QuantidadeDeVoltas = quantidadeDeVoltas;
     }
 
+    public ComandoFertilPeso(IdentidadeDispositivo solicitante, IdentidadeDispositivoControlando? identidade, bool ligar, int secao, float rpmTeste,
+        float quantidadeDeVoltas) : this(solicitante, identidade, LocalControlador.AplicativoLocal, ligar ? rpmTeste : 0, quantidadeDeVoltas, (EnumProduto)secao)
+    {
+    }
+
     public float RpmTeste { get; set; }
     public float QuantidadeDeVoltas { get; set; }
 }
@@ -65,6 +70,11 @@ public sealed class ComandoFertilTestRpm : ComandoMotorFertil
     {
         RpmMaximo = rpmMaximo;
         TempoParaMotorRodar = tempoParaMotorRodar;
+    }
+
+    public ComandoFertilTestRpm(IdentidadeDispositivo solicitante, IdentidadeDispositivoControlando? identidade, bool ligar, int secao, float rpmMaximo,
+        Second tempoParaMotorRodar) : this(solicitante, identidade, LocalControlador.AplicativoLocal, ligar ? rpmMaximo : 0, tempoParaMotorRodar, (EnumProduto)secao)
+    {
     }
 
     public float RpmMaximo { get; set; }

@@ -10,6 +10,7 @@ using Solribex.Maquina.Cadastro.DominioControlador.Mensagens;
 using Solribex.Maquina.Controladores.Mensagens.DispositivosTrabalhandoPorAplicacao;
 using Solribex.Maquina.Controladores.ModeloAplicacao.Fertil.ModeloAplicacaoControlador;
 using Solribex.Mathematics.Model.Drawing;
+using Solribex.Mathematics.Model.Legends;
 using Solribex.Presentation.View.UseCase;
 using Void = Solribex.Void;
 

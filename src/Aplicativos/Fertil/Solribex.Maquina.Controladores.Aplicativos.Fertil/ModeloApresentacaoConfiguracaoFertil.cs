@@ -36,6 +36,11 @@ namespace Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil
         public ObservableCollection<InformacaoShapePonto> ColecaoDeInformacaoShapePonto { get; } = new ObservableCollection<InformacaoShapePonto>();
 
         protected ModeloApresentacaoConfiguracaoFertil(Bus bus, MessageDialog messageDialog, SynchronizationContext synchronizatonContext, NavigationController navigationController,
+            ModeloAplicacaoControladorFertil modeloAplicacaoControladorFertil) : this(bus, messageDialog, synchronizatonContext, navigationController, new MonitorDispositivos(bus), modeloAplicacaoControladorFertil)
+        {
+        }
+
+        protected ModeloApresentacaoConfiguracaoFertil(Bus bus, MessageDialog messageDialog, SynchronizationContext synchronizatonContext, NavigationController navigationController,
             MonitorDispositivos monitorDispositivos, ModeloAplicacaoControladorFertil modeloAplicacaoControladorFertil) : base(bus, messageDialog, synchronizatonContext, navigationController, monitorDispositivos, modeloAplicacaoControladorFertil)
         {
             ModeloAplicacaoControladorFertil = modeloAplicacaoControladorFertil;

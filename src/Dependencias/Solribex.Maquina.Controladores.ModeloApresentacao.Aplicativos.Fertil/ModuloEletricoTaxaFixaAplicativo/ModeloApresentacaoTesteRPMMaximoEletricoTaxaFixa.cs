@@ -129,7 +129,7 @@ public class ModeloApresentacaoTesteRPMMaximoEletricoTaxaFixa : PresentationMode
 
         var tempoParaMotorRodar = new Second(40);
 
-        var comando = new ComandoFertilTestRPM(
+        var comando = new ComandoFertilTestRpm(
             ModeloAplicacaoControladorFertilMotorEletricoTaxaFixa.Controlador.Identidade
                .IdentidadeDispositivo,
             ModeloAplicacaoControladorFertilMotorEletricoTaxaFixa.Controlador.Identidade,
@@ -172,7 +172,7 @@ public class ModeloApresentacaoTesteRPMMaximoEletricoTaxaFixa : PresentationMode
 
         cancelTestRequested = true;
 
-        var comando = new ComandoFertilTestRPM(
+        var comando = new ComandoFertilTestRpm(
             ModeloAplicacaoControladorFertilMotorEletricoTaxaFixa.Controlador.Identidade
                .IdentidadeDispositivo,
             ModeloAplicacaoControladorFertilMotorEletricoTaxaFixa.Controlador.Identidade,

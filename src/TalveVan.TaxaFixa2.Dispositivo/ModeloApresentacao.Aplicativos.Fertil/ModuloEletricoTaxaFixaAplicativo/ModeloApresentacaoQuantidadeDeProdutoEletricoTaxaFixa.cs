@@ -109,7 +109,7 @@ public class ModeloApresentacaoQuantidadeDeProdutoEletricoTaxaFixa : Presentatio
         if (!this.ModeloAplicacaoControladorFertilMotorEletricoTaxaFixa.Parametros.CapacidadeDoTanqueP1.HasValue || !this.ModeloAplicacaoControladorFertilMotorEletricoTaxaFixa.Indicadores.QuantidadeProduto1.HasValue)
             return;
 
-        this.ProgressBarValue = Math.Round(this.ModeloAplicacaoControladorFertilMotorEletricoTaxaFixa.Indicadores.QuantidadeProduto1.Value / (float)this.ModeloAplicacaoControladorFertilMotorEletricoTaxaFixa.Parametros.CapacidadeDoTanqueP1.Value.Value * 100);
+        this.ProgressBarValue = Math.Round(this.ModeloAplicacaoControladorFertilMotorEletricoTaxaFixa.Indicadores.QuantidadeProduto1.Value / (float)this.ModeloAplicacaoControladorFertilMotorEletricoTaxaFixa.Parametros.CapacidadeDoTanqueP1.Value * 100);
         this.nivelAtualDoTanque = this.ModeloAplicacaoControladorFertilMotorEletricoTaxaFixa.Indicadores.QuantidadeProduto1.Value;
     }
     protected async override Task OnRunFinishing()
@@ -134,7 +134,7 @@ public class ModeloApresentacaoQuantidadeDeProdutoEletricoTaxaFixa : Presentatio
             return Task.CompletedTask;
 
         var capacidadeDoTanque = this.ModeloAplicacaoControladorFertilMotorEletricoTaxaFixa.ComandoFertilCapacidadeDoTanque;
-        capacidadeDoTanque.QuantidadeProduto = this.Abastecer != 0 ? this.Abastecer : this.ModeloAplicacaoControladorFertilMotorEletricoTaxaFixa.Parametros.CapacidadeDoTanqueP1.Value.Value;
+        capacidadeDoTanque.QuantidadeProduto = this.Abastecer != 0 ? this.Abastecer : this.ModeloAplicacaoControladorFertilMotorEletricoTaxaFixa.Parametros.CapacidadeDoTanqueP1.Value;
 
         this.ModeloAplicacaoControladorFertilMotorEletricoTaxaFixa.ComandoAlterarCapacidadeDoTanque.Execute(null);
 

@@ -90,7 +90,7 @@ public class ModeloApresentacaoConfiguracaoDoReservatorioEletricoTaxaFixa: Prese
             return;
         }
 
-        KgNivelAlarme = ModeloAplicacaoControladorFertilMotorEletricoTaxaFixa.Parametros.CapacidadeDoTanqueP1.Value.Value * ModeloAplicacaoControladorFertilMotorEletricoTaxaFixa.Parametros.NivelDoAlarme.Value.Value / 100;
+        KgNivelAlarme = ModeloAplicacaoControladorFertilMotorEletricoTaxaFixa.Parametros.CapacidadeDoTanqueP1.Value * ModeloAplicacaoControladorFertilMotorEletricoTaxaFixa.Parametros.NivelDoAlarme.Value / 100;
     }
 
     #endregion
@@ -120,7 +120,7 @@ public class ModeloApresentacaoConfiguracaoDoReservatorioEletricoTaxaFixa: Prese
     {
         if (ModeloAplicacaoControladorFertilMotorEletricoTaxaFixa.ParametrosEditavel.CapacidadeDoTanqueP1.HasValue)
         {
-            ModeloAplicacaoControladorFertilMotorEletricoTaxaFixa.ParametrosEditavel.NivelDoAlarme = new Percent((KgNivelAlarme / ModeloAplicacaoControladorFertilMotorEletricoTaxaFixa.ParametrosEditavel.CapacidadeDoTanqueP1.Value.Value) * 100);
+            ModeloAplicacaoControladorFertilMotorEletricoTaxaFixa.ParametrosEditavel.NivelDoAlarme = (KgNivelAlarme / ModeloAplicacaoControladorFertilMotorEletricoTaxaFixa.ParametrosEditavel.CapacidadeDoTanqueP1.Value) * 100;
         }
         ModeloAplicacaoControladorFertilMotorEletricoTaxaFixa.ComandoAlteraParametroFertil.Execute(null);
     }

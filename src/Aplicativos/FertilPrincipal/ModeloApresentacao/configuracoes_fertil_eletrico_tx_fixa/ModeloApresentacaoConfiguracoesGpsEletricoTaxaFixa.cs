@@ -5,7 +5,7 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Input;
-using FertilApp.ModeloApresentacao.InicializacaoDados;
+using Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil.InicializacaoDados;
 using Solribex.Framework.Aplicacao.Messaging;
 using Solribex.Framework.Infraestrutura.Native;
 using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloBase.DispositivosAplicativo;

@@ -16,7 +16,7 @@ namespace Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil.M
 
 public class ModeloApresentacaoSeletorFertilEletricoMapasTaxaFixa : ModeloApresentacaoConfiguracaoFertilEletricoTaxaFixa
 {
-    private readonly FertilApp.ModeloApresentacao.InicializacaoDados.SelecaoTipoSensorPosicao selecaoTipoSensorPosicao;
+    private readonly InicializacaoDados.SelecaoTipoSensorPosicao selecaoTipoSensorPosicao;
     private SessaoDoDispositivo sessaoDoDispositivo;
     private bool _Mapa2DInitialized;
     private bool _Mapa3DInitialized;
@@ -27,7 +27,7 @@ public class ModeloApresentacaoSeletorFertilEletricoMapasTaxaFixa : ModeloAprese
         SynchronizationContext synchronizatonContext,
         NavigationController navigationController,
         ModeloAplicacaoControladorFertilMotorEletricoTaxaFixa fetilEletricoTaxaFixa,
-        FertilApp.ModeloApresentacao.InicializacaoDados.SelecaoTipoSensorPosicao selecaoTipoSensorPosicao) : base(bus, messageDialog, synchronizatonContext, navigationController, fetilEletricoTaxaFixa)
+        InicializacaoDados.SelecaoTipoSensorPosicao selecaoTipoSensorPosicao) : base(bus, messageDialog, synchronizatonContext, navigationController, fetilEletricoTaxaFixa)
     {
         this.selecaoTipoSensorPosicao = selecaoTipoSensorPosicao;
         sessaoDoDispositivo = new SessaoDoDispositivo();
