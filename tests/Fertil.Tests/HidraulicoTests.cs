@@ -92,6 +92,11 @@ public class HidraulicoTests
         Assert.True(modelo.Indicadores.QuantidadeProduto1 <= 5f);
         Assert.Equal("NivelBaixoDoTanque", modelo.ListaApontamentoAlarmes[0].Identidade.IdentidadeAlarme.Nome);
 
+        ambiente.Pressionar(modelo.ComandoAlterarStatusSecao, 0);
+        ambiente.AguardarAte(() => modelo.Sensores.RpmRealUm == 0);
+        ambiente.Pressionar(modelo.ComandoAlterarStatusSecao, true);
+        ambiente.AguardarAte(() => Math.Abs(modelo.Sensores.RpmRealUm - 108f) < 0.01f);
+
         ambiente.Pressionar(navegacao.ComandoAlterarStatus);
         ambiente.AguardarAte(() => modelo.Sensores.RpmRealUm == 0);
         Assert.Single(modelo.ListaApontamentoAlarmes);

@@ -136,6 +136,7 @@ public abstract class ModeloAplicacaoControladorFertil : Controladores.ModeloApl
         var sessaoDeTrabalho = new SessaoDeTrabalhoFertil(identidadeTrabalhoPorAplicacao,
             [.. dispositivoControlando.Secoes.Select(secao => new SessaoDeTrabalhoSecao(secao.Largura))]);
         var controlador = new ControladorFertil(Identidade, new ConfiguracaoControladorFertil(sessaoDeTrabalho));
+        SecoesLigadas = [.. sessaoDeTrabalho.Secoes.Select(_ => true)];
         if (await bus.Send(new IniciarTrabalhoControlador(dispositivo, controlador.Identidade, identidadeTrabalhoPorAplicacao)).WithSync() != AvisosControlador.Sucesso)
             return;
         Controlador = controlador;
@@ -166,13 +167,16 @@ public abstract class ModeloAplicacaoControladorFertil : Controladores.ModeloApl
 
     private async Task AlterarStatusSecao(object? parametro)
     {
-        if (Controlador is null || parametro is not int indice || indice < 0 || indice >= SecoesLigadas.Count)
+        if (Controlador is null)
             return;
-        SecoesLigadas[indice] = !SecoesLigadas[indice];
+        if (parametro is bool ligadas)
+            SecoesLigadas = [.. SecoesLigadas.Select(_ => ligadas)];
+        else if (parametro is int indice && indice >= 0 && indice < SecoesLigadas.Count)
+            SecoesLigadas[indice] = !SecoesLigadas[indice];
         await AtualizarMotor();
     }
 
-    public List<bool> SecoesLigadas { get; } = [true];
+    public List<bool> SecoesLigadas { get; private set; } = [];
 
     private async Task AlterarParametros()
     {
@@ -206,7 +210,7 @@ public abstract class ModeloAplicacaoControladorFertil : Controladores.ModeloApl
 
     public float RpmParaDose(float dose, float velocidadeKmH)
     {
-        var largura = (float)(Controlador?.ConfiguracaoControlador.SessaoDeTrabalho.Secoes.Where((_, i) => i >= SecoesLigadas.Count || SecoesLigadas[i])
+        var largura = (float)(Controlador?.ConfiguracaoControlador.SessaoDeTrabalho.Secoes.Where((_, i) => SecoesLigadas[i])
             .Sum(secao => secao.Largura.Value) ?? 0);
         var calibracao = Parametros.CalibracaoProdutoUm ?? 0;
         if (dose <= 0 || velocidadeKmH <= 0 || largura <= 0 || calibracao <= 0)
