@@ -41,36 +41,18 @@ namespace Solribex.Maquina.Apresentacao.ModeloApresentacao
 
 namespace Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos
 {
-    public abstract class ModeloApresentacaoAplicativo<TConfig0, TConfig1, TConfig2> : PresentationModelBase<Void, Void>
-        where TConfig0 : PresentationModelBase<SessaoDoDispositivo, Void>
-        where TConfig1 : PresentationModelBase<SessaoDoDispositivo, Void>
-        where TConfig2 : PresentationModelBase<SessaoDoDispositivo, Void>
+    public abstract class ModeloApresentacaoAplicativoBase(Bus bus, MessageDialog messageDialog, SynchronizationContext synchronizationContext,
+        NavigationController navigationController) : PresentationModelBase<Void, Void>
     {
-        private readonly Factory<PresenterBase<TConfig0, SessaoDoDispositivo, Void>> fabrica0;
-        private readonly Factory<PresenterBase<TConfig1, SessaoDoDispositivo, Void>> fabrica1;
-        private readonly Factory<PresenterBase<TConfig2, SessaoDoDispositivo, Void>> fabrica2;
-
-        protected ModeloApresentacaoAplicativo(Bus bus, MessageDialog messageDialog, SynchronizationContext synchronizationContext, NavigationController navigationController,
-            Factory<PresenterBase<TConfig0, SessaoDoDispositivo, Void>> fabrica0,
-            Factory<PresenterBase<TConfig1, SessaoDoDispositivo, Void>> fabrica1,
-            Factory<PresenterBase<TConfig2, SessaoDoDispositivo, Void>> fabrica2)
-        {
-            Bus = bus;
-            MessageDialog = messageDialog;
-            SynchronizationContext = synchronizationContext;
-            NavigationController = navigationController;
-            this.fabrica0 = fabrica0;
-            this.fabrica1 = fabrica1;
-            this.fabrica2 = fabrica2;
-        }
-
-        public Bus Bus { get; }
-        public MessageDialog MessageDialog { get; }
-        public SynchronizationContext SynchronizationContext { get; }
-        public NavigationController NavigationController { get; }
+        public Bus Bus => bus;
+        public MessageDialog MessageDialog => messageDialog;
+        public SynchronizationContext SynchronizationContext => synchronizationContext;
+        public NavigationController NavigationController => navigationController;
         public SessaoDoDispositivo SessaoDoDispositivo { get; private set; } = new();
 
         public abstract IdentidadeAplicativo IdentidadeAplicativo { get; }
+
+        protected abstract Task AbrirConfiguracao(int valor);
 
         protected override async Task OnRunStarting(Void input)
         {
@@ -81,16 +63,62 @@ namespace Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos
 
         protected async Task InicializarConfiguracao(int valor, bool aguardar = true)
         {
-            var tarefa = valor switch
-            {
-                1 => NavigationController.PushAsync(fabrica1.Create(), SessaoDoDispositivo),
-                2 => NavigationController.PushAsync(fabrica2.Create(), SessaoDoDispositivo),
-                _ => NavigationController.PushAsync(fabrica0.Create(), SessaoDoDispositivo)
-            };
+            var tarefa = AbrirConfiguracao(valor);
             if (aguardar)
                 await tarefa.WithSync();
         }
 
         protected void VoltarComBackButtonPress() => _ = NavigationController.PopAsync(this);
+
+        protected Task Abrir<TConfig>(Factory<PresenterBase<TConfig, SessaoDoDispositivo, Void>> fabrica)
+            where TConfig : PresentationModelBase<SessaoDoDispositivo, Void> =>
+            NavigationController.PushAsync(fabrica.Create(), SessaoDoDispositivo);
+    }
+
+    public abstract class ModeloApresentacaoAplicativo<TConfig0, TConfig1, TConfig2>(Bus bus, MessageDialog messageDialog,
+        SynchronizationContext synchronizationContext, NavigationController navigationController,
+        Factory<PresenterBase<TConfig0, SessaoDoDispositivo, Void>> fabrica0,
+        Factory<PresenterBase<TConfig1, SessaoDoDispositivo, Void>> fabrica1,
+        Factory<PresenterBase<TConfig2, SessaoDoDispositivo, Void>> fabrica2)
+        : ModeloApresentacaoAplicativoBase(bus, messageDialog, synchronizationContext, navigationController)
+        where TConfig0 : PresentationModelBase<SessaoDoDispositivo, Void>
+        where TConfig1 : PresentationModelBase<SessaoDoDispositivo, Void>
+        where TConfig2 : PresentationModelBase<SessaoDoDispositivo, Void>
+    {
+        protected override Task AbrirConfiguracao(int valor) => valor switch
+        {
+            1 => Abrir(fabrica1),
+            2 => Abrir(fabrica2),
+            _ => Abrir(fabrica0)
+        };
+    }
+}
+
+namespace Solribex.Maquina.ModeloApresentacao.Aplicativos
+{
+    using Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos;
+
+    public abstract class ModeloApresentacaoAplicativo<TConfig0, TConfig1, TConfig2, TConfig3, TConfig4>(Bus bus, MessageDialog messageDialog,
+        SynchronizationContext synchronizationContext, NavigationController navigationController,
+        Factory<PresenterBase<TConfig0, SessaoDoDispositivo, Void>> fabrica0,
+        Factory<PresenterBase<TConfig1, SessaoDoDispositivo, Void>> fabrica1,
+        Factory<PresenterBase<TConfig2, SessaoDoDispositivo, Void>> fabrica2,
+        Factory<PresenterBase<TConfig3, SessaoDoDispositivo, Void>> fabrica3,
+        Factory<PresenterBase<TConfig4, SessaoDoDispositivo, Void>> fabrica4)
+        : ModeloApresentacaoAplicativoBase(bus, messageDialog, synchronizationContext, navigationController)
+        where TConfig0 : PresentationModelBase<SessaoDoDispositivo, Void>
+        where TConfig1 : PresentationModelBase<SessaoDoDispositivo, Void>
+        where TConfig2 : PresentationModelBase<SessaoDoDispositivo, Void>
+        where TConfig3 : PresentationModelBase<SessaoDoDispositivo, Void>
+        where TConfig4 : PresentationModelBase<SessaoDoDispositivo, Void>
+    {
+        protected override Task AbrirConfiguracao(int valor) => valor switch
+        {
+            1 => Abrir(fabrica1),
+            2 => Abrir(fabrica2),
+            3 => Abrir(fabrica3),
+            4 => Abrir(fabrica4),
+            _ => Abrir(fabrica0)
+        };
     }
 }
