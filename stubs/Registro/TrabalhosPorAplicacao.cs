@@ -45,6 +45,14 @@ namespace Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloBase.Trab
         where TAlarme : Metas, new()
         where TIndicador : Metas, new()
     {
+        public TrabalhoPorAplicacao(IdentidadeTrabalhoPorAplicacao identidade, InformacaoSerializada informacaoPlanejamento,
+            InformacaoSerializada informacaoExecucao, CoarseSolribexEpochDateTime dataInicio, CoarseSolribexEpochDateTime dataFim, TSensor metaSensor,
+            TAlarme metaAlarme, TIndicador metaIndicador, TSensor resumoSensor, TAlarme resumoAlarme, TIndicador resumoIndicador)
+            : this(identidade, null, informacaoPlanejamento, informacaoExecucao, dataInicio, dataFim, metaSensor, metaAlarme, metaIndicador,
+                resumoSensor, resumoAlarme, resumoIndicador)
+        {
+        }
+
         public IdentidadeTrabalhoPorAplicacao Identidade => identidade;
         public IdentidadeCliente? IdentidadeCliente => identidadeCliente;
         public InformacaoSerializada InformacaoPlanejamento => informacaoPlanejamento;

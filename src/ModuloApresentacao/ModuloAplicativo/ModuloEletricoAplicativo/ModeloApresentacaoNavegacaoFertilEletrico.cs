@@ -18,6 +18,7 @@ using Solribex.Maquina.Mensagens.ModuloCapacidade.TrabalhosPorAplicacao;
 using Solribex.Maquina.Mensagens.ModuloCapacidade.Trabalhos.Dados;
 using Solribex.Maquina.Mensagens.ModuloCapacidade.Trabalhos;
 using Solribex.Mathematics.Model.Drawing;
+using Solribex.Mathematics.Model.Legends;
 using Solribex.Mathematics.Model.GeoMapping;
 using Solribex.Presentation.View;
 using Solribex.Presentation.View.UseCase;
