@@ -70,6 +70,18 @@ public abstract class ModeloAplicacaoControladorFertil : Controladores.ModeloApl
         ComandoAlterarCapacidadeDoTanque = new SynchronizedCommand(AlterarCapacidadeDoTanque);
         ComandoTesteVolume = new SynchronizedCommand(TesteVolume);
         servicoComandoFertil.VelocidadeSimuladaAlterada += async (_, _) => await AtualizarMotor();
+        servicoComandoFertil.TanqueAbastecido += (_, comando) =>
+        {
+            if (comando.Identidade != Identidade)
+                return;
+            if (comando.Produto == EnumProduto.PRODUTO_UM)
+                Indicadores.QuantidadeProduto1 = comando.Quantidade;
+            else if (comando.Produto == EnumProduto.PRODUTO_DOIS)
+                Indicadores.QuantidadeProduto2 = comando.Quantidade;
+            else
+                Indicadores.QuantidadeProduto3 = comando.Quantidade;
+            OnPropertyChanged(nameof(Indicadores));
+        };
     }
 
     public IdentidadeTipoControlador IdentidadeTipoControlador { get; }

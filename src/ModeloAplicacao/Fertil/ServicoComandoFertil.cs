@@ -1,6 +1,7 @@
 using Solribex.Framework.Aplicacao.Messaging;
 using Solribex.Maquina.Controladores.Mensagens.Controladores;
 using Solribex.Maquina.Controladores.Mensagens.Fertil;
+using Solribex.Maquina.Controladores.Mensagens.Fertil.ComandoFertilEspecifico;
 using Solribex.Maquina.Embarcado.Componentes.Mensagens;
 
 namespace Solribex.Maquina.Controladores.ModeloAplicacao.Fertil;
@@ -18,6 +19,11 @@ public sealed class ServicoComandoFertil
             Acionar(comando, comando.RpmMaximo, null, TimeSpan.FromSeconds(comando.TempoParaMotorRodar.Value)));
         bus.RegisterHandler<ComandoFertilVolume, AvisosControlador>((comando, _) =>
             Acionar(comando, comando.RpmTeste, comando.CalibracaoProduto > 0 ? comando.Peso.Value / comando.CalibracaoProduto : null, null));
+        bus.RegisterHandler<ComandoAbastecerTanque, AvisosControlador>(comando =>
+        {
+            TanqueAbastecido?.Invoke(this, comando);
+            return AvisosControlador.Sucesso;
+        });
         bus.RegisterHandler<ComandoFertilVelocidadeSimulada, AvisosControlador>(comando =>
         {
             VelocidadeSimulada = comando;
@@ -27,6 +33,8 @@ public sealed class ServicoComandoFertil
     }
 
     public event EventHandler? VelocidadeSimuladaAlterada;
+
+    public event EventHandler<ComandoAbastecerTanque>? TanqueAbastecido;
 
     public ComandoFertilVelocidadeSimulada? VelocidadeSimulada { get; private set; }
 
