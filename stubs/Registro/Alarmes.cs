@@ -37,9 +37,6 @@ namespace Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloFertil.Se
     public sealed class SensoresFertil
     {
         public float RpmRealUm { get; set; }
-        public float RpmRealDois { get; set; }
-        public float RpmRealTres { get; set; }
-        public float VelocidadeAtual { get; set; }
     }
 }
 

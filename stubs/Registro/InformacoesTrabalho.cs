@@ -47,15 +47,9 @@ namespace Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloBase.Traba
         public string NomeColuna5 { get; set; } = string.Empty;
     }
 
-    public sealed class InformacaoShapeLinha : InformacaoShape
-    {
-        public List<GeoPolyLine2D> Linhas { get; set; } = [];
-    }
+    public sealed class InformacaoShapeLinha : InformacaoShape;
 
-    public sealed class InformacaoShapePonto : InformacaoShape
-    {
-        public List<GeoPoint> Pontos { get; set; } = [];
-    }
+    public sealed class InformacaoShapePonto : InformacaoShape;
 }
 
 namespace Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloBase.Trabalhos
