@@ -1,6 +1,7 @@
 using Solribex.Framework.Aplicacao.Messaging;
 using Solribex.Framework.Infraestrutura.Native;
 using Solribex.Infraestrutura.Dependency;
+using Solribex.Mapa;
 using Solribex.Maquina.Cadastro;
 using Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil.DependencyInversion;
 using Solribex.Maquina.Embarcado;
@@ -20,6 +21,7 @@ public sealed class Composicao
     {
         Registro = new ServicoRegistro(Bus, new NumeroSerieDoDispositivo("SLX-FERTIL-0001"), new Versao("2026-12-10"));
         Eletronica = new Eletronica(Bus, portaDaEletronica ?? porta);
+        _ = new RenderizadorMapa(Bus);
         Registro.AbrirSessaoDoDispositivo(new Operador(new IdentidadeOperador(1), "Operador"), new Veiculo(new IdentidadeVeiculo(1), "Trator"),
             new Cliente(new IdentidadeCliente(1), "Cliente"));
         Container = new ImmutableContainerBuilder([

@@ -29,8 +29,8 @@ namespace Solribex.Mathematics.Model.Drawing
     {
         public Color Color => color;
         public Paint Paint => paint;
-        public float From => f;
-        public float To => t;
+        public float StartRange => f;
+        public float EndRange => t;
     }
 
     public interface Legend

@@ -5,19 +5,51 @@ using ProjNet.CoordinateSystems.Transformations;
 
 namespace Solribex.Mathematics.Model.Geometry.DoublePrecision
 {
-    public readonly record struct Point2D(double X, double Y);
+    public readonly record struct Point2D(double X, double Y)
+    {
+        public double Distance(ref Point2D outro) => Math.Sqrt((X - outro.X) * (X - outro.X) + (Y - outro.Y) * (Y - outro.Y));
+    }
+
+    public sealed record PolyLine2D(IReadOnlyList<Point2D> Points);
 
     public sealed class Polygon2D(Point2D[] pontos)
     {
         public IReadOnlyList<Point2D> Points => pontos;
 
-        public double Area()
+        public PolyLine2D PolyLine2D => new(pontos);
+
+        public double Area() => Poligono()?.Area ?? 0;
+
+        public Point2D Centroid() => Poligono() is { } poligono ? new(poligono.Centroid.X, poligono.Centroid.Y) : pontos.FirstOrDefault();
+
+        public bool IsAt(Point2D ponto) => Poligono()?.Covers(new GeometryFactory().CreatePoint(new Coordinate(ponto.X, ponto.Y))) ?? false;
+
+        private Polygon? Poligono() => pontos.Length < 3 ? null
+            : new GeometryFactory().CreatePolygon(pontos.Append(pontos[0]).Select(p => new Coordinate(p.X, p.Y)).ToArray());
+    }
+
+    public readonly record struct Rectangle2D(Point2D Minimo, Point2D Maximo)
+    {
+        public Rectangle2D(Point2D origem, double largura, double altura) : this(origem, new Point2D(origem.X + largura, origem.Y + altura))
         {
-            if (pontos.Length < 3)
-                return 0;
-            var anel = pontos.Append(pontos[0]).Select(p => new Coordinate(p.X, p.Y)).ToArray();
-            return new GeometryFactory().CreatePolygon(anel).Area;
         }
+
+        public Rectangle2D(ref Point2D minimo, ref Point2D maximo) : this(minimo, maximo)
+        {
+        }
+
+        public double Left => Minimo.X;
+        public double Bottom => Minimo.Y;
+        public double Right => Maximo.X;
+        public double Top => Maximo.Y;
+        public double Width => Right - Left;
+
+        public Point2D Centroid() => new((Left + Right) / 2, (Bottom + Top) / 2);
+    }
+
+    public abstract class Point2DIndexable
+    {
+        public abstract Point2D Position { get; }
     }
 }
 
@@ -32,13 +64,38 @@ namespace Solribex.Mathematics.Model.Geographic
     public sealed record GeoPolygon2D(GeoPolyLine2D GeoPolyLine2D)
     {
         public GeoPoint this[int indice] => GeoPolyLine2D.Points[indice];
+
+        public PoligonoUtm ToUtm(Solribex.Mathematics.Model.Geo2D.UtmZone zona) => new([.. GeoPolyLine2D.Points.Select(p => zona.ConvertGeoToUtm(p) ?? default)]);
     }
 
-    public sealed class UtmZoneRelative
+    public sealed class PoligonoUtm(Point2D[] pontos)
+    {
+        public Polygon2D ToMetrePolygon() => new(pontos);
+    }
+
+    public sealed class UtmZoneRelative(GeoPoint origem) : Solribex.Mathematics.Model.Geo2D.UtmZone(origem);
+}
+
+namespace Solribex.Mathematics.Model.Geo2D
+{
+    using Solribex.Mathematics.Model.Geographic;
+    using Solribex.Mathematics.Model.Geometry.DoublePrecision;
+
+    public static class UtmConversions
+    {
+        public static PoligonoUtm ToUtm(ref GeoPolygon2D poligono, UtmZone zona) => poligono.ToUtm(zona);
+    }
+
+    public static class NumeroExtensions
+    {
+        public static float DoubleToFloat(this double valor) => (float)valor;
+    }
+
+    public abstract class UtmZone
     {
         private readonly ICoordinateTransformation transformacao;
 
-        public UtmZoneRelative(GeoPoint origem)
+        protected UtmZone(GeoPoint origem)
         {
             var zona = (int)Math.Floor((origem.Longitude + 180) / 6) + 1;
             var utm = ProjectedCoordinateSystem.WGS84_UTM(zona, origem.Latitude >= 0);
@@ -97,5 +154,28 @@ namespace Solribex.Mathematics.Model.GeoMapping
         };
 
         public InformacaoShapePoligono ToInformacaoShapePoligono() => new() { Poligonos = [.. Poligonos] };
+    }
+}
+
+namespace Solribex.Mathematics.Infraestrutura.KDTree.Constrained.DoublePrecision
+{
+    using NetTopologySuite.Index.KdTree;
+    using Solribex.Mathematics.Model.Geometry.DoublePrecision;
+
+    public sealed class TreeNode2D<T>(int capacidade) where T : Point2DIndexable
+    {
+        private readonly KdTree<T> arvore = new();
+
+        public int Capacidade => capacidade;
+
+        public void AddPoint(T elemento) => arvore.Insert(new Coordinate(elemento.Position.X, elemento.Position.Y), elemento);
+
+        public IEnumerable<KeyValuePair<double, T>> NearestNeighbours(in Point2D posicao, int quantidade)
+        {
+            var alvo = new Coordinate(posicao.X, posicao.Y);
+            return arvore.Query(new Envelope(double.MinValue, double.MaxValue, double.MinValue, double.MaxValue))
+                .Select(no => new KeyValuePair<double, T>(no.Coordinate.Distance(alvo), no.Data))
+                .OrderBy(par => par.Key).Take(quantidade);
+        }
     }
 }

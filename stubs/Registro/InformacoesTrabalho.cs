@@ -15,7 +15,13 @@ namespace Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloBase.Traba
         Coluna2,
         Coluna3,
         Coluna4,
-        Coluna5
+        Coluna5,
+        ColunaNaoSelecionada = Coluna0,
+        Coluna1Selecionada = Coluna1,
+        Coluna2Selecionada = Coluna2,
+        Coluna3Selecionada = Coluna3,
+        Coluna4Selecionada = Coluna4,
+        Coluna5Selecionada = Coluna5
     }
 
     public sealed class ShapePoligono

@@ -17,4 +17,6 @@ internal sealed class PolygonKdTreeElement : Point2DIndexable
 	}
 
 	public uint ID => this.id;
+
+	public override Point2D Position => this.position;
 }
