@@ -123,3 +123,8 @@ namespace Solribex.Maquina.Apresentacao.ModeloApresentacaoAplicativos.Inicializa
 {
     internal static class Marcador;
 }
+
+namespace Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloBase.TrabalhosPorAplicacao.Sensores
+{
+    internal static class Marcador;
+}

@@ -3,9 +3,13 @@ using System.Runtime.CompilerServices;
 
 namespace Solribex
 {
-    public readonly struct Void
+    public sealed class Void
     {
-        public static readonly Void Value = default;
+        public static readonly Void Value = new();
+
+        private Void()
+        {
+        }
     }
 
     public static class TaskExtensions

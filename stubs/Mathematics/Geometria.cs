@@ -122,11 +122,17 @@ namespace Solribex.Mathematics.Model.GeoMapping
         Polygon
     }
 
+    public sealed record PolygonShape(ShapePoligono Poligono);
+
     public sealed class ShapeMap(ShapeType tipo = ShapeType.Polygon)
     {
-        public ShapeMap(string caminho) : this(ShapeType.Polygon)
+        public ShapeMap(string caminho) : this(NetTopologySuite.IO.Esri.Shapefile.ReadAllFeatures(caminho))
         {
-            foreach (var feicao in NetTopologySuite.IO.Esri.Shapefile.ReadAllFeatures(caminho))
+        }
+
+        internal ShapeMap(IEnumerable<NetTopologySuite.Features.Feature> feicoes) : this(ShapeType.Polygon)
+        {
+            foreach (var feicao in feicoes)
             {
                 var valores = feicao.Attributes.GetValues().Where(v => v is IConvertible and not string).Select(Convert.ToSingle).ToArray();
                 foreach (var poligono in Poligonos2D(feicao.Geometry))
@@ -145,6 +151,8 @@ namespace Solribex.Mathematics.Model.GeoMapping
         public ShapeType Tipo => tipo;
 
         public List<ShapePoligono> Poligonos { get; } = [];
+
+        public IEnumerable<PolygonShape> Shapes => Poligonos.Select(p => new PolygonShape(p));
 
         private static IEnumerable<Polygon> Poligonos2D(NetTopologySuite.Geometries.Geometry geometria) => geometria switch
         {

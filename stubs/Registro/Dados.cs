@@ -45,17 +45,17 @@ namespace Solribex.Maquina.Mensagens.ModuloCapacidade.TrabalhosPorAplicacao.Dado
     using Solribex.Maquina.Mensagens.ModuloControlador.Indicadores.Dados;
     using Solribex.Maquina.Mensagens.ModuloControlador.Sensores.Dados;
 
-    public sealed class InformacaoSerializada(int code = 0, string conteudo = "")
+    public sealed class InformacaoSerializada(int code = 0, string data = "")
     {
         public int Code => code;
 
-        public string Conteudo => conteudo;
+        public string Data => data;
 
         public static InformacaoSerializada Serializar<T>(int code, T valor) => new(code, JsonSerializer.Serialize(valor));
 
-        public T? Desserializar<T>() => conteudo.Length == 0 ? default : JsonSerializer.Deserialize<T>(conteudo);
+        public T? Desserializar<T>() => data.Length == 0 ? default : JsonSerializer.Deserialize<T>(data);
 
-        public InformacaoSerializada Clone() => new(code, conteudo);
+        public InformacaoSerializada Clone() => new(code, data);
     }
 
     public enum AvisosTrabalhoPorAplicacao
@@ -81,7 +81,7 @@ namespace Solribex.Maquina.Mensagens.ModuloCapacidade.TrabalhosPorAplicacao.Dado
     {
         public IdentidadeTrabalhoPorAplicacao Identidade => identidade;
         public IdentidadeCliente? IdentidadeCliente => identidadeCliente;
-        public InformacaoSerializada InformacaoPlanejamento => informacaoPlanejamento;
+        public InformacaoSerializada InformacaoPlanejamento { get; set; } = informacaoPlanejamento;
         public InformacaoSerializada InformacaoExecucao => informacaoExecucao;
         public CoarseSolribexEpochDateTime DataInicio => dataInicio;
         public CoarseSolribexEpochDateTime DataFim => dataFim;
@@ -101,7 +101,8 @@ namespace Solribex.Maquina.Mensagens.ModuloCapacidade.Trabalhos.Dados
     public enum AvisosTrabalho
     {
         Nenhum,
-        TrabalhoNaoEncontrado
+        TrabalhoNaoEncontrado,
+        TipoDeInformacaoDiferente
     }
 
     public sealed class Trabalho(IdentidadeTrabalho identidade, string nome, IdentidadeCliente? identidadeCliente = null)

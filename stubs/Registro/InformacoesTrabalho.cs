@@ -26,6 +26,13 @@ namespace Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloBase.Traba
 
     public sealed class ShapePoligono
     {
+        public ShapePoligono()
+        {
+        }
+
+        public ShapePoligono(GeoPolygon2D poligono, float coluna1, float coluna2, float coluna3, float coluna4, float coluna5) =>
+            (Poligono, Coluna1, Coluna2, Coluna3, Coluna4, Coluna5) = (poligono, coluna1, coluna2, coluna3, coluna4, coluna5);
+
         public GeoPolygon2D Poligono { get; set; } = new(new GeoPolyLine2D([]));
         public float Coluna1 { get; set; }
         public float Coluna2 { get; set; }
@@ -53,6 +60,9 @@ namespace Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloBase.Traba
         public string NomeColuna5 { get; set; } = string.Empty;
     }
 
+    public sealed record InformacaoComTresShapesPoligono(InformacaoShapePoligono ShapePoligono1, InformacaoShapePoligono ShapePoligono2,
+        InformacaoShapePoligono ShapePoligono3);
+
     public sealed class InformacaoShapeLinha : InformacaoShape;
 
     public sealed class InformacaoShapePonto : InformacaoShape;
@@ -61,21 +71,16 @@ namespace Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloBase.Traba
 namespace Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloBase.Trabalhos
 {
     using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloBase.Trabalhos.Dados;
-
-    public enum AvisosInformacaoTrabalho
-    {
-        Nenhum,
-        TipoDeInformacaoDiferente
-    }
+    using Solribex.Maquina.Mensagens.ModuloCapacidade.Trabalhos.Dados;
 
     public static class CodigosInformacaoTrabalho
     {
-        public static int Codigo(Type tipo) => tipo == typeof(InformacaoShapePoligono) ? 6 : tipo == typeof(InformacaoShapeLinha) ? 7 : 8;
+        public static int Codigo(Type tipo) => tipo == typeof(InformacaoShapePoligono) ? 6 : tipo == typeof(InformacaoShapeLinha) ? 7 : tipo == typeof(InformacaoComTresShapesPoligono) ? 9 : 8;
     }
 
     public sealed record ObterInformacaoSerializada<T>(IdentidadeDispositivo Solicitante, T Informacao)
-        : Message<Result<InformacaoSerializada, AvisosInformacaoTrabalho>>;
+        : Message<Result<InformacaoSerializada, AvisosTrabalho>>;
 
     public sealed record ObterInformacaoTrabalho<T>(IdentidadeDispositivo Solicitante, InformacaoSerializada InformacaoSerializada)
-        : Message<Result<T, AvisosInformacaoTrabalho>>;
+        : Message<Result<T, AvisosTrabalho>>;
 }

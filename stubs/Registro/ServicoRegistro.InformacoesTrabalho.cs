@@ -2,6 +2,7 @@
 using System.Text.Json;
 using Solribex.Framework.Aplicacao.Messaging;
 using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloBase.Trabalhos;
+using Solribex.Maquina.Mensagens.ModuloCapacidade.Trabalhos.Dados;
 using Solribex.Maquina.Mensagens.ModuloCapacidade.TrabalhosPorAplicacao.Dados;
 
 namespace Solribex.Maquina.Cadastro;
@@ -15,16 +16,16 @@ public sealed partial class ServicoRegistro
             var tipo = mensagem.GetType().GetGenericArguments()[0];
             var informacao = mensagem.GetType().GetProperty(nameof(ObterInformacaoSerializada<object>.Informacao))!.GetValue(mensagem);
             var serializada = new InformacaoSerializada(CodigosInformacaoTrabalho.Codigo(tipo), JsonSerializer.Serialize(informacao, tipo));
-            return Task.FromResult<object?>(new Result<InformacaoSerializada, AvisosInformacaoTrabalho>(serializada, AvisosInformacaoTrabalho.Nenhum));
+            return Task.FromResult<object?>(new Result<InformacaoSerializada, AvisosTrabalho>(serializada, AvisosTrabalho.Nenhum));
         });
         bus.RegisterGenericHandler(typeof(ObterInformacaoTrabalho<>), (mensagem, _) =>
         {
             var tipo = mensagem.GetType().GetGenericArguments()[0];
             var serializada = (InformacaoSerializada)mensagem.GetType().GetProperty(nameof(ObterInformacaoTrabalho<object>.InformacaoSerializada))!.GetValue(mensagem)!;
-            var tipoResultado = typeof(Result<,>).MakeGenericType(tipo, typeof(AvisosInformacaoTrabalho));
+            var tipoResultado = typeof(Result<,>).MakeGenericType(tipo, typeof(AvisosTrabalho));
             return Task.FromResult(serializada.Code == CodigosInformacaoTrabalho.Codigo(tipo)
-                ? Activator.CreateInstance(tipoResultado, JsonSerializer.Deserialize(serializada.Conteudo, tipo), AvisosInformacaoTrabalho.Nenhum)
-                : Activator.CreateInstance(tipoResultado, AvisosInformacaoTrabalho.TipoDeInformacaoDiferente));
+                ? Activator.CreateInstance(tipoResultado, JsonSerializer.Deserialize(serializada.Data, tipo), AvisosTrabalho.Nenhum)
+                : Activator.CreateInstance(tipoResultado, AvisosTrabalho.TipoDeInformacaoDiferente));
         });
     }
 }

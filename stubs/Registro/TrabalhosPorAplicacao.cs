@@ -139,3 +139,21 @@ namespace Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloFertil.In
 
     public sealed class MetasIndicadorFertil : Metas;
 }
+
+namespace Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloFertil.TrabalhosPorAplicacao
+{
+    using Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloBase.TiposAplicacao;
+    using Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloBase.TrabalhosPorAplicacao;
+    using Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloFertil.Alarmes;
+    using Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloFertil.Indicadores;
+    using Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloFertil.Sensores;
+    using Solribex.Maquina.Mensagens.ModuloCapacidade.Trabalhos.Dados;
+
+    public static class RepositorioTrabalhoPorAplicacaoFertil
+    {
+        public static Task<Result<TrabalhoPorAplicacao<MetasSensorFertil, MetasAlarmeFertil, MetasIndicadorFertil>, AvisosTrabalhoPorAplicacao>> ObterOuInicializar(
+            Bus bus, IdentidadeDispositivo solicitante, IdentidadeTrabalho identidadeTrabalho) =>
+            RepositorioTrabalhoPorAplicacao.ObterOuInicializar<MetasSensorFertil, MetasAlarmeFertil, MetasIndicadorFertil>(bus, solicitante,
+                new IdentidadeTrabalhoPorAplicacao(identidadeTrabalho, FabricaIdentidadeTipoAplicacao.Fertil));
+    }
+}

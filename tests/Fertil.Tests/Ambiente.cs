@@ -59,6 +59,12 @@ public sealed class Ambiente
         return Tela<T>();
     }
 
+    public T Rodar<T, TIn, TOut>(T modelo, TIn entrada) where T : PresentationModelBase<TIn, TOut>
+    {
+        Executar(() => _ = Composicao.Navegacao.RunAsync(modelo, entrada));
+        return Tela<T>();
+    }
+
     public ModeloApresentacaoTelaInicialFertil EscolherTipo(int tipoAplicativo)
     {
         var inicial = Tela<ModeloApresentacaoTelaInicialFertil>();

@@ -1,6 +1,7 @@
 using System.Windows.Input;
 using Solribex.Framework.Aplicacao.Messaging;
 using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloBase.Trabalhos;
+using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloBase.Trabalhos.Dados;
 using Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloBase.DispositivosAplicando;
 using Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloBase.DispositivosControlando;
 using Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloBase.TrabalhosPorAplicacao;
@@ -21,6 +22,7 @@ using Solribex.Maquina.Mensagens.ModuloCapacidade.TrabalhosPorAplicacao;
 using Solribex.Maquina.Mensagens.ModuloCapacidade.TrabalhosPorAplicacao.Dados;
 using Solribex.Maquina.Mensagens.ModuloControlador.DispositivosAplicando;
 using Solribex.Maquina.Mensagens.ModuloControlador.DispositivosControlando;
+using Solribex.Maquina.Mensagens.ModuloControlador.DispositivosControlando.Dados;
 using Solribex.Maquina.Mensagens.ModuloControlador.TiposControlador.Dados;
 using Solribex.Maquina.Mensagens.ModuloOperacao.SessoesDoDispositivo;
 using Solribex.Maquina.Mensagens.ModuloOperacao.SessoesDoDispositivo.Dados;
@@ -120,11 +122,11 @@ namespace Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil.T
             this.Produto2.NomeDoProduto = StringsFertil.Produto2;
             this.Produto3.NomeDoProduto = StringsFertil.Produto3;
 
-            this.ComandoImportarMapaProduto = new SignOnCommand(FuncaoComandoImportarMapaProduto, SynchronizationBehavior.Synchronously, canExecuteOnlyWhileIdle: true);
-            this.ComandoRemoverMapaProduto = new SignOnCommand(FuncaoComandoRemoverMapaProduto, SynchronizationBehavior.Synchronously, canExecuteOnlyWhileIdle: true);
-            this.ComandoSalvar = new SignOnCommand(FuncaoSalvar, SynchronizationBehavior.Synchronously, canExecuteOnlyWhileIdle: true);
-            this.ComandoVoltar = new SignOnCommand(Voltar, SynchronizationBehavior.Synchronously, canExecuteOnlyWhileIdle: true);
-            this.ComandoNavegarMapa = new SignOnCommand(FuncaoNavegarMapa, SynchronizationBehavior.Synchronously, canExecuteOnlyWhileIdle: true);
+            this.ComandoImportarMapaProduto = new SignOnCommand(FuncaoComandoImportarMapaProduto, SynchronizationBehavior.Synchronously, allowReentrance: false);
+            this.ComandoRemoverMapaProduto = new SignOnCommand(FuncaoComandoRemoverMapaProduto, SynchronizationBehavior.Synchronously, allowReentrance: false);
+            this.ComandoSalvar = new SignOnCommand(FuncaoSalvar, SynchronizationBehavior.Synchronously, allowReentrance: false);
+            this.ComandoVoltar = new SignOnCommand(Voltar, SynchronizationBehavior.Synchronously, allowReentrance: false);
+            this.ComandoNavegarMapa = new SignOnCommand(FuncaoNavegarMapa, SynchronizationBehavior.Synchronously, allowReentrance: false);
             this.SynchronizationContext = synchronizationContext;
         }
 
