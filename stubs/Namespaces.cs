@@ -1,4 +1,9 @@
 // Stand-in for namespaces of the maker's libraries that the app imports without taking anything from them.
+namespace Solribex.Dominio.Mensagens.ModuloComum.EquipamentosRemoto.Dados
+{
+    internal static class Marcador;
+}
+
 namespace Solribex.Dominio.Mensagens.ModuloOperacao
 {
     internal static class Marcador;
@@ -19,6 +24,11 @@ namespace Solribex.Maquina.Apresentacao.ModeloApresentacao.ObtenhaSessaoDoDispos
     internal static class Marcador;
 }
 
+namespace Solribex.Maquina.Apresentacao.ModeloApresentacaoAplicativos.InicializacaoDados
+{
+    internal static class Marcador;
+}
+
 namespace Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloBase.AplicativosCapacidade.Dados
 {
     internal static class Marcador;
@@ -29,7 +39,32 @@ namespace Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloBase.Dados
     internal static class Marcador;
 }
 
+namespace Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloBase.Dispositivos
+{
+    internal static class Marcador;
+}
+
+namespace Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloBase.OperacaoTaxa
+{
+    internal static class Marcador;
+}
+
+namespace Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloBase.Vazoes
+{
+    internal static class Marcador;
+}
+
 namespace Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloBase.DispositivosAplicando
+{
+    internal static class Marcador;
+}
+
+namespace Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloBase.OperacaoMecanica
+{
+    internal static class Marcador;
+}
+
+namespace Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloBase.TrabalhosPorAplicacao.Sensores
 {
     internal static class Marcador;
 }
@@ -40,6 +75,41 @@ namespace Solribex.Maquina.Cadastro.DominioOperacao.Mensagens.ModuloOperacao.Ope
 }
 
 namespace Solribex.Maquina.Cadastro.DominioOperacao.Mensagens.ModuloSessoesDoDispositivo.Dados
+{
+    internal static class Marcador;
+}
+
+namespace Solribex.Maquina.Cadastro.DominioOperacao.Mensagens.ModuloSpreader.Areas
+{
+    internal static class Marcador;
+}
+
+namespace Solribex.Maquina.Cadastro.DominioOperacao.Mensagens.ModuloSpreader.Cobertura
+{
+    internal static class Marcador;
+}
+
+namespace Solribex.Maquina.Cadastro.DominioOperacao.Mensagens.ModuloSpreader.Geometria
+{
+    internal static class Marcador;
+}
+
+namespace Solribex.Maquina.Cadastro.DominioOperacao.Mensagens.ModuloSpreader.OperacaoSetPoint
+{
+    internal static class Marcador;
+}
+
+namespace Solribex.Maquina.Cadastro.DominioOperacao.Mensagens.ModuloSpreader.Polyline
+{
+    internal static class Marcador;
+}
+
+namespace Solribex.Maquina.Cadastro.DominioOperacao.Mensagens.ModuloSpreader.Produto
+{
+    internal static class Marcador;
+}
+
+namespace Solribex.Maquina.Cadastro.DominioOperacao.Mensagens.ModuloSpreader.SetStation
 {
     internal static class Marcador;
 }
@@ -59,7 +129,27 @@ namespace Solribex.Maquina.Controladores.Mensagens.DispositivosTrabalhandoPorApl
     internal static class Marcador;
 }
 
+namespace Solribex.Maquina.Controladores.Mensagens.ModuloBase.OperacaoMecanica.OperacoesTratorizada
+{
+    internal static class Marcador;
+}
+
 namespace Solribex.Maquina.Controladores.Mensagens.ModuloControladorFertil.Comandos.Teste
+{
+    internal static class Marcador;
+}
+
+namespace Solribex.Maquina.Controladores.Mensagens.ModuloGrade.Grade
+{
+    internal static class Marcador;
+}
+
+namespace Solribex.Maquina.Controladores.Mensagens.ModuloSpreader.Mapas
+{
+    internal static class Marcador;
+}
+
+namespace Solribex.Maquina.Controladores.Mensagens.ModuloSpreader.Operacao
 {
     internal static class Marcador;
 }
@@ -74,7 +164,42 @@ namespace Solribex.Maquina.Controladores.ModeloAplicacao.Plantador
     internal static class Marcador;
 }
 
+namespace Solribex.Maquina.Controladores.ModeloApresentacao.Comandos
+{
+    internal static class Marcador;
+}
+
 namespace Solribex.Maquina.Controladores.ModeloApresentacao.Navegacao
+{
+    internal static class Marcador;
+}
+
+namespace Solribex.Maquina.Controladores.ModeloApresentacao.Telas
+{
+    internal static class Marcador;
+}
+
+namespace Solribex.Maquina.Embarcado.Componentes.Mensagens.ModuloSensoresPosicao.SensoresPosicao
+{
+    internal static class Marcador;
+}
+
+namespace Solribex.Maquina.Embarcado.Componentes.Mensagens.ModuloSpreader.Hidraulica
+{
+    internal static class Marcador;
+}
+
+namespace Solribex.Maquina.Embarcado.Componentes.Mensagens.ModuloTaxa.Producoes.SensoresProducao
+{
+    internal static class Marcador;
+}
+
+namespace Solribex.Maquina.Embarcado.Componentes.Mensagens.ModuloTaxa.TaxaControle
+{
+    internal static class Marcador;
+}
+
+namespace Solribex.Maquina.Embarcado.Microcontroladores.Mensagens.ModuloDispositivos.Canais.Aplicacao.Hidraulica
 {
     internal static class Marcador;
 }
@@ -104,6 +229,11 @@ namespace Solribex.Maquina.Mensagens.ModuloOperacao.Operacoes.Eventos
     internal static class Marcador;
 }
 
+namespace Solribex.Mathematics.Helpers
+{
+    internal static class Marcador;
+}
+
 namespace Solribex.Mathematics.Model.Drawing.Paints
 {
     internal static class Marcador;
@@ -115,16 +245,6 @@ namespace Solribex.Presentation.View.UseCase.PresentationModels
 }
 
 namespace Solribex.Validate
-{
-    internal static class Marcador;
-}
-
-namespace Solribex.Maquina.Apresentacao.ModeloApresentacaoAplicativos.InicializacaoDados
-{
-    internal static class Marcador;
-}
-
-namespace Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloBase.TrabalhosPorAplicacao.Sensores
 {
     internal static class Marcador;
 }

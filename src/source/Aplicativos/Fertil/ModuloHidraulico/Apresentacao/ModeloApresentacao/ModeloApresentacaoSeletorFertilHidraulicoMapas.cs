@@ -35,7 +35,11 @@ using Solribex.Maquina.Embarcado.Componentes.Mensagens.ModuloSpreader.Hidraulica
 using Solribex.Maquina.Controladores.Mensagens.ModuloGrade.Grade;
 using Solribex.Maquina.Embarcado.Componentes.Mensagens.ModuloSensoresPosicao.SensoresPosicao;
 using Solribex.Presentation.View;
-using FertilApp.ModeloApresentacao.InicializacaoDados;
+using Solribex.Maquina.Mensagens.ModuloCapacidade.Dispositivos.Dados;
+using Solribex.Maquina.Mensagens.ModuloOperacao.SessoesDoDispositivo;
+using Solribex.Maquina.Controladores.Mensagens.DispositivosTrabalhandoPorAplicacao;
+using Solribex.Presentation.View.UseCase;
+using Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil.InicializacaoDados;
 using Solribex.Maquina.Embarcado.Componentes.Mensagens.ModuloBasico.SensoresPosicao.Dados;
 using Solribex.Maquina.Embarcado.Componentes.Mensagens.ModuloTaxa.Producoes.SensoresProducao;
 
@@ -47,8 +51,10 @@ namespace Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil.M
         private SessaoDoDispositivo sessaoDoDispositivo;
 
         public ModeloApresentacaoSeletorFertilHidraulicoMapas(Bus bus, MessageDialog messageDialog, System.Threading.SynchronizationContext synchronizatonContext, NavigationController navigationController,
+            MonitorDispositivos monitorDispositivos, Factory<PresenterBase<ModeloApresentacaoOperacaoFertilHidraulico, Void, Void>> fabricaApresentacaoOperacaoFertilHidraulico,
+            Factory<PresenterBase<Configuracao.ModeloApresentacaoTelaSelecaoInstalacaoOperacaoCalibracaoFertil, Void, Void>> fabricaModeloApresentacaoTesteCalibracaoHidraulico,
             Solribex.Maquina.Controladores.ModeloAplicacao.Fertil.ModeloAplicacaoControlador.ModeloAplicacaoControladorFertilMotorHidraulico fetilHidraulico, SelecaoTipoSensorPosicao selecaoTipoSensorPosicao)
-            : base(bus, messageDialog, synchronizatonContext, navigationController, fetilHidraulico)
+            : base(bus, messageDialog, synchronizatonContext, navigationController, monitorDispositivos, fabricaApresentacaoOperacaoFertilHidraulico, fabricaModeloApresentacaoTesteCalibracaoHidraulico, fetilHidraulico, selecaoTipoSensorPosicao)
         {
             this.selecaoTipoSensorPosicao = selecaoTipoSensorPosicao;
             this.sessaoDoDispositivo = new SessaoDoDispositivo();
