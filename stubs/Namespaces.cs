@@ -248,3 +248,8 @@ namespace Solribex.Validate
 {
     internal static class Marcador;
 }
+
+namespace Solribex.Maquina.Mensagens.MaestroControlador
+{
+    internal static class Marcador;
+}

@@ -22,3 +22,8 @@ namespace Solribex.Maquina.Controladores.ModeloAplicacao.Fertil.InicializacaoDad
 {
     internal static class Marcador;
 }
+
+namespace Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil.TelasGerais
+{
+    internal static class Marcador;
+}

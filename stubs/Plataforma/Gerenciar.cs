@@ -220,3 +220,18 @@ namespace Solribex.Maquina.Apresentacao.ModeloApresentacao.GerenciarGps
     public sealed class ModeloApresentacaoConfiguracaoInformacoesGps(NavigationController navigationController)
         : TelaPlataforma<Void, Void>(navigationController);
 }
+
+namespace Solribex.Maquina.Apresentacao.ModeloApresentacao.GerenciarEletronica
+{
+    public sealed class ModeloApresentacaoConfiguracoesGps(NavigationController navigationController) : TelaPlataforma<Void, Void>(navigationController);
+
+    public sealed class ModeloApresentacaoInformacoesGps(NavigationController navigationController) : TelaPlataforma<Void, Void>(navigationController);
+
+    public sealed class ModeloApresentacaoDeslocamentoLateral(NavigationController navigationController) : TelaPlataforma<Void, Void>(navigationController);
+}
+
+namespace Solribex.Maquina.Apresentacao.ModeloApresentacao.GerenciarControladores
+{
+    public sealed class ModeloApresentacaoConfiguracaoControlador(NavigationController navigationController)
+        : TelaPlataforma<IdentidadeTipoControlador, Void>(navigationController);
+}
