@@ -253,3 +253,8 @@ namespace Solribex.Maquina.Mensagens.MaestroControlador
 {
     internal static class Marcador;
 }
+
+namespace Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloCapacidade.Dispositivos
+{
+    internal static class Marcador;
+}

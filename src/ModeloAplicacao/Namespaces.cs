@@ -27,3 +27,8 @@ namespace Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil.T
 {
     internal static class Marcador;
 }
+
+namespace Solribex.Maquina.Controladores.Mensagens.Fertil.TelasGeraisConfiguracao
+{
+    internal static class Marcador;
+}

@@ -16,6 +16,8 @@ namespace Solribex.Mathematics.Model.Dimensions.Time
         public static readonly Second Zero = new(0);
 
         public static Second operator +(Second a, Second b) => new(a.Value + b.Value);
+
+        public static implicit operator Second(float valor) => new(valor);
     }
 }
 

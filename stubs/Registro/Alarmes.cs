@@ -12,17 +12,25 @@ namespace Solribex.Maquina.Mensagens.ModuloControlador.Alarmes.Dados
 namespace Solribex.Maquina.Mensagens.ModuloOperacao.ApontamentosAlarme.Dados
 {
     using Solribex.Maquina.Mensagens.ModuloControlador.Alarmes.Dados;
+    using Solribex.Maquina.Mensagens.ModuloOperacao.SessoesDeTrabalho.Dados;
 
     public sealed record IdentidadeApontamentoAlarme(IdentidadeAlarme IdentidadeAlarme, CoarseSolribexEpochDateTime DataHora);
 
-    public sealed record ApontamentoAlarme(IdentidadeApontamentoAlarme Identidade);
+    public sealed record ApontamentoAlarme(IdentidadeApontamentoAlarme Identidade, IdentidadeSessaoDeTrabalho IdentidadeSessaoDeTrabalho)
+    {
+        public IdentidadeSessaoDeTrabalho IdentidadeSessao => IdentidadeSessaoDeTrabalho;
+    }
 }
 
 namespace Solribex.Maquina.Mensagens.ModuloOperacao.ApontamentosAlarmeResumido.Dados
 {
     using Solribex.Maquina.Mensagens.ModuloOperacao.ApontamentosAlarme.Dados;
+    using Solribex.Maquina.Mensagens.ModuloOperacao.SessoesDeTrabalho.Dados;
 
-    public sealed record ApontamentoAlarmeResumido(IdentidadeApontamentoAlarme Identidade, int Quantidade);
+    public sealed record ApontamentoAlarmeResumido(IdentidadeApontamentoAlarme Identidade, int Quantidade, IdentidadeSessaoDeTrabalho IdentidadeSessaoDeTrabalho)
+    {
+        public IdentidadeSessaoDeTrabalho IdentidadeSessao => IdentidadeSessaoDeTrabalho;
+    }
 }
 
 namespace Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloFertil.Sensores
@@ -46,6 +54,30 @@ namespace Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloFertil.In
 
     public sealed class IndicadoresFertil
     {
+        public IndicadoresFertil()
+        {
+        }
+
+        public IndicadoresFertil(IReadOnlyDictionary<string, float> listaIndicadores)
+        {
+            foreach (var propriedade in GetType().GetProperties())
+                if (listaIndicadores.TryGetValue(propriedade.Name, out var valor))
+                    propriedade.SetValue(this, propriedade.PropertyType == typeof(Second?) ? (object)new Second(valor) : valor);
+        }
+
+        public Dictionary<string, float> ParaLista() => GetType().GetProperties().Where(p => p.GetValue(this) is not null)
+            .ToDictionary(p => p.Name, p => p.GetValue(this) is Second segundos ? segundos.Value : (float)p.GetValue(this)!);
+
+        public float? VelocidadeMinima { get; set; }
+        public float? VelocidadeMaxima { get; set; }
+        public float? VelocidadeMedia { get; set; }
+        public float? QuantidadeProduto1Total { get; set; }
+        public float? QuantidadeProduto2Total { get; set; }
+        public float? QuantidadeProduto3Total { get; set; }
+        public float? MotorOcioso { get; set; }
+        public float? AreaTrabalhada { get; set; }
+        public float? AreaPecorrida { get; set; }
+        public float? DistanciaTrabalhada { get; set; }
         public float? QuantidadeProduto1 { get; set; }
         public float? QuantidadeProduto2 { get; set; }
         public float? QuantidadeProduto3 { get; set; }

@@ -37,6 +37,7 @@ public sealed partial class ServicoRegistro
             versao is null ? AvisosVersao.VersaoNaoCadastrada : new Result<Versao, AvisosVersao>(versao, AvisosVersao.Nenhum));
         RegistrarDispositivosAplicativo(bus);
         RegistrarInformacoesTrabalho(bus);
+        RegistrarSessoesDeTrabalho(bus);
         bus.RegisterHandler<ObterSessaoDoDispositivo, Result<SessaoDoDispositivo, AvisosSessaoDoDispositivo>>(ObterSessao);
         bus.RegisterHandler<AlterarComandoSessaoDoDispositivo, AvisosSessaoDoDispositivo>(AlterarComando);
         bus.RegisterHandler<ObterTrabalho, Result<Trabalho, AvisosTrabalho>>(m =>

@@ -22,6 +22,9 @@ using Solribex.Maquina.Mensagens.ModuloControlador.DispositivosControlando.Dados
 using Solribex.Maquina.Mensagens.ModuloControlador.TiposControlador.Dados;
 using Solribex.Maquina.Mensagens.ModuloOperacao.ApontamentosAlarme.Dados;
 using Solribex.Maquina.Mensagens.ModuloOperacao.ApontamentosAlarmeResumido.Dados;
+using Solribex.Maquina.Mensagens.ModuloOperacao.ApontamentosAlarme;
+using Solribex.Maquina.Mensagens.ModuloOperacao.ApontamentosAlarmeResumido;
+using Solribex.Maquina.Mensagens.ModuloOperacao.SessoesDeTrabalho;
 using Solribex.Maquina.Mensagens.ModuloOperacao.SessoesDeTrabalho.Dados;
 using Solribex.Presentation.View;
 
@@ -32,8 +35,10 @@ public sealed class StatusControladorFertil
     public bool Status { get; set; }
 }
 
-public sealed class SessaoDeTrabalhoFertil(IdentidadeTrabalhoPorAplicacao identidadeTrabalhoPorAplicacaoApontado, List<SessaoDeTrabalhoSecao> secoes)
+public sealed class SessaoDeTrabalhoFertil(IdentidadeSessaoDeTrabalho identidade, IdentidadeTrabalhoPorAplicacao identidadeTrabalhoPorAplicacaoApontado,
+    List<SessaoDeTrabalhoSecao> secoes)
 {
+    public IdentidadeSessaoDeTrabalho Identidade => identidade;
     public IdentidadeTrabalhoPorAplicacao IdentidadeTrabalhoPorAplicacaoApontado => identidadeTrabalhoPorAplicacaoApontado;
     public List<SessaoDeTrabalhoSecao> Secoes => secoes;
 }
@@ -145,7 +150,8 @@ public abstract class ModeloAplicacaoControladorFertil : Controladores.ModeloApl
             dispositivo, identidadeTrabalhoPorAplicacao).WithSync();
         if (!trabalhoPorAplicacao.HasValue)
             return;
-        var sessaoDeTrabalho = new SessaoDeTrabalhoFertil(identidadeTrabalhoPorAplicacao,
+        var sessaoDeTrabalho = new SessaoDeTrabalhoFertil(new IdentidadeSessaoDeTrabalho(new IdentidadeDispositivoAplicando(dispositivo), DateTime.Now.Ticks),
+            identidadeTrabalhoPorAplicacao,
             [.. dispositivoControlando.Secoes.Select(secao => new SessaoDeTrabalhoSecao(secao.Largura))]);
         var controlador = new ControladorFertil(Identidade, new ConfiguracaoControladorFertil(sessaoDeTrabalho));
         SecoesLigadas = [.. sessaoDeTrabalho.Secoes.Select(_ => true)];
@@ -165,6 +171,9 @@ public abstract class ModeloAplicacaoControladorFertil : Controladores.ModeloApl
         if (Controlador is not { } controlador)
             return;
         Controlador = null;
+        var sessaoDeTrabalho = controlador.ConfiguracaoControlador.SessaoDeTrabalho;
+        await bus.Send(new CadastrarSessaoDeTrabalho(SessaoDoDispositivo.Identidade.IdentidadeDispositivo, sessaoDeTrabalho.IdentidadeTrabalhoPorAplicacaoApontado,
+            new SessaoDeTrabalho(sessaoDeTrabalho.Identidade, new ColecaoValorIndicador(Indicadores.ParaLista())))).WithSync();
         await bus.Send(new FinalizarTrabalhoControlador(SessaoDoDispositivo.Identidade.IdentidadeDispositivo, controlador.Identidade)).WithSync();
     }
 
@@ -261,19 +270,24 @@ public abstract class ModeloAplicacaoControladorFertil : Controladores.ModeloApl
         else
             Indicadores.TempoImprodutivo = (Indicadores.TempoImprodutivo ?? Second.Zero) + new Second(0.5f);
         OnPropertyChanged(nameof(Indicadores));
-        VerificarNivelDoTanque();
+        await VerificarNivelDoTanque(controlador.ConfiguracaoControlador.SessaoDeTrabalho).WithSync();
     }
 
-    private void VerificarNivelDoTanque()
+    private async Task VerificarNivelDoTanque(SessaoDeTrabalhoFertil sessaoDeTrabalho)
     {
         if (alarmeNivelAtivo || Indicadores.QuantidadeProduto1 is not { } quantidade || Parametros.CapacidadeDoTanqueP1 is not > 0 ||
             Parametros.NivelDoAlarme is not { } nivel || quantidade > Parametros.CapacidadeDoTanqueP1.Value * nivel / 100)
             return;
         alarmeNivelAtivo = true;
         var identidade = new IdentidadeApontamentoAlarme(new IdentidadeAlarme("NivelBaixoDoTanque"), CoarseSolribexEpochDateTime.FromDateTime(DateTime.Now));
-        ListaApontamentoAlarmes.Add(new ApontamentoAlarme(identidade));
-        ListaApontamentoAlarmesResumido.Add(new ApontamentoAlarmeResumido(identidade, ListaApontamentoAlarmes.Count));
+        var apontamento = new ApontamentoAlarme(identidade, sessaoDeTrabalho.Identidade);
+        var resumido = new ApontamentoAlarmeResumido(identidade, ListaApontamentoAlarmes.Count + 1, sessaoDeTrabalho.Identidade);
+        ListaApontamentoAlarmes.Add(apontamento);
+        ListaApontamentoAlarmesResumido.Add(resumido);
         ListBibliotecaAlarme.Add(new BibliotecaAlarme(identidade.IdentidadeAlarme.Nome, identidade.DataHora.ToDateTime()));
+        var dispositivo = SessaoDoDispositivo.Identidade.IdentidadeDispositivo;
+        await bus.Send(new CadastrarApontamentoAlarme<SensoresFertil>(dispositivo, sessaoDeTrabalho.IdentidadeTrabalhoPorAplicacaoApontado, apontamento)).WithSync();
+        await bus.Send(new CadastrarApontamentoAlarmeResumido<SensoresFertil>(dispositivo, sessaoDeTrabalho.IdentidadeTrabalhoPorAplicacaoApontado, resumido)).WithSync();
     }
 }
 
