@@ -65,8 +65,8 @@ namespace Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloFertil.In
                     propriedade.SetValue(this, propriedade.PropertyType == typeof(Second?) ? (object)new Second(valor) : valor);
         }
 
-        public Dictionary<string, float> ParaLista() => GetType().GetProperties().Where(p => p.GetValue(this) is not null)
-            .ToDictionary(p => p.Name, p => p.GetValue(this) is Second segundos ? segundos.Value : (float)p.GetValue(this)!);
+        public Dictionary<string, float> ParaLista() => GetType().GetProperties().Select(p => (p.Name, Valor: p.GetValue(this)))
+            .Where(p => p.Valor is not null).ToDictionary(p => p.Name, p => p.Valor is Second segundos ? segundos.Value : (float)p.Valor!);
 
         public float? VelocidadeMinima { get; set; }
         public float? VelocidadeMaxima { get; set; }
