@@ -17,10 +17,10 @@ namespace Fertil.Example;
 
 public sealed class Composicao
 {
-    public Composicao(string porta, MessageDialog dialogo, string? portaDaEletronica = null)
+    public Composicao(string porta, MessageDialog dialogo, string portaDaEletronica = "/dev/ttyFertil0")
     {
         Registro = new ServicoRegistro(Bus, new NumeroSerieDoDispositivo("SLX-FERTIL-0001"), new Versao("2026-12-10"));
-        Eletronica = new Eletronica(Bus, portaDaEletronica ?? porta);
+        Eletronica = new Eletronica(Bus, portaDaEletronica);
         _ = new RenderizadorMapa(Bus);
         Registro.AbrirSessaoDoDispositivo(new Operador(new IdentidadeOperador(1), "Operador"), new Veiculo(new IdentidadeVeiculo(1), "Trator"),
             new Cliente(new IdentidadeCliente(1), "Cliente"));

@@ -85,12 +85,17 @@ public sealed class Terminal(Container container, NavigationController navegacao
                 contexto.Post(_ => comando.Execute(null), null);
                 break;
             case "set" when topo is not null && partes.Length > 2:
-                var propriedade = topo.GetType().GetProperty(partes[1]) ?? throw new ArgumentException($"sem propriedade {partes[1]}");
+                var caminho = partes[1].Split('.');
+                object alvo = topo;
+                foreach (var nome in caminho[..^1])
+                    alvo = alvo.GetType().GetProperty(nome)?.GetValue(alvo) ?? throw new ArgumentException($"sem propriedade {nome}");
+                var propriedade = alvo.GetType().GetProperty(caminho[^1]) ?? throw new ArgumentException($"sem propriedade {partes[1]}");
                 var tipo = Nullable.GetUnderlyingType(propriedade.PropertyType) ?? propriedade.PropertyType;
                 object valor = tipo.IsEnum ? Enum.Parse(tipo, partes[2])
                     : typeof(IConvertible).IsAssignableFrom(tipo) ? Convert.ChangeType(partes[2], tipo, System.Globalization.CultureInfo.InvariantCulture)
+                    : tipo.GetConstructor([typeof(float)]) is { } construtor ? construtor.Invoke([float.Parse(partes[2], System.Globalization.CultureInfo.InvariantCulture)])
                     : Activator.CreateInstance(tipo, partes[2])!;
-                contexto.Post(_ => propriedade.SetValue(topo, valor), null);
+                contexto.Post(_ => propriedade.SetValue(alvo, valor), null);
                 break;
             case "call" when topo is not null && partes.Length > 1:
                 var metodo = topo.GetType().GetMethod(partes[1], Type.EmptyTypes) ?? throw new ArgumentException($"sem método {partes[1]}");

@@ -17,8 +17,6 @@ namespace Solribex.Maquina.Mensagens.ModuloCapacidade.Dispositivos.Dados
 namespace Solribex.Maquina.Mensagens.ModuloOperacao.SessoesDoDispositivo
 {
     using Solribex.Maquina.Mensagens.ModuloCapacidade.Dispositivos.Dados;
-    using Solribex.Maquina.Mensagens.ModuloOperacao.SessoesDoDispositivo;
-using Solribex.Maquina.Mensagens.ModuloOperacao.SessoesDoDispositivo.Dados;
 
     public sealed record ConectarRedeEletronica(IdentidadeDispositivo Solicitante, RedeDispositivo Rede, string Porta, uint Baudrate, bool Reconectar)
         : Message<AvisosSessaoDoDispositivo>;

@@ -143,16 +143,14 @@ namespace Solribex.Presentation.View
 
     public enum MessageDialogResult
     {
-        None,
         Ok,
-        OK,
+        OK = Ok,
         Cancel,
-        Canceled,
+        Canceled = Cancel,
         Close,
         Yes,
         No,
-        Positive,
-        Negative
+        Negative = No
     }
 
     public abstract class MessageDialog

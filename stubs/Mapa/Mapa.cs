@@ -1,4 +1,4 @@
-// Stand-in for the terminal's 3D map renderer (a renderer: plain stand-in that keeps the maps, layers and shapes it is given).
+// Stand-in for the terminal's 3D map renderer (a renderer: plain stand-in that keeps map identities and click callbacks).
 using System.Numerics;
 using Solribex.Framework.Aplicacao.Messaging;
 using Solribex.Mathematics.Model.Drawing;

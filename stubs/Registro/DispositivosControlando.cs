@@ -32,6 +32,8 @@ namespace Solribex.Maquina.Mensagens.ModuloControlador.DispositivosControlando
 
     public sealed record CadastrarOuAlterarDispositivoControlando(IdentidadeDispositivo Solicitante, IdentidadeDispositivoControlando Identidade, object DispositivoControlando)
         : Message<AvisosDispositivoControlando>;
+
+    public sealed record DispositivoControlandoAlterado(IdentidadeDispositivoControlando Identidade, object DispositivoControlando);
 }
 
 namespace Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloFertil.TiposAplicacao
@@ -152,7 +154,7 @@ namespace Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloFertil.Di
                 return consulta;
             var dispositivo = new DispositivoControlando<ParametroTipoAplicacaoFertil>(Identidade(identidadeDispositivo, tipo),
                 [.. larguras.Select((largura, i) => new Secao(largura, new ComponenteTeorico(new IdentidadeComponente(i + 1))))],
-                new ParametroTipoAplicacaoFertil { Dose1 = 0, Dose2 = 0, Dose3 = 0 });
+                new ParametroTipoAplicacaoFertil { Dose1 = 0, Dose2 = 0, Dose3 = 0, RpmLimiteMinimoP1 = 0, RpmLimiteMaximoP1 = 0 });
             var avisos = await Alterar(bus, solicitante, dispositivo).ConfigureAwait(false);
             if (avisos != AvisosDispositivoControlando.Nenhum)
                 return avisos;

@@ -1,4 +1,4 @@
-// Stand-in for the terminal registry server: device apps, stored and announced when they change.
+// Stand-in for the terminal registry server: device apps and controlling devices, stored and announced when they change.
 using Solribex.Dominio.Mensagens.ModuloCapacidade.Dados;
 using Solribex.Framework.Aplicacao.Messaging;
 using Solribex.Maquina.Mensagens.ModuloCapacidade.DispositivosAplicativo;
@@ -30,10 +30,11 @@ public sealed partial class ServicoRegistro
         });
         bus.RegisterHandler<ObterDispositivoControlando, Result<object, AvisosDispositivoControlando>>(m =>
             Obter(dispositivosControlando, m.Identidade, AvisosDispositivoControlando.DispositivoControlandoNaoEncontrado));
-        bus.RegisterHandler<CadastrarOuAlterarDispositivoControlando, AvisosDispositivoControlando>(m =>
+        bus.RegisterHandler<CadastrarOuAlterarDispositivoControlando, AvisosDispositivoControlando>(async (m, token) =>
         {
             lock (dispositivosControlando)
                 dispositivosControlando[m.Identidade] = m.DispositivoControlando;
+            await bus.Publish(new DispositivoControlandoAlterado(m.Identidade, m.DispositivoControlando), token);
             return AvisosDispositivoControlando.Nenhum;
         });
         bus.RegisterHandler<ObterOuCadastrarDispositivoAplicando, Result<DispositivoAplicandoFertil, AvisosDispositivoAplicando>>(m =>

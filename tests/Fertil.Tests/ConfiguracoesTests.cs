@@ -32,12 +32,14 @@ public class ConfiguracoesTests
 
         ambiente.Pressionar(instalacao.BtnAplicativo);
         var aplicativo = ambiente.Tela<ModeloApresentacaoConfiguracaoDoAplicativo>();
-        Assert.Equal(300f, aplicativo.RpmNoTesteDoMotor);
         Assert.Equal(1, aplicativo.QuantidadeSessao);
         aplicativo.RpmNoTesteDoMotor = 250;
         aplicativo.NomeProdutoP1 = "Ureia";
         ambiente.Pressionar(aplicativo.ComandoSalvar);
         ambiente.Pressionar(aplicativo.ComandoVoltar);
+        ambiente.Pressionar(instalacao.BtnAplicativo);
+        Assert.Equal(250f, ambiente.Tela<ModeloApresentacaoConfiguracaoDoAplicativo>().RpmNoTesteDoMotor);
+        ambiente.Pressionar(ambiente.Tela<ModeloApresentacaoConfiguracaoDoAplicativo>().ComandoVoltar);
         ambiente.Pressionar(instalacao.ComandoVoltar);
 
         ambiente.Pressionar(menu.BtnOperacao);

@@ -3,6 +3,7 @@ using NetTopologySuite.Geometries;
 using NetTopologySuite.IO.Esri;
 using Solribex.Mathematics.Model.GeoMapping;
 using Solribex.Maquina.Controladores.Mensagens.Fertil;
+using Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil.Configuracao.Instalacao.Instalacao;
 using Solribex.Maquina.Controladores.ModeloAplicacao.Fertil.Utils;
 using Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil.ModuloEletricoAplicativo;
 
@@ -36,6 +37,43 @@ public class EletricoTests
         Assert.Equal(300, comando.DoseProduto1);
         ambiente.Pressionar(doses.ComandoDoseUm);
         Assert.Equal(100, comando.DoseProduto1);
+    }
+
+    [Fact]
+    public void SalvarOutraQuantidadeDeSecoesReiniciaOControlador()
+    {
+        var ambiente = new Ambiente();
+        ambiente.IniciarTrabalho(2);
+        var operacao = ambiente.Tela<ModeloApresentacaoSeletorFertilEletricoMapas>();
+        var modelo = operacao.ModeloAplicacaoControladorFertilMotorEletrico;
+        var anterior = modelo.Controlador;
+
+        var configuracao = ambiente.Abrir<ModeloApresentacaoConfiguracaoDoAplicativoEletrico>();
+        configuracao.QuantidadeSessao = 3;
+        ambiente.Pressionar(configuracao.ComandoSalvar);
+        ambiente.AguardarAte(() => modelo.Controlador is { } controlador && controlador != anterior);
+        Assert.NotNull(operacao.MonitorDispositivos.MonitorDispositivosTrabalhando.Selecionado);
+        Assert.Empty(ambiente.Dialogo.Mensagens);
+    }
+
+    [Fact]
+    public void QuantidadeDeProdutoConfiguraOTanqueEletricoEAbastece()
+    {
+        var ambiente = new Ambiente();
+        ambiente.IniciarTrabalho(2);
+        var modelo = ambiente.Tela<ModeloApresentacaoSeletorFertilEletricoMapas>().ModeloAplicacaoControladorFertilMotorEletrico;
+        var quantidade = ambiente.Abrir<ModeloApresentacaoQuantidadeDeProdutoEletrico>();
+        ambiente.Pressionar(quantidade.ComandoConfigurar);
+        var tanque = ambiente.Tela<ModeloApresentacaoConfiguracaoDoReservatorio>();
+        tanque.CapacidadeDoTanque = 100;
+        ambiente.Pressionar(tanque.ComandoSalvar);
+        ambiente.Pressionar(tanque.ComandoVoltar);
+
+        quantidade.Abastecer = 80;
+        ambiente.Pressionar(quantidade.ComandoAbastecer);
+        Assert.Equal(80f, modelo.Indicadores.QuantidadeProduto1);
+        ambiente.Pressionar(quantidade.ComandoConfigurar);
+        Assert.Equal(100f, ambiente.Tela<ModeloApresentacaoConfiguracaoDoReservatorio>().CapacidadeDoTanque);
     }
 
     [Fact]

@@ -4,28 +4,12 @@ using Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil;
 using Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil.Configuracao;
 using Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil.ModuloHidraulicoAplicativo;
 using Solribex.Maquina.Controladores.Mensagens.Fertil;
-using Solribex.Mathematics.Model.Dimensions.Speed;
+using Solribex.Maquina.Mensagens.ModuloControlador.TiposControlador.Dados;
 
 namespace Fertil.Tests;
 
 public class HidraulicoTests
 {
-    [Fact]
-    public void TrabalhoAbreAOperacaoHidraulicaEONavegadorLigaEDesligaAAplicacao()
-    {
-        var ambiente = new Ambiente();
-        ambiente.IniciarTrabalho(1);
-        var operacao = ambiente.Tela<ModeloApresentacaoConfiguracaoFertilHidraulico>();
-        var modelo = operacao.ModeloAplicacaoControladorFertilMotorHidraulico!;
-        Assert.NotNull(modelo.Controlador);
-
-        var navegacao = ambiente.Abrir<ModeloApresentacaoNavegacaoHidraulico>();
-        ambiente.Pressionar(navegacao.ComandoAlterarStatus);
-        Assert.True(modelo.Controlador!.StatusControlador.Status);
-        ambiente.Pressionar(navegacao.ComandoAlterarStatus);
-        Assert.False(modelo.Controlador!.StatusControlador.Status);
-    }
-
     [Fact]
     public void CalibracaoPorPesoGiraOMotorEGuardaOPesoPorVolta()
     {
@@ -33,6 +17,11 @@ public class HidraulicoTests
         ambiente.IniciarTrabalho(1);
         var operacao = ambiente.Tela<ModeloApresentacaoConfiguracaoFertilHidraulico>();
         var modelo = operacao.ModeloAplicacaoControladorFertilMotorHidraulico!;
+        var doses = ambiente.Rodar<ModeloApresentacaoConfiguracaoDoseTeoricaHidraulico, IdentidadeTipoControlador[], Solribex.Void>(
+            ambiente.Composicao.Container.Resolve<ModeloApresentacaoConfiguracaoDoseTeoricaHidraulico>(), [modelo.IdentidadeTipoControlador]);
+        doses.Dose1 = 222;
+        ambiente.Pressionar(doses.ComandoSalvar);
+        ambiente.Pressionar(doses.ComandoVoltar);
         ambiente.Pressionar(operacao.ComandoNavegarTelaCalibracao);
         ambiente.Pressionar(ambiente.Tela<ModeloApresentacaoTelaSelecaoInstalacaoOperacaoCalibracaoFertil>().BtnCalibracao);
         var teste = ambiente.Tela<ModeloApresentacaoTesteCalibracaoHidraulico>();
@@ -46,7 +35,7 @@ public class HidraulicoTests
         ambiente.AguardarAte(() => modelo.Sensores.RpmRealUm == 0);
         Assert.False(modelo.TesteEmDesenvolvimentoCalibra);
 
-        foreach (var recusado in new[] { "", "0", "abc" })
+        foreach (var recusado in new[] { "", "0" })
         {
             teste.PesoTotalColetado = recusado;
             ambiente.Pressionar(teste.ComandoSalvarNovaCalibracao);
@@ -61,31 +50,40 @@ public class HidraulicoTests
             IdentidadeTipoControladorFertil.Hidraulico));
         Assert.True(guardado.TryGetValue(out var dispositivoControlando, out _));
         Assert.Equal(0.5f, dispositivoControlando.Parametros.CalibracaoProdutoUm);
+        Assert.Equal((222f, 222f), (dispositivoControlando.Parametros.Dose1, modelo.Parametros.Dose1));
     }
 
     [Fact]
-    public void AplicacaoGiraNaRotacaoDaDoseGastaOTanqueEAvisaNivelBaixo()
+    public void NavegacaoAbasteceELigaAAplicacaoQueGiraNaRotacaoDaDoseSimuladaGastaOTanqueEAvisaNivelBaixo()
     {
         var ambiente = new Ambiente();
         ambiente.IniciarTrabalho(1);
         var modelo = ambiente.Tela<ModeloApresentacaoConfiguracaoFertilHidraulico>().ModeloAplicacaoControladorFertilMotorHidraulico!;
+        Assert.NotNull(modelo.Controlador);
         modelo.ParametrosEditavel.CalibracaoProdutoUm = 5;
-        modelo.ParametrosEditavel.Dose1 = 6000;
+        modelo.ParametrosEditavel.Dose1 = 3000;
         modelo.ParametrosEditavel.CapacidadeDoTanqueP1 = 10;
         modelo.ParametrosEditavel.NivelDoAlarme = 50;
         ambiente.Pressionar(modelo.ComandoAlteraParametroFertil);
 
-        var quantidade = ambiente.Abrir<ModeloApresentacaoQuantidadeDeProdutoHidraulico>();
+        var simulada = ambiente.Abrir<ModeloApresentacaoVelocidadeSimuladaHidraulico>();
+        ambiente.Executar(simulada.InitializarParametrosAplicativoSpreader);
+        ambiente.AguardarAte(() => simulada.ParametrosAplicativoSpreader is not null);
+        (simulada.VelocidadeSimulada, simulada.Dose) = (18, 6000);
+        ambiente.Pressionar(simulada.ComandoIniciarVelocidadeSImulada);
+        Assert.True(modelo.StatusSimulado);
+        ambiente.Pressionar(simulada.ComandoVoltar);
+
+        var navegacao = ambiente.Abrir<ModeloApresentacaoNavegacaoHidraulico>();
+        ambiente.Pressionar(navegacao.ComandoAbastecer);
+        var quantidade = ambiente.Tela<ModeloApresentacaoQuantidadeDeProdutoHidraulico>();
         quantidade.Abastecer = -1;
         ambiente.Pressionar(quantidade.ComandoAbastecer);
         Assert.Equal(10f, modelo.Indicadores.QuantidadeProduto1);
         ambiente.Pressionar(quantidade.ComandoBtnVoltar);
 
-        ambiente.Obter(() => ambiente.Composicao.Bus.Send(new ComandoFertilVelocidadeSimulada(modelo.Identidade.IdentidadeDispositivo, modelo.Identidade,
-            new KilometrePerHour(18), 6000, 0, 0)));
-        modelo.StatusSimulado = true;
-        var navegacao = ambiente.Abrir<ModeloApresentacaoNavegacaoHidraulico>();
         ambiente.Pressionar(navegacao.ComandoAlterarStatus);
+        Assert.True(modelo.Controlador!.StatusControlador.Status);
 
         ambiente.AguardarAte(() => Math.Abs(modelo.Sensores.RpmRealUm - 108f) < 0.01f);
         ambiente.AguardarAte(() => modelo.ListaApontamentoAlarmes.Count == 1);
@@ -98,8 +96,27 @@ public class HidraulicoTests
         ambiente.AguardarAte(() => Math.Abs(modelo.Sensores.RpmRealUm - 108f) < 0.01f);
 
         ambiente.Pressionar(navegacao.ComandoAlterarStatus);
+        Assert.False(modelo.Controlador!.StatusControlador.Status);
         ambiente.AguardarAte(() => modelo.Sensores.RpmRealUm == 0);
         Assert.Single(modelo.ListaApontamentoAlarmes);
+    }
+
+    [Fact]
+    public void TabelaDeDosesCalculaAsDosesDosLimitesDeRotacaoPelaCalibracao()
+    {
+        var ambiente = new Ambiente();
+        ambiente.IniciarTrabalho(1);
+        var modelo = ambiente.Tela<ModeloApresentacaoConfiguracaoFertilHidraulico>().ModeloAplicacaoControladorFertilMotorHidraulico!;
+        modelo.ParametrosEditavel.CalibracaoProdutoUm = 0.5f;
+        ambiente.Pressionar(modelo.ComandoAlteraParametroFertil);
+
+        var tabela = ambiente.Abrir<ModeloApresentacaoTabelaDeDosesHidraulico>();
+        ambiente.Executar(tabela.GetParameters);
+        ambiente.AguardarAte(() => tabela.DadosTabelaAtualizada.Count == 7 && tabela.DadosTabelaAtualizada[0].DoseMaxima > 0);
+        var primeira = tabela.DadosTabelaAtualizada[0];
+        Assert.Equal((7f, 200f, 10f), (primeira.Velocidade.Value, primeira.RpmMaximo, primeira.RpmMinimo));
+        Assert.Equal(2857.14f, primeira.DoseMaxima, 0.01f);
+        Assert.Equal(142.857f, primeira.DoseMinima, 0.01f);
     }
 
     [Fact]

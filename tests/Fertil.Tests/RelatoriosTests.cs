@@ -59,7 +59,7 @@ public class RelatoriosTests
     }
 
     [Fact]
-    public void RelatorioSomaAsSessoesDeTrabalhoGuardadasAoFinalizarEDaAsPorcentagensDeTempo()
+    public void RelatorioSomaCadaSessaoDeTrabalhoGuardadaAoFinalizarEDaAsPorcentagensDeTempo()
     {
         var ambiente = new Ambiente();
         ambiente.IniciarTrabalho(1);
@@ -67,21 +67,27 @@ public class RelatoriosTests
         var modelo = ambiente.Tela<ModeloApresentacaoConfiguracaoFertilHidraulico>().ModeloAplicacaoControladorFertilMotorHidraulico!;
         ambiente.AguardarAte(() => modelo.Indicadores.TempoImprodutivo?.Value >= 1);
         ambiente.Pressionar(modelo.ComandoFinalizar);
+        ambiente.Pressionar(modelo.ComandoInicializar);
+        ambiente.AguardarAte(() => modelo.Indicadores.TempoImprodutivo?.Value >= 1);
+        ambiente.Pressionar(modelo.ComandoFinalizar);
         var trabalho = TrabalhoDaSessao(ambiente);
         var trabalhoPorAplicacao = new IdentidadeTrabalhoPorAplicacao(trabalho, FabricaIdentidadeTipoAplicacao.Fertil);
         var sessoes = ambiente.Obter(() => composicao.Bus.Send(new ObterTodasSessoesDeTrabalhoPorTrabalhoPorAplicacao(composicao.Registro.IdentidadeDispositivo,
             trabalhoPorAplicacao, 0, 10, false))).Value.Itens;
-        var parado = Assert.Single(sessoes).ColecaoValorIndicador.ListaIndicadores["TempoImprodutivo"];
+        var paradas = sessoes.Select(sessao => sessao.ColecaoValorIndicador.ListaIndicadores["TempoImprodutivo"]).ToArray();
+        Assert.Equal(2, paradas.Length);
+        Assert.All(paradas, parada => Assert.InRange(parada, 1f, 1.5f));
+        var parado = paradas.Sum();
         ambiente.Obter(() => composicao.Bus.Send(new CadastrarSessaoDeTrabalho(composicao.Registro.IdentidadeDispositivo, trabalhoPorAplicacao,
             new SessaoDeTrabalho(new IdentidadeSessaoDeTrabalho(), new ColecaoValorIndicador(new Dictionary<string, float>
             {
                 ["TempoProdutivo"] = 3 * parado,
-                ["Rendimento"] = 8
+                ["Rendimento"] = 9
             })))));
 
         var relatorio = ambiente.Rodar<ModeloApresentacaoRelatorio, IdentidadeTrabalho, Void>(
             new(composicao.Bus, ambiente.Dialogo, composicao.Navegacao, composicao.Contexto), trabalho);
-        Assert.Equal(4f, relatorio.Indicadores.Rendimento);
+        Assert.Equal(3f, relatorio.Indicadores.Rendimento);
         Assert.Equal((3 * parado, parado), (relatorio.Indicadores.TempoProdutivo!.Value.Value, relatorio.Indicadores.TempoImprodutivo!.Value.Value));
         Assert.Equal(("75.00%", "25.00%", "0.00%"), (relatorio.TrabalhadoPorcentagem, relatorio.ParadoPorcentagem, relatorio.EmTransladoPorcentagem));
     }

@@ -4,6 +4,7 @@ using Solribex.Framework.Aplicacao.Messaging;
 using Solribex.Mathematics.Model.Dimensions.Length;
 using Solribex.Mathematics.Model.Dimensions.Time;
 using Solribex.Mathematics.Model.TimeDate;
+using Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloBase.DispositivosControlando;
 using Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloBase.TiposAplicacao;
 using Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloBase.TrabalhosPorAplicacao;
 using Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloFertil.Alarmes;
@@ -18,6 +19,7 @@ using Solribex.Maquina.Controladores.ModeloAplicacao.Fertil.Utils;
 using Solribex.Maquina.Embarcado.Componentes.Mensagens;
 using Solribex.Maquina.Mensagens.ModuloCapacidade.TrabalhosPorAplicacao.Dados;
 using Solribex.Maquina.Mensagens.ModuloControlador.Alarmes.Dados;
+using Solribex.Maquina.Mensagens.ModuloControlador.DispositivosControlando;
 using Solribex.Maquina.Mensagens.ModuloControlador.DispositivosControlando.Dados;
 using Solribex.Maquina.Mensagens.ModuloControlador.TiposControlador.Dados;
 using Solribex.Maquina.Mensagens.ModuloOperacao.ApontamentosAlarme.Dados;
@@ -87,6 +89,15 @@ public abstract class ModeloAplicacaoControladorFertil : Controladores.ModeloApl
                 Indicadores.QuantidadeProduto3 = comando.Quantidade;
             OnPropertyChanged(nameof(Indicadores));
         };
+        bus.RegisterEventHandler<DispositivoControlandoAlterado>((evento, _) =>
+        {
+            if (evento.Identidade == Identidade && evento.DispositivoControlando is DispositivoControlando<ParametroTipoAplicacaoFertil> dispositivoControlando)
+            {
+                Parametros = dispositivoControlando.Parametros.Clone();
+                ParametrosEditavel = dispositivoControlando.Parametros.Clone();
+            }
+            return Task.CompletedTask;
+        });
     }
 
     public IdentidadeTipoControlador IdentidadeTipoControlador { get; }
@@ -159,6 +170,12 @@ public abstract class ModeloAplicacaoControladorFertil : Controladores.ModeloApl
             return;
         Controlador = controlador;
         voltasMedidas = 0;
+        Indicadores.TempoProdutivo = Indicadores.TempoImprodutivo = Second.Zero;
+        _ = AcompanharEletronica(controlador);
+    }
+
+    private async Task AcompanharEletronica(ControladorFertil controlador)
+    {
         while (Controlador == controlador)
         {
             await Task.Delay(500).WithSync();
@@ -208,7 +225,6 @@ public abstract class ModeloAplicacaoControladorFertil : Controladores.ModeloApl
             return;
         dispositivoControlando.Parametros = ParametrosEditavel.Clone();
         await RepositorioDispositivoControlandoFertil.Alterar(bus, dispositivo, dispositivoControlando).WithSync();
-        Parametros = ParametrosEditavel.Clone();
         await AtualizarMotor();
     }
 
@@ -246,7 +262,7 @@ public abstract class ModeloAplicacaoControladorFertil : Controladores.ModeloApl
             return;
         var simulada = servicoComandoFertil.VelocidadeSimulada;
         var velocidade = StatusSimulado && simulada is not null ? simulada.VelocidadeSimulada.Value : 0;
-        var dose = ((ComandoFertil)ComandoAtual).DoseProduto1;
+        var dose = StatusSimulado && simulada is { Dose1: > 0 } ? simulada.Dose1 : ((ComandoFertil)ComandoAtual).DoseProduto1;
         var rpm = Controlador.StatusControlador.Status ? RpmParaDose(dose, velocidade) : 0;
         await bus.Send(new AcionarMotor(SessaoDoDispositivo.Identidade.IdentidadeDispositivo, 0, rpm, null, null)).WithSync();
     }

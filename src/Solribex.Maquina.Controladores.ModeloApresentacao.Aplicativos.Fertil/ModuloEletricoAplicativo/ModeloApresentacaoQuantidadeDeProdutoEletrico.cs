@@ -156,6 +156,6 @@ public class ModeloApresentacaoQuantidadeDeProdutoEletrico
     
     private async void TaskConfigurar()
     {
-        await navigationController.PushAsync(apresentacaoConfiguracaoReservatorio, new[] { new IdentidadeTipoControlador(Maquina.Mensagens.ModuloControlador.TiposAplicacao.Dados.IdentidadeTipoAplicacao.Fertil, 1) }).WithSync();
+        await navigationController.PushAsync(apresentacaoConfiguracaoReservatorio, new[] { new IdentidadeTipoControlador(Maquina.Mensagens.ModuloControlador.TiposAplicacao.Dados.IdentidadeTipoAplicacao.Fertil, 2) }).WithSync();
     }
 }

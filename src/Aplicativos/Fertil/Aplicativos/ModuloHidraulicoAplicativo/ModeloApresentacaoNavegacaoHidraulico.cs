@@ -41,7 +41,7 @@ public partial class ModeloApresentacaoNavegacaoHidraulico : PresentationModelBa
     private readonly MessageDialog messageDialog;
     private readonly MonitorDispositivos monitorDispositivos;
     private readonly NavigationController navigationController;
-    private readonly PresenterBase<ModeloApresentacaoQuantidadeDeProdutoEletrico, Void, Void> apresentacaoQuantidadeDeProduto;
+    private readonly PresenterBase<ModeloApresentacaoQuantidadeDeProdutoHidraulico, Void, Void> apresentacaoQuantidadeDeProduto;
     private readonly LegendaCustomColorCustomValuesStrategy legendaStrategy;
     public ModeloAplicacaoControladorFertilMotorHidraulico ModeloAplicacaoControladorFertilMotorHidraulico { get; }
     public Bus Bus { get; }
@@ -66,7 +66,7 @@ public partial class ModeloApresentacaoNavegacaoHidraulico : PresentationModelBa
         MessageDialog messageDialog, 
         ModeloAplicacaoControladorFertilMotorHidraulico modeloAplicacaoControladorFertilMotorHidraulico, 
         SynchronizationContext synchronizationContext, 
-        PresenterBase<ModeloApresentacaoQuantidadeDeProdutoEletrico, Void, Void> apresentacaoQuantidadeDeProduto,
+        PresenterBase<ModeloApresentacaoQuantidadeDeProdutoHidraulico, Void, Void> apresentacaoQuantidadeDeProduto,
         MonitorDispositivos monitorDispositivos,
         NavigationController navigationController)
     {
