@@ -258,3 +258,13 @@ namespace Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloCapacidade
 {
     internal static class Marcador;
 }
+
+namespace Solribex.Mathematics.Infraestrutura.Extensions
+{
+    internal static class Marcador;
+}
+
+namespace Solribex.Maquina.Apresentacao.ModeloApresentacao.TelasGeraisParaComponentes
+{
+    internal static class Marcador;
+}

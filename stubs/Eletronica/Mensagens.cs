@@ -154,8 +154,7 @@ namespace Solribex.Maquina.Embarcado.Componentes.Mensagens
     public enum AvisosComponente
     {
         Nenhum,
-        RedeDesconectada,
-        MotorNaoEncontrado
+        RedeDesconectada
     }
 
     public sealed record EstadoMotor(float Rpm, float Voltas, bool Ligado);
@@ -182,7 +181,6 @@ namespace Solribex.Maquina.Controladores.Mensagens.Controladores
         Sucesso = 0,
         ComandoExecutado = 0,
         RedeDesconectada,
-        ControladorNaoInicializado,
         EXCEPTION
     }
 }
@@ -201,7 +199,6 @@ namespace Solribex.Maquina.Embarcado.Componentes.Mensagens.ModuloFrequencia.Cont
     public enum AvisosControladorMotorEletrico
     {
         Ok,
-        ComponenteNaoEncontrado,
         RedeDesconectada
     }
 }

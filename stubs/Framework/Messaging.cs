@@ -1,6 +1,28 @@
 // Stand-in for the maker's message bus: commands and queries go to the handler registered for their type, events to their subscribers.
+namespace Solribex.Framework.Modelo.Consulta
+{
+    using Solribex.Framework.Aplicacao.Messaging;
+
+    public sealed record PaginaResultado<T>(T[] Itens)
+    {
+        public T[] Resultados => Itens;
+    }
+
+    public class QueryResult<TValue, TAvisos>(Result<TValue, TAvisos> resultado)
+    {
+        public TValue ValueOrThrow() => resultado.Value;
+    }
+
+    public sealed class ErrorResult<TValue, TAvisos>(TAvisos avisos) : QueryResult<TValue, TAvisos>(avisos)
+    {
+        public string GetDescription(Bus bus) => avisos?.ToString() ?? string.Empty;
+    }
+}
+
 namespace Solribex.Framework.Aplicacao.Messaging
 {
+    using Solribex.Framework.Modelo.Consulta;
+
     public interface Message<TResult>
     {
     }
@@ -95,8 +117,12 @@ namespace Solribex.Framework.Aplicacao.Messaging
             return (TResult)(await handler(message, cancellationToken).ConfigureAwait(false))!;
         }
 
-        public Task<TResult> ConsultarAsync<TResult>(Message<TResult> message, CancellationToken cancellationToken = default) =>
-            Send(message, cancellationToken);
+        public async Task<QueryResult<TValue, TAvisos>> ConsultarAsync<TValue, TAvisos>(Message<Result<TValue, TAvisos>> message,
+            CancellationToken cancellationToken = default)
+        {
+            var resultado = await Send(message, cancellationToken).ConfigureAwait(false);
+            return resultado.HasValue ? new QueryResult<TValue, TAvisos>(resultado) : new ErrorResult<TValue, TAvisos>(resultado.Avisos);
+        }
 
         public IDisposable RegisterEventHandler<TEvent>(Func<TEvent, CancellationToken, Task> handler)
         {

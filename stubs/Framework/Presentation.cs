@@ -169,6 +169,7 @@ namespace Solribex.Presentation.View
     public enum SynchronizationBehavior
     {
         Default,
+        OnCurrentFrameStartTime,
         PreventParallelExecution,
         InProgress,
         Synchronously,

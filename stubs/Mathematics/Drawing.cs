@@ -19,10 +19,8 @@ namespace Solribex.Mathematics.Model.Drawing
 
     public readonly struct Paint(float size, Color color, bool fill = false, bool adaptiveColor = false)
     {
-        public float Size => size;
         public Color Color => color;
         public bool Fill => fill;
-        public bool AdaptiveColor => adaptiveColor;
     }
 
     public readonly struct ColorRange(Color color, Paint paint, float f, float t)

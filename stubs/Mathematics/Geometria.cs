@@ -118,7 +118,6 @@ namespace Solribex.Mathematics.Model.GeoMapping
     public enum ShapeType
     {
         Point,
-        Line,
         Polygon
     }
 
@@ -148,8 +147,6 @@ namespace Solribex.Mathematics.Model.GeoMapping
             }
         }
 
-        public ShapeType Tipo => tipo;
-
         public List<ShapePoligono> Poligonos { get; } = [];
 
         public IEnumerable<PolygonShape> Shapes => Poligonos.Select(p => new PolygonShape(p));
@@ -173,8 +170,6 @@ namespace Solribex.Mathematics.Infraestrutura.KDTree.Constrained.DoublePrecision
     public sealed class TreeNode2D<T>(int capacidade) where T : Point2DIndexable
     {
         private readonly KdTree<T> arvore = new();
-
-        public int Capacidade => capacidade;
 
         public void AddPoint(T elemento) => arvore.Insert(new Coordinate(elemento.Position.X, elemento.Position.Y), elemento);
 

@@ -1,4 +1,4 @@
-// Stand-in for the terminal platform's own screens the app pushes: job management, configuration menus, header, GPS and offset screens.
+// Stand-in for the terminal platform's own screens the app pushes: job management, configuration menus, app type, header, GPS and offset screens.
 using System.Collections.ObjectModel;
 using System.Windows.Input;
 using Solribex.Framework.Aplicacao.Messaging;
@@ -41,10 +41,15 @@ namespace Solribex.Maquina.Apresentacao.ModeloApresentacao
 
 namespace Solribex.Maquina.Apresentacao.ModeloApresentacao.GerenciarAplicativo.Aplicativos
 {
+    using Solribex.Maquina.Apresentacao.ModeloApresentacaoAplicativos.ConfiguracaoAplicativo;
+
     public interface AplicativoFertilizacao
     {
         Task Iniciar(CancellationToken cancellationToken);
     }
+
+    public sealed class ModeloApresentacaoConfiguracaoAplicativoFertilizacao(Bus bus, NavigationController navigationController)
+        : ModeloApresentacaoConfiguracaoAplicativoSpreader(bus, navigationController);
 }
 
 namespace Solribex.Maquina.Apresentacao.ModeloApresentacao.GerenciarAplicativo
@@ -151,7 +156,7 @@ namespace Solribex.Maquina.Apresentacao.ModeloApresentacaoAplicativos.Configurac
         public override string ToString() => Inicio is null ? "--:--" : $"{Inicio:HH:mm}";
     }
 
-    public sealed class ModeloApresentacaoConfiguracaoAplicativoSpreader : TelaPlataforma<Void, Void>
+    public class ModeloApresentacaoConfiguracaoAplicativoSpreader : TelaPlataforma<Void, Void>
     {
         private readonly Bus bus;
 

@@ -1,4 +1,4 @@
-// Stand-in for the terminal registry's alarm records and the Fertil sensor and indicator data it keeps per job.
+// Stand-in for the terminal registry's alarm records and the Fertil sensor and indicator data it keeps per job, read back per work session.
 using Solribex.Mathematics.Model.TimeDate;
 
 namespace Solribex.Maquina.Mensagens.ModuloControlador.Alarmes.Dados
@@ -50,7 +50,21 @@ namespace Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloFertil.Se
 
 namespace Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloFertil.Indicadores
 {
+    using Solribex.Maquina.Mensagens.ModuloCapacidade.Aplicativos.Dados;
+    using Solribex.Maquina.Mensagens.ModuloOperacao.SessoesDeTrabalho.Dados;
     using Solribex.Mathematics.Model.Dimensions.Time;
+    using Solribex.Mathematics.Model.Geometry.DoublePrecision;
+
+    public static class IndicadoresCalc
+    {
+        public static IndicadoresFertil? IndiciadoresCalcProcess(IdentidadeAplicativo tipoDeMaquina, SessaoDeTrabalho sessaoDeTrabalho,
+            IReadOnlyList<Polygon2D> poligonosPercorridos, IReadOnlyList<Polygon2D> poligonosNaoPercorridos, IEnumerable<Point2DIndexable> elementos)
+        {
+            var indicadores = new IndicadoresFertil(sessaoDeTrabalho.ColecaoValorIndicador.ListaIndicadores);
+            indicadores.AreaPecorrida ??= (float)poligonosPercorridos.Sum(poligono => poligono.Area());
+            return indicadores;
+        }
+    }
 
     public sealed class IndicadoresFertil
     {
@@ -64,6 +78,11 @@ namespace Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloFertil.In
                 if (listaIndicadores.TryGetValue(propriedade.Name, out var valor))
                     propriedade.SetValue(this, propriedade.PropertyType == typeof(Second?) ? (object)new Second(valor) : valor);
         }
+
+        public IndicadoresFertil Clone() => (IndicadoresFertil)MemberwiseClone();
+
+        public static IndicadoresFertil operator +(IndicadoresFertil a, IndicadoresFertil b) =>
+            new(a.ParaLista().Concat(b.ParaLista()).GroupBy(p => p.Key).ToDictionary(g => g.Key, g => g.Sum(p => p.Value)));
 
         public Dictionary<string, float> ParaLista() => GetType().GetProperties().Select(p => (p.Name, Valor: p.GetValue(this)))
             .Where(p => p.Valor is not null).ToDictionary(p => p.Name, p => p.Valor is Second segundos ? segundos.Value : (float)p.Valor!);

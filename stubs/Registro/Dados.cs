@@ -1,6 +1,4 @@
 // Stand-in for the terminal registry's stored data (device session, jobs, jobs per application, operators, vehicles, clients).
-using System.Text.Json;
-
 namespace Solribex.Mathematics.Model.TimeDate
 {
     public readonly record struct CoarseSolribexEpochDateTime(long Segundos)
@@ -51,10 +49,6 @@ namespace Solribex.Maquina.Mensagens.ModuloCapacidade.TrabalhosPorAplicacao.Dado
 
         public string Data => data;
 
-        public static InformacaoSerializada Serializar<T>(int code, T valor) => new(code, JsonSerializer.Serialize(valor));
-
-        public T? Desserializar<T>() => data.Length == 0 ? default : JsonSerializer.Deserialize<T>(data);
-
         public InformacaoSerializada Clone() => new(code, data);
     }
 
@@ -96,7 +90,10 @@ namespace Solribex.Maquina.Mensagens.ModuloCapacidade.TrabalhosPorAplicacao.Dado
 
 namespace Solribex.Maquina.Mensagens.ModuloCapacidade.Trabalhos.Dados
 {
+    using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloBase.Aplicativos;
+    using Solribex.Maquina.Mensagens.ModuloCapacidade.Aplicativos.Dados;
     using Solribex.Maquina.Mensagens.ModuloCapacidade.Clientes.Dados;
+    using Solribex.Mathematics.Model.Geometry.DoublePrecision;
 
     public enum AvisosTrabalho
     {
@@ -110,7 +107,17 @@ namespace Solribex.Maquina.Mensagens.ModuloCapacidade.Trabalhos.Dados
         public IdentidadeTrabalho Identidade => identidade;
         public string Nome => nome;
         public IdentidadeCliente? IdentidadeCliente => identidadeCliente;
+        public AndamentoTrabalho Andamento { get; } = new();
+        public MaquinaTrabalho Maquina { get; } = new(FabricaIdentidadeAplicativo.Spreader);
     }
+
+    public sealed class AndamentoTrabalho
+    {
+        public List<Polygon2D> PoligonosPercorridos { get; } = [];
+        public List<Polygon2D> PoligonosNaoPercorridos { get; } = [];
+    }
+
+    public sealed record MaquinaTrabalho(IdentidadeAplicativo TipoDeMaquina);
 }
 
 namespace Solribex.Maquina.Mensagens.ModuloCapacidade.Operadores.Dados
@@ -160,6 +167,7 @@ namespace Solribex.Maquina.Mensagens.ModuloOperacao.SessoesDoDispositivo
 
 namespace Solribex.Maquina.Mensagens.ModuloOperacao.SessoesDoDispositivo.Dados
 {
+    using Solribex.Dominio.Mensagens.ModuloCapacidade.Dados;
     using Solribex.Maquina.Mensagens.ModuloCapacidade.Clientes.Dados;
     using Solribex.Maquina.Mensagens.ModuloCapacidade.Operadores.Dados;
     using Solribex.Maquina.Mensagens.ModuloCapacidade.Trabalhos.Dados;
@@ -188,5 +196,6 @@ namespace Solribex.Maquina.Mensagens.ModuloOperacao.SessoesDoDispositivo.Dados
         public IdentidadeSessaoDoDispositivo Identidade => identidade;
         public ConfiguracaoSessaoDoDispositivo Configuracao => configuracao;
         public ComandoSessaoDoDispositivo Comando => comando;
+        public IdentidadeDispositivo AplicacaoEmExecucao => identidade.IdentidadeDispositivo;
     }
 }

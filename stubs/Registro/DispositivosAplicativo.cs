@@ -1,4 +1,4 @@
-// Stand-in for the terminal registry's device apps: each app's stored default configuration and parameters on a device.
+// Stand-in for the terminal registry's device apps: each app's stored default configuration and parameters on a device, and the app configurations it knows.
 using System.Globalization;
 using Solribex.Dominio.Mensagens.ModuloCapacidade.Dados;
 using Solribex.Framework.Aplicacao.Messaging;
@@ -60,6 +60,32 @@ namespace Solribex.Maquina.Mensagens.ModuloCapacidade.DispositivosAplicativo
 
     public sealed record CadastrarOuAlterarDispositivoAplicativo(IdentidadeDispositivo Solicitante, DispositivoAplicativo DispositivoAplicativo)
         : Message<AvisosDispositivoAplicativo>;
+}
+
+namespace Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloFertilizacao.ConfiguracaoAplicativos
+{
+    public enum IdentidadeConfiguracaoAplicativoFertilizacao
+    {
+        PluviosidadePorPressao = 1,
+        PluviosidadePorRotacaoRoda = 2
+    }
+}
+
+namespace Solribex.Maquina.Mensagens.ModuloCapacidade.ConfiguracaoAplicativos.Dados
+{
+    public sealed record ConfiguracaoAplicativo(IdentidadeConfiguracaoAplicativo Identidade, string Nome);
+}
+
+namespace Solribex.Maquina.Mensagens.ModuloCapacidade.ConfiguracaoAplicativos
+{
+    public enum AvisosConfiguracaoAplicativo
+    {
+        Nenhum,
+        ConfiguracaoAplicativoNaoEncontrada
+    }
+
+    public sealed record ObterConfiguracaoAplicativo(IdentidadeDispositivo Solicitante, IdentidadeConfiguracaoAplicativo Identidade)
+        : Message<Result<ConfiguracaoAplicativo, AvisosConfiguracaoAplicativo>>;
 }
 
 namespace Solribex.Maquina.Mensagens.ModuloCapacidade.DispositivosAplicativo.Eventos

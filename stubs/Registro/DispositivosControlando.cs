@@ -181,8 +181,7 @@ namespace Solribex.Maquina.Mensagens.ModuloControlador.DispositivosAplicando
 {
     public enum AvisosDispositivoAplicando
     {
-        Nenhum,
-        DispositivoAplicandoNaoEncontrado
+        Nenhum
     }
 
     public sealed record DispositivoAplicandoFertil(IdentidadeDispositivo IdentidadeDispositivo);

@@ -6,7 +6,10 @@ namespace Solribex.Maquina.Mensagens.ModuloOperacao.SessoesDoDispositivo
     using Solribex.Maquina.Mensagens.ModuloOperacao.SessoesDoDispositivo.Dados;
 
     public sealed record ObterSessaoDoDispositivo(IdentidadeDispositivo? IdentidadeDispositivo = null, IdentidadeSessaoDoDispositivo? Identidade = null)
-        : Message<Result<SessaoDoDispositivo, AvisosSessaoDoDispositivo>>;
+        : Message<Result<SessaoDoDispositivo, AvisosSessaoDoDispositivo>>
+    {
+        public IdentidadeDispositivo? IdDoDispositivo { get => IdentidadeDispositivo; init => IdentidadeDispositivo = value; }
+    }
 
     public sealed record AlterarComandoSessaoDoDispositivo(IdentidadeDispositivo Solicitante, IdentidadeSessaoDoDispositivo Identidade, ComandoSessaoDoDispositivo Comando)
         : Message<AvisosSessaoDoDispositivo>;
@@ -18,7 +21,16 @@ namespace Solribex.Maquina.Mensagens.ModuloCapacidade.Trabalhos
     using Solribex.Framework.Aplicacao.Messaging;
     using Solribex.Maquina.Mensagens.ModuloCapacidade.Trabalhos.Dados;
 
-    public sealed record ObterTrabalho(IdentidadeDispositivo Solicitante, IdentidadeTrabalho Identidade) : Message<Result<Trabalho, AvisosTrabalho>>;
+    public sealed record ObterTrabalho(IdentidadeDispositivo Solicitante, IdentidadeTrabalho Identidade) : Message<Result<Trabalho, AvisosTrabalho>>
+    {
+        public ObterTrabalho() : this(IdentidadeDispositivo.Nenhum, new IdentidadeTrabalho())
+        {
+        }
+
+        public IdentidadeDispositivo AplicacaoEmExecucao { get => Solicitante; init => Solicitante = value; }
+
+        public IdentidadeTrabalho IdTrabalho { get => Identidade; init => Identidade = value; }
+    }
 }
 
 namespace Solribex.Maquina.Mensagens.ModuloCapacidade.TrabalhosPorAplicacao

@@ -1,6 +1,10 @@
-// Stand-in for the terminal registry server: device apps and controlling devices, stored and announced when they change.
+// Stand-in for the terminal registry server: device apps and controlling devices, stored and announced when they change; the spreader app's configurations.
 using Solribex.Dominio.Mensagens.ModuloCapacidade.Dados;
 using Solribex.Framework.Aplicacao.Messaging;
+using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloBase.Aplicativos;
+using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloFertilizacao.ConfiguracaoAplicativos;
+using Solribex.Maquina.Mensagens.ModuloCapacidade.ConfiguracaoAplicativos;
+using Solribex.Maquina.Mensagens.ModuloCapacidade.ConfiguracaoAplicativos.Dados;
 using Solribex.Maquina.Mensagens.ModuloCapacidade.DispositivosAplicativo;
 using Solribex.Maquina.Mensagens.ModuloCapacidade.DispositivosAplicativo.Eventos;
 using Solribex.Maquina.Mensagens.ModuloCapacidade.Trabalhos;
@@ -28,6 +32,12 @@ public sealed partial class ServicoRegistro
             await bus.Publish(new DispositivoAplicativoAlterado(m.DispositivoAplicativo.Identidade.IdentidadeDispositivo, m.DispositivoAplicativo), token);
             return AvisosDispositivoAplicativo.Nenhum;
         });
+        bus.RegisterHandler<ObterConfiguracaoAplicativo, Result<ConfiguracaoAplicativo, AvisosConfiguracaoAplicativo>>(m =>
+            m.Identidade.IdentidadeAplicativo == FabricaIdentidadeAplicativo.Spreader
+            && Enum.IsDefined((IdentidadeConfiguracaoAplicativoFertilizacao)m.Identidade.Valor)
+                ? new Result<ConfiguracaoAplicativo, AvisosConfiguracaoAplicativo>(new ConfiguracaoAplicativo(m.Identidade,
+                    ((IdentidadeConfiguracaoAplicativoFertilizacao)m.Identidade.Valor).ToString()), AvisosConfiguracaoAplicativo.Nenhum)
+                : AvisosConfiguracaoAplicativo.ConfiguracaoAplicativoNaoEncontrada);
         bus.RegisterHandler<ObterDispositivoControlando, Result<object, AvisosDispositivoControlando>>(m =>
             Obter(dispositivosControlando, m.Identidade, AvisosDispositivoControlando.DispositivoControlandoNaoEncontrado));
         bus.RegisterHandler<CadastrarOuAlterarDispositivoControlando, AvisosDispositivoControlando>(async (m, token) =>

@@ -1,8 +1,10 @@
 // Stand-in for the terminal registry server: stores work sessions and alarm notes per job per application and announces each new note.
 using System.Reflection;
 using Solribex.Framework.Aplicacao.Messaging;
+using Solribex.Framework.Modelo.Consulta;
 using Solribex.Maquina.Cadastro.DominioOperacao.Mensagens.ApontamentosAlarme;
 using Solribex.Maquina.Cadastro.DominioOperacao.Mensagens.ApontamentosAlarmeResumido;
+using Solribex.Maquina.Mensagens.ModuloCapacidade.Trabalhos.Dados;
 using Solribex.Maquina.Mensagens.ModuloCapacidade.TrabalhosPorAplicacao.Dados;
 using Solribex.Maquina.Mensagens.ModuloOperacao;
 using Solribex.Maquina.Mensagens.ModuloOperacao.ApontamentosAlarme;
@@ -27,13 +29,14 @@ public sealed partial class ServicoRegistro
             Acrescentar(sessoesDeTrabalho, m.TrabalhoPorAplicacao, m.SessaoDeTrabalho);
             return AvisosSessaoDeTrabalho.Nenhum;
         });
-        bus.RegisterHandler<ObterTodasSessoesDeTrabalhoPorTrabalhoPorAplicacao, Result<Pagina<SessaoDeTrabalho>, AvisosSessaoDeTrabalho>>(m =>
-            new(Paginar(sessoesDeTrabalho, m.Identidade, m.Inicio, m.Quantidade, m.Decrescente), AvisosSessaoDeTrabalho.Nenhum));
+        bus.RegisterHandler<ObterTodasSessoesDeTrabalhoPorTrabalhoPorAplicacao, Result<PaginaResultado<SessaoDeTrabalho>, AvisosSessaoDeTrabalho>>(m =>
+            new(m.Identidade is { } identidade ? Paginar(sessoesDeTrabalho, identidade, m.Inicio, m.Quantidade, m.Decrescente)
+                : SessoesDoTrabalho(m.TrabalhoPorAplicacao?.IdTrabalho), AvisosSessaoDeTrabalho.Nenhum));
         bus.RegisterGenericHandler(typeof(CadastrarApontamentoAlarme<>), (m, ct) => Apontar(nameof(ApontarAlarme), bus, m, ct));
         bus.RegisterGenericHandler(typeof(CadastrarApontamentoAlarmeResumido<>), (m, ct) => Apontar(nameof(ApontarAlarmeResumido), bus, m, ct));
-        bus.RegisterHandler<ObterTodasApontamentosAlarmePorTrabalhoPorAplicacao, Result<Pagina<ApontamentoAlarme>, AvisosApontamentoAlarme>>(m =>
+        bus.RegisterHandler<ObterTodasApontamentosAlarmePorTrabalhoPorAplicacao, Result<PaginaResultado<ApontamentoAlarme>, AvisosApontamentoAlarme>>(m =>
             new(Paginar(apontamentosAlarme, m.Identidade, m.Inicio, m.Quantidade, m.Decrescente), AvisosApontamentoAlarme.Nenhum));
-        bus.RegisterHandler<ObterTodasApontamentosAlarmeResumidoPorTrabalhoPorAplicacao, Result<Pagina<ApontamentoAlarmeResumido>, AvisosApontamentoAlarme>>(m =>
+        bus.RegisterHandler<ObterTodasApontamentosAlarmeResumidoPorTrabalhoPorAplicacao, Result<PaginaResultado<ApontamentoAlarmeResumido>, AvisosApontamentoAlarme>>(m =>
             new(Paginar(apontamentosAlarmeResumido, m.Identidade, m.Inicio, m.Quantidade, m.Decrescente), AvisosApontamentoAlarme.Nenhum));
     }
 
@@ -65,13 +68,19 @@ public sealed partial class ServicoRegistro
         }
     }
 
-    private static Pagina<T> Paginar<T>(Dictionary<IdentidadeTrabalhoPorAplicacao, List<T>> tabela, IdentidadeTrabalhoPorAplicacao chave, int inicio,
+    private PaginaResultado<SessaoDeTrabalho> SessoesDoTrabalho(IdentidadeTrabalho? trabalho)
+    {
+        lock (sessoesDeTrabalho)
+            return new([.. sessoesDeTrabalho.Where(s => s.Key.IdentidadeTrabalho == trabalho).SelectMany(s => s.Value)]);
+    }
+
+    private static PaginaResultado<T> Paginar<T>(Dictionary<IdentidadeTrabalhoPorAplicacao, List<T>> tabela, IdentidadeTrabalhoPorAplicacao chave, int inicio,
         int quantidade, bool decrescente)
     {
         lock (tabela)
         {
             var itens = tabela.GetValueOrDefault(chave) ?? [];
-            return new Pagina<T>([.. (decrescente ? Enumerable.Reverse(itens) : itens).Skip(inicio).Take(quantidade)]);
+            return new PaginaResultado<T>([.. (decrescente ? Enumerable.Reverse(itens) : itens).Skip(inicio).Take(quantidade)]);
         }
     }
 }

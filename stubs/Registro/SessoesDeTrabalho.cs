@@ -1,16 +1,13 @@
 // Stand-in for the terminal registry's work sessions and alarm notes, kept per job per application and read back as pages.
 using Solribex.Dominio.Mensagens.ModuloCapacidade.Dados;
 using Solribex.Framework.Aplicacao.Messaging;
+using Solribex.Framework.Modelo.Consulta;
+using Solribex.Maquina.Mensagens.ModuloCapacidade.Trabalhos.Dados;
 using Solribex.Maquina.Mensagens.ModuloCapacidade.TrabalhosPorAplicacao.Dados;
 using Solribex.Maquina.Mensagens.ModuloOperacao;
 using Solribex.Maquina.Mensagens.ModuloOperacao.ApontamentosAlarme.Dados;
 using Solribex.Maquina.Mensagens.ModuloOperacao.ApontamentosAlarmeResumido.Dados;
 using Solribex.Maquina.Mensagens.ModuloOperacao.SessoesDeTrabalho.Dados;
-
-namespace Solribex.Maquina.Mensagens.ModuloOperacao
-{
-    public sealed record Pagina<T>(T[] Itens);
-}
 
 namespace Solribex.Maquina.Mensagens.ModuloOperacao.SessoesDeTrabalho.Dados
 {
@@ -38,8 +35,29 @@ namespace Solribex.Maquina.Mensagens.ModuloOperacao.SessoesDeTrabalho
     public sealed record CadastrarSessaoDeTrabalho(IdentidadeDispositivo Solicitante, IdentidadeTrabalhoPorAplicacao TrabalhoPorAplicacao, SessaoDeTrabalho SessaoDeTrabalho)
         : Message<AvisosSessaoDeTrabalho>;
 
-    public sealed record ObterTodasSessoesDeTrabalhoPorTrabalhoPorAplicacao(IdentidadeDispositivo Solicitante, IdentidadeTrabalhoPorAplicacao Identidade,
-        int Inicio, int Quantidade, bool Decrescente) : Message<Result<Pagina<SessaoDeTrabalho>, AvisosSessaoDeTrabalho>>;
+    public sealed record ObterTodasSessoesDeTrabalhoPorTrabalhoPorAplicacao(IdentidadeDispositivo Solicitante, IdentidadeTrabalhoPorAplicacao? Identidade,
+        int Inicio, int Quantidade, bool Decrescente) : Message<Result<PaginaResultado<SessaoDeTrabalho>, AvisosSessaoDeTrabalho>>
+    {
+        public ObterTodasSessoesDeTrabalhoPorTrabalhoPorAplicacao() : this(IdentidadeDispositivo.Nenhum, null, 0, int.MaxValue, false)
+        {
+        }
+
+        public ObterTodasSessoesDeTrabalho? TodasSessoesDeTrabalho { get; init; }
+
+        public ObterTrabalhoPorAplicacao? TrabalhoPorAplicacao { get; init; }
+    }
+
+    public sealed class ObterTodasSessoesDeTrabalho
+    {
+        public IdentidadeDispositivo? AplicacaoEmExecucao { get; init; }
+        public IdentidadeTrabalho? IdTrabalho { get; init; }
+    }
+
+    public sealed class ObterTrabalhoPorAplicacao
+    {
+        public IdentidadeDispositivo? AplicacaoEmExecucao { get; init; }
+        public IdentidadeTrabalho? IdTrabalho { get; init; }
+    }
 }
 
 namespace Solribex.Maquina.Mensagens.ModuloOperacao.ApontamentosAlarme
@@ -53,7 +71,7 @@ namespace Solribex.Maquina.Mensagens.ModuloOperacao.ApontamentosAlarme
         ApontamentoAlarme ApontamentoAlarme) : Message<AvisosApontamentoAlarme>;
 
     public sealed record ObterTodasApontamentosAlarmePorTrabalhoPorAplicacao(IdentidadeDispositivo Solicitante, IdentidadeTrabalhoPorAplicacao Identidade,
-        int Inicio, int Quantidade, bool Decrescente) : Message<Result<Pagina<ApontamentoAlarme>, AvisosApontamentoAlarme>>;
+        int Inicio, int Quantidade, bool Decrescente) : Message<Result<PaginaResultado<ApontamentoAlarme>, AvisosApontamentoAlarme>>;
 }
 
 namespace Solribex.Maquina.Mensagens.ModuloOperacao.ApontamentosAlarmeResumido
@@ -64,7 +82,7 @@ namespace Solribex.Maquina.Mensagens.ModuloOperacao.ApontamentosAlarmeResumido
         ApontamentoAlarmeResumido ApontamentoAlarmeResumido) : Message<AvisosApontamentoAlarme>;
 
     public sealed record ObterTodasApontamentosAlarmeResumidoPorTrabalhoPorAplicacao(IdentidadeDispositivo Solicitante, IdentidadeTrabalhoPorAplicacao Identidade,
-        int Inicio, int Quantidade, bool Decrescente) : Message<Result<Pagina<ApontamentoAlarmeResumido>, AvisosApontamentoAlarme>>;
+        int Inicio, int Quantidade, bool Decrescente) : Message<Result<PaginaResultado<ApontamentoAlarmeResumido>, AvisosApontamentoAlarme>>;
 }
 
 namespace Solribex.Maquina.Cadastro.DominioOperacao.Mensagens.ApontamentosAlarme

@@ -4,7 +4,13 @@ using Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloFertil.TiposC
 using Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil.Configuracao;
 using Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil.Configuracao.Instalacao.Instalacao;
 using Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil.Configuracao.Manutencao;
+using Solribex.Maquina.Controladores.ModeloAplicacao.Fertil.Utils;
 using Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil.ModuloHidraulicoAplicativo;
+using Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil.TelasMenus;
+using Solribex.Maquina.Mensagens.ModuloControlador.TiposControlador.Dados;
+using Solribex.Presentation.View;
+using Solribex.Presentation.View.UseCase;
+using Void = Solribex.Void;
 
 namespace Fertil.Tests;
 
@@ -69,5 +75,34 @@ public class ConfiguracoesTests
         var aplicativoGuardado = ambiente.Obter(() => RepositorioDispositivoAplicativoSpreader.ObterOuInicializar(bus, dispositivo, dispositivo));
         Assert.True(aplicativoGuardado.TryGetValue(out var dispositivoAplicativo, out _));
         Assert.Equal(250f, dispositivoAplicativo.Parametros.RpmCalibracao);
+    }
+
+    [Fact]
+    public void MenuDeManutencaoMostraOMotorDoTipoDadoEAbreSuaConfiguracao()
+    {
+        var ambiente = new Ambiente();
+        ambiente.IniciarTrabalho(1);
+        var container = ambiente.Composicao.Container;
+        var fabricaMotor = container.Resolve<Factory<PresenterBase<ModeloApresentacaoConfiguracaoMotor, IdentidadeTipoControlador[], Void>>>();
+        ModeloApresentacaoTelaSelecaoMenuManutencao Menu(IdentidadeTipoControladorFertil tipo) =>
+            ambiente.Rodar<ModeloApresentacaoTelaSelecaoMenuManutencao, IdentidadeTipoControlador, Void>(new(ambiente.Composicao.Navegacao, fabricaMotor,
+                fabricaMotor, container.Resolve<Factory<PresenterBase<ModeloApresentacaoConfiguracaoSensorDeProfundidade, IdentidadeTipoControlador, Void>>>(),
+                new ServicoStatusEletronicaFertil()), RepositorioDispositivoControlandoFertil.Identidade(ambiente.Composicao.Registro.IdentidadeDispositivo, tipo).IdentidadeTipoControlador);
+
+        var posicional = Menu(IdentidadeTipoControladorFertil.Posicional);
+        Assert.Equal((true, false), (posicional.ShowBotaoMotorPosicional, posicional.ShowBotaoMotorHidraulico));
+        ambiente.Pressionar(posicional.BtnConfiguracaoMotor);
+        Assert.Same(posicional, ambiente.Topo);
+
+        var hidraulico = Menu(IdentidadeTipoControladorFertil.Hidraulico);
+        Assert.Equal((false, true), (hidraulico.ShowBotaoMotorPosicional, hidraulico.ShowBotaoMotorHidraulico));
+        ambiente.Pressionar(hidraulico.BtnConfiguracaoMotor);
+        var motor = ambiente.Tela<ModeloApresentacaoConfiguracaoMotor>();
+        motor.Proporcional = 3;
+        ambiente.Pressionar(motor.ComandoSalvar);
+        var bus = ambiente.Composicao.Bus;
+        var dispositivo = ambiente.Composicao.Registro.IdentidadeDispositivo;
+        var controlando = ambiente.Obter(() => RepositorioDispositivoControlandoFertil.Obter(bus, dispositivo, dispositivo, IdentidadeTipoControladorFertil.Hidraulico));
+        Assert.Equal(3f, controlando.Value.Parametros.ProporcionalP1);
     }
 }

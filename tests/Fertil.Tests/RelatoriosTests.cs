@@ -3,6 +3,7 @@ using Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloFertil.Sensor
 using Solribex.Maquina.Controladores.ModeloAplicacao.Fertil.Resources;
 using Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil;
 using Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil.TelasGeraisDeConfiguracao;
+using Solribex.Maquina.Mensagens.ModuloCapacidade.Trabalhos;
 using Solribex.Maquina.Mensagens.ModuloCapacidade.Trabalhos.Dados;
 using Solribex.Maquina.Mensagens.ModuloCapacidade.TrabalhosPorAplicacao.Dados;
 using Solribex.Maquina.Mensagens.ModuloControlador.Alarmes.Dados;
@@ -90,5 +91,31 @@ public class RelatoriosTests
         Assert.Equal(3f, relatorio.Indicadores.Rendimento);
         Assert.Equal((3 * parado, parado), (relatorio.Indicadores.TempoProdutivo!.Value.Value, relatorio.Indicadores.TempoImprodutivo!.Value.Value));
         Assert.Equal(("75.00%", "25.00%", "0.00%"), (relatorio.TrabalhadoPorcentagem, relatorio.ParadoPorcentagem, relatorio.EmTransladoPorcentagem));
+    }
+
+    [Fact]
+    public void RelatorioDoTrabalhoSomaSoAsSessoesDesseTrabalhoEDaAsPorcentagens()
+    {
+        var ambiente = new Ambiente();
+        ambiente.IniciarTrabalho(1);
+        var composicao = ambiente.Composicao;
+        var trabalho = TrabalhoDaSessao(ambiente);
+        var outro = ambiente.Obter(() => composicao.Bus.Send(new CadastrarTrabalho(composicao.Registro.IdentidadeDispositivo, "Outro", null)));
+        void Guardar(IdentidadeTrabalho doTrabalho, float produtivo, float parado) => ambiente.Obter(() => composicao.Bus.Send(new CadastrarSessaoDeTrabalho(
+            composicao.Registro.IdentidadeDispositivo, new IdentidadeTrabalhoPorAplicacao(doTrabalho, FabricaIdentidadeTipoAplicacao.Fertil),
+            new SessaoDeTrabalho(new IdentidadeSessaoDeTrabalho(), new ColecaoValorIndicador(new Dictionary<string, float>
+            {
+                ["TempoProdutivo"] = produtivo,
+                ["TempoImprodutivo"] = parado
+            })))));
+        Guardar(trabalho, 40, 10);
+        Guardar(trabalho, 20, 30);
+        Guardar(outro, 500, 500);
+
+        var relatorio = ambiente.Rodar<ModeloApresentacaoRelatorioTrabalho, IdentidadeTrabalho, Void>(
+            new(composicao.Bus, ambiente.Dialogo, composicao.Navegacao, composicao.Contexto), trabalho);
+        relatorio.EscolhaGeral = StringsFertil.ApresentacaoRelatorioGeral;
+        Assert.Equal((60f, 40f), (relatorio.Indicadores.TempoProdutivo!.Value.Value, relatorio.Indicadores.TempoImprodutivo!.Value.Value));
+        Assert.Equal(("60.00%", "40.00%", "0.00%"), (relatorio.TrabalhadoPorcentagem, relatorio.ParadoPorcentagem, relatorio.EmTransladoPorcentagem));
     }
 }

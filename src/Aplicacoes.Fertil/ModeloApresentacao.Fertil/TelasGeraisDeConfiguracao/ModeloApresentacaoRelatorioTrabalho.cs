@@ -135,7 +135,7 @@ namespace Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil.T
 			}
 		}
 		
-		private IndicadoresFertil indicadores = new IndicadoresFertil(0f,0f,0f,0f, 0f, 0f,0f,0f, 0f,0f,0f,0f, 0f,0f,0f,0f, 0f, 0f,0f);
+		private IndicadoresFertil indicadores = new IndicadoresFertil();
 
 		public IndicadoresFertil Indicadores
 		{

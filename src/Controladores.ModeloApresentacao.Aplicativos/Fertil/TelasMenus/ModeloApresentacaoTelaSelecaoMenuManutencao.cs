@@ -3,6 +3,7 @@ using System.Windows.Input;
 using Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloFertil.TiposControlador;
 using Solribex.Maquina.Controladores.ModeloAplicacao.Fertil;
 using Solribex.Maquina.Controladores.ModeloAplicacao.Fertil.Utils;
+using Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil.Configuracao.Manutencao;
 using Solribex.Maquina.Mensagens.ModuloControlador.TiposControlador.Dados;
 using Solribex.Presentation.View;
 using Solribex.Presentation.View.UseCase;
@@ -14,10 +15,10 @@ public class ModeloApresentacaoTelaSelecaoMenuManutencao
 {
     private readonly NavigationController navigationController;
 
-    private readonly Factory<PresenterBase<ModeloApresentacaoConfiguracaoMotorPosicional,IdentidadeTipoControlador,Void>>
+    private readonly Factory<PresenterBase<ModeloApresentacaoConfiguracaoMotor,IdentidadeTipoControlador[],Void>>
         fabricaApresentacaoConfiguracaoMotorPosicional;
 
-    private readonly Factory<PresenterBase<ModeloApresentacaoConfiguracaoMotorHidraulico,IdentidadeTipoControlador,Void>>
+    private readonly Factory<PresenterBase<ModeloApresentacaoConfiguracaoMotor,IdentidadeTipoControlador[],Void>>
         fabricaApresentacaoConfiguracaoMotor;
 
     private readonly Factory<PresenterBase<ModeloApresentacaoConfiguracaoSensorDeProfundidade,IdentidadeTipoControlador,Void>>
@@ -27,9 +28,9 @@ public class ModeloApresentacaoTelaSelecaoMenuManutencao
 
     public ModeloApresentacaoTelaSelecaoMenuManutencao(
         NavigationController navigationController,
-        Factory<PresenterBase<ModeloApresentacaoConfiguracaoMotorPosicional,IdentidadeTipoControlador,Void>>
+        Factory<PresenterBase<ModeloApresentacaoConfiguracaoMotor,IdentidadeTipoControlador[],Void>>
             fabricaApresentacaoConfiguracaoMotorPosicional,
-        Factory<PresenterBase<ModeloApresentacaoConfiguracaoMotorHidraulico,IdentidadeTipoControlador,Void>>
+        Factory<PresenterBase<ModeloApresentacaoConfiguracaoMotor,IdentidadeTipoControlador[],Void>>
             fabricaApresentacaoConfiguracaoMotor,
         Factory<PresenterBase<ModeloApresentacaoConfiguracaoSensorDeProfundidade,IdentidadeTipoControlador,Void>>
             fabricaApresentacaoConfiguracaoSensorDeProfundidadeHidraulico,
@@ -138,14 +139,14 @@ public class ModeloApresentacaoTelaSelecaoMenuManutencao
     {
         if((IdentidadeTipoControladorFertil)identidadTipoControlador.Valor == IdentidadeTipoControladorFertil.Hidraulico)
             await navigationController.PushAsync(fabricaApresentacaoConfiguracaoMotor.Create(), 
-                identidadTipoControlador).WithSync();
+                [identidadTipoControlador]).WithSync();
     }
     
     private async Task FuncaoBtnConfiguracaoMotorPosicional()
     {
         if ((IdentidadeTipoControladorFertil)identidadTipoControlador.Valor == IdentidadeTipoControladorFertil.Posicional)
             await navigationController.PushAsync(fabricaApresentacaoConfiguracaoMotorPosicional.Create(), 
-                identidadTipoControlador).WithSync();
+                [identidadTipoControlador]).WithSync();
     }
     
     private async Task FuncaoBtnSensorDeProfundidade()

@@ -1,4 +1,5 @@
 using System.Globalization;
+using Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloFertil.Indicadores;
 using Solribex.Mathematics.Model.Dimensions.Time;
 
 namespace Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil.TelasGeraisDeConfiguracao;
@@ -7,12 +8,17 @@ public partial class ModeloApresentacaoRelatorio
 {
     private void GerarPorcentagem()
     {
-        var tempoTotal = (Indicadores.TempoEmTranslado ?? Second.Zero) + (Indicadores.TempoProdutivo ?? Second.Zero) + (Indicadores.TempoImprodutivo ?? Second.Zero);
+        if (Porcentagens(Indicadores) is { } porcentagens)
+            (TrabalhadoPorcentagem, EmTransladoPorcentagem, ParadoPorcentagem) = porcentagens;
+    }
+
+    internal static (string Trabalhado, string EmTranslado, string Parado)? Porcentagens(IndicadoresFertil indicadores)
+    {
+        var tempoTotal = (indicadores.TempoEmTranslado ?? Second.Zero) + (indicadores.TempoProdutivo ?? Second.Zero) + (indicadores.TempoImprodutivo ?? Second.Zero);
         if (tempoTotal.Value <= 0)
-            return;
-        TrabalhadoPorcentagem = Porcentagem(Indicadores.TempoProdutivo, tempoTotal);
-        EmTransladoPorcentagem = Porcentagem(Indicadores.TempoEmTranslado, tempoTotal);
-        ParadoPorcentagem = Porcentagem(Indicadores.TempoImprodutivo, tempoTotal);
+            return null;
+        return (Porcentagem(indicadores.TempoProdutivo, tempoTotal), Porcentagem(indicadores.TempoEmTranslado, tempoTotal),
+            Porcentagem(indicadores.TempoImprodutivo, tempoTotal));
     }
 
     private static string Porcentagem(Second? tempo, Second tempoTotal) =>

@@ -3,6 +3,7 @@ using System.Windows.Input;
 
 using Solribex.Framework.Aplicacao;
 using Solribex.Maquina.Controladores.Mensagens.Fertil;
+using Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil.ModuloHidraulicoAplicativo;
 using Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil.TelasGeraisDeConfiguracao;
 using Solribex.Maquina.Controladores.ModeloAplicacao.Fertil;
 using Solribex.Maquina.Mensagens.ModuloControlador.TiposControlador.Dados;
@@ -18,10 +19,10 @@ namespace Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil.T
 public class ModeloApresentacaoTelaSelecaoMenuOperacaoCalibracao
     : PresentationModelBase<IdentidadeTipoControlador, Void>
 {
-    private readonly Factory<PresenterBase<ModeloApresentacaoTabelaCalibracao, IdentidadeTipoControlador, Void>> fabricaModeloApresentacaoTabelaCalibracao;
-    private readonly Factory<PresenterBase<ModeloApresentacaoTesteCalibracao, IdentidadeTipoControlador, Void>> fabricaModeloApresentacaoTesteCalibracao;
-    private readonly Factory<PresenterBase<ModeloApresentacaoTesteRpmMaximo, IdentidadeTipoControlador, Void>> fabricaModeloApresentacaoTesteRpmMaximo;
-    private readonly Factory<PresenterBase<ModeloApresentacaoTesteVolume, IdentidadeTipoControlador, Void>> fabricaModeloApresentacaoTesteVolumeHidraulico;
+    private readonly Factory<PresenterBase<ModeloApresentacaoTabelaDeDosesHidraulico, Void, Void>> fabricaModeloApresentacaoTabelaCalibracao;
+    private readonly Factory<PresenterBase<ModeloApresentacaoTesteCalibracaoHidraulico, Void, Void>> fabricaModeloApresentacaoTesteCalibracao;
+    private readonly Factory<PresenterBase<ModeloApresentacaoTesteRPMMaximoHidraulico, Void, Void>> fabricaModeloApresentacaoTesteRpmMaximo;
+    private readonly Factory<PresenterBase<ModeloApresentacaoTesteVolumeHidraulico, Void, Void>> fabricaModeloApresentacaoTesteVolumeHidraulico;
     private readonly NavigationController navigationController;
     private ICommand _comandoVoltar;
     private ICommand _BtnRpm;
@@ -32,13 +33,13 @@ public class ModeloApresentacaoTelaSelecaoMenuOperacaoCalibracao
 
     public ModeloApresentacaoTelaSelecaoMenuOperacaoCalibracao
     (
-        Factory<PresenterBase<ModeloApresentacaoTesteCalibracao, IdentidadeTipoControlador, Void>>
+        Factory<PresenterBase<ModeloApresentacaoTesteCalibracaoHidraulico, Void, Void>>
             fabricaModeloApresentacaoTesteCalibracao,
-        Factory<PresenterBase<ModeloApresentacaoTesteRpmMaximo, IdentidadeTipoControlador, Void>>
+        Factory<PresenterBase<ModeloApresentacaoTesteRPMMaximoHidraulico, Void, Void>>
             fabricaModeloApresentacaoTesteRpmMaximo,
-        Factory<PresenterBase<ModeloApresentacaoTabelaCalibracao, IdentidadeTipoControlador, Void>>
+        Factory<PresenterBase<ModeloApresentacaoTabelaDeDosesHidraulico, Void, Void>>
             fabricaModeloApresentacaoTabelaCalibracao,
-        Factory<PresenterBase<ModeloApresentacaoTesteVolume, IdentidadeTipoControlador, Void>>
+        Factory<PresenterBase<ModeloApresentacaoTesteVolumeHidraulico, Void, Void>>
             fabricaModeloApresentacaoTesteVolumeHidraulico,
         NavigationController navigationController
     )
@@ -92,13 +93,13 @@ public class ModeloApresentacaoTelaSelecaoMenuOperacaoCalibracao
         return Task.CompletedTask;
     }
 
-    private void FuncaoRpm() => navigationController.PushAsync(fabricaModeloApresentacaoTesteRpmMaximo.Create(), identidadeTipoControlador).WithSync();
+    private void FuncaoRpm() => navigationController.PushAsync(fabricaModeloApresentacaoTesteRpmMaximo.Create()).WithSync();
 
-    private void FuncaoVolume() => navigationController.PushAsync(fabricaModeloApresentacaoTesteVolumeHidraulico.Create(), identidadeTipoControlador).WithSync();
+    private void FuncaoVolume() => navigationController.PushAsync(fabricaModeloApresentacaoTesteVolumeHidraulico.Create()).WithSync();
 
-    private void FuncaoCalibracao() => navigationController.PushAsync(fabricaModeloApresentacaoTesteCalibracao.Create(), identidadeTipoControlador).WithSync();
+    private void FuncaoCalibracao() => navigationController.PushAsync(fabricaModeloApresentacaoTesteCalibracao.Create()).WithSync();
 
-    private void FuncaoTabela() => navigationController.PushAsync(fabricaModeloApresentacaoTabelaCalibracao.Create(), identidadeTipoControlador).WithSync();
+    private void FuncaoTabela() => navigationController.PushAsync(fabricaModeloApresentacaoTabelaCalibracao.Create()).WithSync();
 
     private async Task Voltar()
     {

@@ -4,6 +4,7 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 
 using Solribex.Framework.Aplicacao.Messaging;
+using Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil.ModuloHidraulicoAplicativo;
 using Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil.TelasGeraisDeConfiguracao;
 using Solribex.Maquina.Controladores.ModeloAplicacao.Fertil;
 using Solribex.Maquina.Mensagens.ModuloCapacidade.Trabalhos;
@@ -25,7 +26,7 @@ public class ModeloApresentacaoTelaSelecaoMenuRelatorio
     private readonly NavigationController navigationController;
     private readonly Bus bus;
     private readonly MessageDialog messageDialog;
-    private readonly Factory<PresenterBase<ModeloApresentacaoMapaTrabalho, IdentidadeTrabalho, Void>> fabricaApresentacaoMapaTrabalho;
+    private readonly Factory<PresenterBase<ModeloApresentacaoMapaTrabalhoHidraulico, Void, Void>> fabricaApresentacaoMapaTrabalho;
     private readonly Factory<PresenterBase<ModeloApresentacaoListaDeAlarmes, IdentidadeTrabalho, Void>> fabricaApresentacaoListaDeAlarmes;
     private readonly Factory<PresenterBase<ModeloApresentacaoRelatorioTrabalho, IdentidadeTrabalho, Void>> fabricaApresentacaoRelatorioTrabalho;
     private IdentidadeTrabalho identidadeTrabalho;
@@ -37,7 +38,7 @@ public class ModeloApresentacaoTelaSelecaoMenuRelatorio
         NavigationController navigationController,
         Bus bus,
         MessageDialog messageDialog,
-        Factory<PresenterBase<ModeloApresentacaoMapaTrabalho, IdentidadeTrabalho, Void>>
+        Factory<PresenterBase<ModeloApresentacaoMapaTrabalhoHidraulico, Void, Void>>
             fabricaApresentacaoMapaTrabalho,
         Factory<PresenterBase<ModeloApresentacaoListaDeAlarmes, IdentidadeTrabalho, Void>>
             fabricaApresentacaoListaDeAlarmes,
@@ -101,7 +102,7 @@ public class ModeloApresentacaoTelaSelecaoMenuRelatorio
     /// </summary>
     private async void FuncaoMapaDoTrabalho()
     {
-        await navigationController.PushAsync(fabricaApresentacaoMapaTrabalho.Create(), identidadeTrabalho).WithSync();
+        await navigationController.PushAsync(fabricaApresentacaoMapaTrabalho.Create()).WithSync();
     }
 
     /// <summary>

@@ -29,9 +29,9 @@ namespace Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil.M
         private readonly Factory<PresenterBase<ModeloApresentacaoConfiguracaoTanque, Tuple<IdentidadeTipoControlador, float[]>, Solribex.Void>>
             fabricaApresentacaoConfiguracaoTanque;
         private readonly Factory
-            <PresenterBase<ModeloAplicacao.Fertil.ModeloApresentacaoVelocidadeSimulada, IdentidadeTipoControlador, Solribex.Void>>
+            <PresenterBase<ModuloHidraulicoAplicativo.ModeloApresentacaoVelocidadeSimuladaHidraulico, IdentidadeTipoControlador[], Solribex.Void>>
             fabricaModeloApresentacaoVelocidadeSimulada;
-        private readonly Factory<PresenterBase<ModeloApresentacaoListaDeAlarmes, IdentidadeTrabalho, Solribex.Void>>
+        private readonly Factory<PresenterBase<TelasGeraisDeConfiguracao.ModeloApresentacaoListaDeAlarmes, IdentidadeTrabalho, Solribex.Void>>
             fabricaApresentacaoListaDeAlarmes;
         private readonly Factory
             <PresenterBase<ModeloApresentacaoTelaSelecaoMenuOperacaoCalibracao, IdentidadeTipoControlador, Solribex.Void>>
@@ -40,7 +40,7 @@ namespace Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil.M
             fabricaApresentacaoDoseProduto;
         private IdentidadeTrabalho identidadeTrabalho;
         private IdentidadeTipoControlador idTipoControlador;
-        private Dominio.Mensagens.ModuloOperacao.IdentidadeSessaoDoDispositivo identidadeSessaoDoDispositivo;
+        private IdentidadeSessaoDoDispositivo identidadeSessaoDoDispositivo;
         public ModeloApresentacaoNavegacaoPosicional(
             ModeloAplicacaoControladorFertilMotorPosicional
                 modeloAplicacaoControladorFertilMotorPosicional,
@@ -52,9 +52,9 @@ namespace Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil.M
             Factory<PresenterBase<ModeloApresentacaoConfiguracaoTanque, Tuple<IdentidadeTipoControlador, float[]>, Solribex.Void>>
                 fabricaApresentacaoConfiguracaoTanque,
             Factory
-                <PresenterBase<ModeloAplicacao.Fertil.ModeloApresentacaoVelocidadeSimulada, IdentidadeTipoControlador, Solribex.Void>>
+                <PresenterBase<ModuloHidraulicoAplicativo.ModeloApresentacaoVelocidadeSimuladaHidraulico, IdentidadeTipoControlador[], Solribex.Void>>
                 fabricaModeloApresentacaoVelocidadeSimulada,
-            Factory<PresenterBase<ModeloApresentacaoListaDeAlarmes, IdentidadeTrabalho, Solribex.Void>>
+            Factory<PresenterBase<TelasGeraisDeConfiguracao.ModeloApresentacaoListaDeAlarmes, IdentidadeTrabalho, Solribex.Void>>
                 fabricaApresentacaoListaDeAlarmes,
             Factory
                 <PresenterBase<ModeloApresentacaoTelaSelecaoMenuOperacaoCalibracao, IdentidadeTipoControlador, Solribex.Void>>
@@ -296,7 +296,7 @@ namespace Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil.M
             }
 
             await this.navigationController.PushAsync(this.fabricaModeloApresentacaoVelocidadeSimulada.Create()
-                , new IdentidadeTipoControlador(Cadastro.DominioControlador.Mensagens.ModuloBase.TiposAplicacao.FabricaIdentidadeTipoAplicacao.Fertil, 2)).WithSync();
+                , [new IdentidadeTipoControlador(Cadastro.DominioControlador.Mensagens.ModuloBase.TiposAplicacao.FabricaIdentidadeTipoAplicacao.Fertil, 2)]).WithSync();
         }
 
         private async Task FuncaoTelaAlarmes()

@@ -1,0 +1,3 @@
+namespace Solribex.Maquina.Controladores.ModeloAplicacao.Fertil.Utils;
+
+public sealed class ServicoStatusEletronicaFertil;
