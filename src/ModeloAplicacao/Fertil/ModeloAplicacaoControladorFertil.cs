@@ -92,10 +92,7 @@ public abstract class ModeloAplicacaoControladorFertil : Controladores.ModeloApl
         bus.RegisterEventHandler<DispositivoControlandoAlterado>((evento, _) =>
         {
             if (evento.Identidade == Identidade && evento.DispositivoControlando is DispositivoControlando<ParametroTipoAplicacaoFertil> dispositivoControlando)
-            {
-                Parametros = dispositivoControlando.Parametros.Clone();
-                ParametrosEditavel = dispositivoControlando.Parametros.Clone();
-            }
+                SeguirParametros(dispositivoControlando.Parametros);
             return Task.CompletedTask;
         });
     }
@@ -109,6 +106,12 @@ public abstract class ModeloAplicacaoControladorFertil : Controladores.ModeloApl
     public ParametroTipoAplicacaoFertil Parametros { get => field; private set { field = value; OnPropertyChanged(nameof(Parametros)); } } = new();
 
     public ParametroTipoAplicacaoFertil ParametrosEditavel { get => field; set { field = value; OnPropertyChanged(nameof(ParametrosEditavel)); } } = new();
+
+    private void SeguirParametros(ParametroTipoAplicacaoFertil parametros)
+    {
+        Parametros = parametros.Clone();
+        ParametrosEditavel = parametros.Clone();
+    }
 
     public SensoresFertil Sensores { get; } = new();
 
@@ -153,8 +156,7 @@ public abstract class ModeloAplicacaoControladorFertil : Controladores.ModeloApl
             (IdentidadeTipoControladorFertil)IdentidadeTipoControlador.Valor, new Metre(3)).WithSync();
         if (!consulta.TryGetValue(out var dispositivoControlando, out _))
             return;
-        Parametros = dispositivoControlando.Parametros.Clone();
-        ParametrosEditavel = dispositivoControlando.Parametros.Clone();
+        SeguirParametros(dispositivoControlando.Parametros);
         ((ComandoFertil)ComandoAtual).DoseProduto1 = Parametros.Dose1 ?? 0;
         var identidadeTrabalhoPorAplicacao = new IdentidadeTrabalhoPorAplicacao(trabalho, FabricaIdentidadeTipoAplicacao.Fertil);
         var trabalhoPorAplicacao = await RepositorioTrabalhoPorAplicacao.ObterOuInicializar<MetasSensorFertil, MetasAlarmeFertil, MetasIndicadorFertil>(bus,
