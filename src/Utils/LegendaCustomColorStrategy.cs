@@ -106,7 +106,7 @@ namespace Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil.U
 
                 legendas.Add(new Legenda(colors[i], initialValue, initialValue + interval));
             }
-            legendas.Add(new Legenda(colors[colors.Length - 1], initialValue, float.MaxValue));
+            legendas.Add(new Legenda(colors[colors.Length - 1], initialValue + interval, float.MaxValue));
         }
 
         #endregion

@@ -43,6 +43,7 @@ namespace Solribex.Mathematics.Model.Geometry.DoublePrecision
         public double Right => Maximo.X;
         public double Top => Maximo.Y;
         public double Width => Right - Left;
+        public double Height => Top - Bottom;
 
         public Point2D Centroid() => new((Left + Right) / 2, (Bottom + Top) / 2);
     }
@@ -133,7 +134,8 @@ namespace Solribex.Mathematics.Model.GeoMapping
         {
             foreach (var feicao in feicoes)
             {
-                var valores = feicao.Attributes.GetValues().Where(v => v is IConvertible and not string).Select(Convert.ToSingle).ToArray();
+                colunas = [.. feicao.Attributes.GetNames().Where(nome => feicao.Attributes[nome] is IConvertible and not string)];
+                var valores = colunas.Select(nome => Convert.ToSingle(feicao.Attributes[nome])).ToArray();
                 foreach (var poligono in Poligonos2D(feicao.Geometry))
                     Poligonos.Add(new ShapePoligono
                     {
@@ -147,6 +149,8 @@ namespace Solribex.Mathematics.Model.GeoMapping
             }
         }
 
+        private string[] colunas = [];
+
         public List<ShapePoligono> Poligonos { get; } = [];
 
         public IEnumerable<PolygonShape> Shapes => Poligonos.Select(p => new PolygonShape(p));
@@ -158,7 +162,15 @@ namespace Solribex.Mathematics.Model.GeoMapping
             _ => []
         };
 
-        public InformacaoShapePoligono ToInformacaoShapePoligono() => new() { Poligonos = [.. Poligonos] };
+        public InformacaoShapePoligono ToInformacaoShapePoligono() => new()
+        {
+            Poligonos = [.. Poligonos],
+            NomeColuna1 = colunas.ElementAtOrDefault(0) ?? string.Empty,
+            NomeColuna2 = colunas.ElementAtOrDefault(1) ?? string.Empty,
+            NomeColuna3 = colunas.ElementAtOrDefault(2) ?? string.Empty,
+            NomeColuna4 = colunas.ElementAtOrDefault(3) ?? string.Empty,
+            NomeColuna5 = colunas.ElementAtOrDefault(4) ?? string.Empty
+        };
     }
 }
 

@@ -7,6 +7,7 @@ using Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil.Confi
 using Solribex.Maquina.Controladores.ModeloAplicacao.Fertil.Utils;
 using Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil.ModuloHidraulicoAplicativo;
 using Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil.TelasMenus;
+using Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil.TelasGeraisDeConfiguracao;
 using Solribex.Maquina.Mensagens.ModuloControlador.TiposControlador.Dados;
 using Solribex.Presentation.View;
 using Solribex.Presentation.View.UseCase;
@@ -35,6 +36,11 @@ public class ConfiguracoesTests
         tanque.KgNivelAlarme = 100;
         ambiente.Pressionar(tanque.ComandoSalvar);
         ambiente.Pressionar(tanque.ComandoVoltar);
+        var tanques = ambiente.Rodar<ModeloApresentacaoConfiguracaoCapacidadeDoReservatorio, IdentidadeTipoControlador[], Void>(new(bus, ambiente.Dialogo,
+            ambiente.Composicao.Navegacao), [RepositorioDispositivoControlandoFertil.Identidade(dispositivo, IdentidadeTipoControladorFertil.Hidraulico).IdentidadeTipoControlador]);
+        (tanques.CapacidadeDoTanque2, tanques.KgNivelAlarmeP2) = (0, 0);
+        ambiente.Pressionar(tanques.ComandoSalvar);
+        ambiente.Pressionar(tanques.ComandoVoltar);
 
         ambiente.Pressionar(instalacao.BtnAplicativo);
         var aplicativo = ambiente.Tela<ModeloApresentacaoConfiguracaoDoAplicativo>();
@@ -68,6 +74,7 @@ public class ConfiguracoesTests
         Assert.True(controlando.TryGetValue(out var dispositivoControlando, out _));
         Assert.Equal(500f, dispositivoControlando.Parametros.CapacidadeDoTanqueP1);
         Assert.Equal(20f, dispositivoControlando.Parametros.NivelDoAlarme);
+        Assert.Equal(0f, dispositivoControlando.Parametros.PorcentagemNivelDoAlarmeP2);
         Assert.Equal("Ureia", dispositivoControlando.Parametros.NomeProdutoP1);
         Assert.Equal(2f, dispositivoControlando.Parametros.ProporcionalP1);
         Assert.Equal((150f, 0f, 90f), (dispositivoControlando.Parametros.Dose1, dispositivoControlando.Parametros.Dose2, dispositivoControlando.Parametros.Dose3));

@@ -1,6 +1,7 @@
 using Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloBase.TiposAplicacao;
 using Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloFertil.Sensores;
 using Solribex.Maquina.Controladores.ModeloAplicacao.Fertil.Resources;
+using Solribex.Maquina.Controladores.ModeloAplicacao.Fertil.Utils;
 using Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil;
 using Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil.TelasGeraisDeConfiguracao;
 using Solribex.Maquina.Mensagens.ModuloCapacidade.Trabalhos;
@@ -43,7 +44,6 @@ public class RelatoriosTests
 
         var lista = ambiente.Rodar<ModeloApresentacaoListaDeAlarmes, IdentidadeTrabalho, Void>(
             new(composicao.Bus, composicao.Contexto, composicao.Navegacao), trabalho);
-        lista.TipoDeAlarmeSelecionado = "---";
         Assert.Equal(2, lista.TotalPages);
         Assert.Equal(["08:11:00", "08:10:00", "08:03:00", "08:02:00", "08:01:00"], lista.PaginacaoAlarmes.Select(a => a.Time));
         ambiente.Pressionar(lista.ComandoNextPage);
@@ -53,6 +53,10 @@ public class RelatoriosTests
         Assert.Equal((1, 4), (lista.TotalPages, lista.PaginacaoAlarmes.Count));
         lista.TipoDeAlarmeSelecionado = "---";
         lista.EscolhaGeral = StringsFertil.ApresentacaoRelatorioSessaoAtual;
+        Assert.Equal(["08:11:00", "08:10:00"], lista.PaginacaoAlarmes.Select(a => a.Time));
+        lista.SortColumnName = nameof(AlarmData.Time);
+        Assert.Equal(["08:10:00", "08:11:00"], lista.PaginacaoAlarmes.Select(a => a.Time));
+        lista.SortColumnName = nameof(AlarmData.Time);
         Assert.Equal(["08:11:00", "08:10:00"], lista.PaginacaoAlarmes.Select(a => a.Time));
 
         Apontar("ErroDaDose", 12, atual);
@@ -83,12 +87,15 @@ public class RelatoriosTests
             new SessaoDeTrabalho(new IdentidadeSessaoDeTrabalho(), new ColecaoValorIndicador(new Dictionary<string, float>
             {
                 ["TempoProdutivo"] = 3 * parado,
-                ["Rendimento"] = 9
+                ["Rendimento"] = 9,
+                ["VelocidadeMinima"] = 2,
+                ["VelocidadeMaxima"] = 12
             })))));
 
         var relatorio = ambiente.Rodar<ModeloApresentacaoRelatorio, IdentidadeTrabalho, Void>(
             new(composicao.Bus, ambiente.Dialogo, composicao.Navegacao, composicao.Contexto), trabalho);
         Assert.Equal(3f, relatorio.Indicadores.Rendimento);
+        Assert.Equal((2f, 12f), (relatorio.Indicadores.VelocidadeMinima, relatorio.Indicadores.VelocidadeMaxima));
         Assert.Equal((3 * parado, parado), (relatorio.Indicadores.TempoProdutivo!.Value.Value, relatorio.Indicadores.TempoImprodutivo!.Value.Value));
         Assert.Equal(("75.00%", "25.00%", "0.00%"), (relatorio.TrabalhadoPorcentagem, relatorio.ParadoPorcentagem, relatorio.EmTransladoPorcentagem));
     }

@@ -185,8 +185,8 @@ public class ModeloApresentacaoDoseTeoricaMapa: PresentationModelBase<ModeloApre
 								await bus.Send(new AlterarVisibilidadeGrid(identidadeMapa, false, true)).NoSync();
 							}
 
-							ConfigurarCamara();
-							ImportarMapa();
+							await ConfigurarCamara().WithSync();
+							await ImportarMapa().WithSync();
 						}
 					});
 				}
@@ -346,7 +346,10 @@ public class ModeloApresentacaoDoseTeoricaMapa: PresentationModelBase<ModeloApre
 		private async Task TaskBtnVoltar()
 		{
 			if (identidadeMapa is null)
+			{
+				await navigationController.PopAsync(this).WithSync();
 				return;
+			}
 
 			var avisos = await bus.Send(new DescadastrarMapa(identidadeMapa)).WithSync();
 
@@ -362,6 +365,8 @@ public class ModeloApresentacaoDoseTeoricaMapa: PresentationModelBase<ModeloApre
 
 		private async Task ImportarMapa()
 		{
+			await ContextSwitcher.SwitchTo(synchronizationContext);
+
 			if (identidadeMapa is null)
 			{
 				return;
@@ -378,9 +383,9 @@ public class ModeloApresentacaoDoseTeoricaMapa: PresentationModelBase<ModeloApre
 
 			UtmZoneRelative utmZoneRelative = new(informacoesShape.InformacaoShapePoligono.Poligonos[0].Poligono[0]);
 			double Max = modeloApresentacaoConfiguracaoProduto.Max(x => x?.Limites?.Width ?? 0);
-			double Max2 = modeloApresentacaoConfiguracaoProduto.Max(x => x?.Limites?.Width ?? 0);
+			double Max2 = modeloApresentacaoConfiguracaoProduto.Max(x => x?.Limites?.Height ?? 0);
 			double maximumZoomLimit = ((Math.Max(Max, Max2)) / 3);
-			await bus.Send(new ConfigurarMapa(identidadeMapa, (float)maximumZoomLimit * 0.5f)).NoSync();
+			await bus.Send(new ConfigurarMapa(identidadeMapa, (float)maximumZoomLimit * 0.5f)).WithSync();
 			for (int i = 0; i < modeloApresentacaoConfiguracaoProduto.Length; ++i)
 			{
 				ModeloApresentacaoConfiguracaoProduto configuracoes = modeloApresentacaoConfiguracaoProduto[i];
@@ -391,9 +396,9 @@ public class ModeloApresentacaoDoseTeoricaMapa: PresentationModelBase<ModeloApre
 					configuracoes.InformacaoShapePoligono.Poligonos.Count == 0)
 					continue;
 
-				identidadeMapaLayerImutavel[i] = await bus.Send(new CadastrarLayerImutavel(identidadeMapa, LayerType.DefaultLayer)).NoSync();
+				identidadeMapaLayerImutavel[i] = await bus.Send(new CadastrarLayerImutavel(identidadeMapa, LayerType.DefaultLayer)).WithSync();
 
-				await bus.Send(new AlterarVisibilidadeLayerImutavel(identidadeMapaLayerImutavel[i]!, false)).NoSync();
+				await bus.Send(new AlterarVisibilidadeLayerImutavel(identidadeMapaLayerImutavel[i]!, false)).WithSync();
 
 				Debug.Assert(identidadeMapaLayerImutavel[i] != null, "Erro a criar layer");
 
@@ -521,7 +526,7 @@ public class ModeloApresentacaoDoseTeoricaMapa: PresentationModelBase<ModeloApre
 
 					doses[i].Add(colValue);
 
-					await bus.Send(new CadastrarPoligonoImutavel(identidadeMapaLayerImutavel[i]!, polygon2D, colValue)).NoSync();
+					await bus.Send(new CadastrarPoligonoImutavel(identidadeMapaLayerImutavel[i]!, polygon2D, colValue)).WithSync();
 
 					for (int j = 0; j < ranges.Length; ++j)
 					{
@@ -698,6 +703,9 @@ public class ModeloApresentacaoDoseTeoricaMapa: PresentationModelBase<ModeloApre
 			await ContextSwitcher.SwitchTo(synchronizationContext);
 
 			Produto = modeloApresentacaoConfiguracaoProduto[mapIndex]?.NomeDoProduto ?? string.Empty;
+			MinimaProduto = doses[mapIndex]?.Min() ?? 0;
+			MaximaProduto = doses[mapIndex]?.Max() ?? 0;
+			MediaProduto = doses[mapIndex]?.Average() ?? 0;
 
 			if (identidadeMapaLayerImutavel[selected] is not null)
 			{

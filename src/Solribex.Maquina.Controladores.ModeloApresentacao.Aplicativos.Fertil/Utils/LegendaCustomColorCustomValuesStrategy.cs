@@ -41,7 +41,7 @@ public class LegendaCustomColorCustomValuesStrategy : LegendWithPaint
 
         if (porcentajesOrdered.Count == 0)
         {
-            ranges.Add(new ColorRange(Colors.Red, new Paint(0, Colors.Red, true), f: float.MinValue, t: float.MaxValue));
+            AddToColorRanges((float.MinValue, float.MaxValue), Colors.Red);
             return;
         }
 

@@ -139,6 +139,6 @@ public class LegendaCustomStrategy : LegendWithPaint
             legendas.Add(new Legenda(new Color((int)red, (int)green, (int)blue), dataValue, dataValue + factorData));
         }
 
-        legendas.Add(new Legenda(endColor, dataValue, int.MaxValue));
+        legendas.Add(new Legenda(endColor, dataValue + factorData, int.MaxValue));
     }
 }

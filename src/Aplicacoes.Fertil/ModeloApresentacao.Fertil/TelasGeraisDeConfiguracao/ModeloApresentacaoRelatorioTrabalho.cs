@@ -202,7 +202,10 @@ namespace Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil.T
             }).ConfigureAwait(false);
 
 			if (trabalhoResult is ErrorResult<Trabalho, AvisosTrabalho> trabalhoErrorResult)
+			{
+				await this.messageDialog.ShowAlert(StringsFertil.ErroAlert, trabalhoErrorResult.GetDescription(this.bus), StringsFertil.OkLabel).ConfigureAwait(false);
 				return;
+			}
 
 			var trabalho = trabalhoResult.ValueOrThrow();
 

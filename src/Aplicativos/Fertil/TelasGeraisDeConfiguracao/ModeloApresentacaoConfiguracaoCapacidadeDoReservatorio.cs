@@ -371,14 +371,20 @@ namespace Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil.T
             this.dispositivoControlando.Parametros.CapacidadeDoTanqueP2 = CapacidadeDoTanque2;
             this.dispositivoControlando.Parametros.CapacidadeDoTanqueP3 = CapacidadeDoTanque3;
             this.dispositivoControlando.Parametros.PorcentagemNivelDoAlarmeP1 =
-                Math.Clamp(KgNivelAlarmeP1 / CapacidadeDoTanque1 * 100, 0, 100);
+                CapacidadeDoTanque1 > 0 ? Math.Clamp(KgNivelAlarmeP1 / CapacidadeDoTanque1 * 100, 0, 100) : 0;
             this.dispositivoControlando.Parametros.PorcentagemNivelDoAlarmeP2 =
-                Math.Clamp(KgNivelAlarmeP2 / CapacidadeDoTanque2 * 100, 0, 100);
+                CapacidadeDoTanque2 > 0 ? Math.Clamp(KgNivelAlarmeP2 / CapacidadeDoTanque2 * 100, 0, 100) : 0;
             this.dispositivoControlando.Parametros.PorcentagemNivelDoAlarmeP3 =
-                Math.Clamp(KgNivelAlarmeP3 / CapacidadeDoTanque3 * 100, 0, 100);
+                CapacidadeDoTanque3 > 0 ? Math.Clamp(KgNivelAlarmeP3 / CapacidadeDoTanque3 * 100, 0, 100) : 0;
             
             var resposta = await RepositorioDispositivoControlandoFertil.Alterar(bus,
                 this.dispositivoControlando.Identidade.IdentidadeDispositivo, this.dispositivoControlando);
+
+            if (resposta != AvisosDispositivoControlando.Nenhum)
+            {
+                await this.messageDialog.ShowAsync(StringsFertil.ErroAoSalvarODispositivoControlando, resposta.ToString(), EventLevel.Error);
+                return;
+            }
 
             if (resposta == AvisosDispositivoControlando.Nenhum) ShowPopupSalvar.Execute(null);
             

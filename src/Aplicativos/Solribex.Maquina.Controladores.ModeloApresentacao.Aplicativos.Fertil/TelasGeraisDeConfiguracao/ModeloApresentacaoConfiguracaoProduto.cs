@@ -42,7 +42,8 @@ namespace Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil.T
             if (Zona == null)
                 return;
 
-            int index = ColumnasMapaProduto.IndexOf(ColumnaSelecionadaMapaProduto);
+            int index = Array.IndexOf(new[] { InformacaoShapePoligono.NomeColuna1, InformacaoShapePoligono.NomeColuna2, InformacaoShapePoligono.NomeColuna3,
+                InformacaoShapePoligono.NomeColuna4, InformacaoShapePoligono.NomeColuna5 }, ColumnaSelecionadaMapaProduto);
             index = Math.Max(index, 0);
 
             ColumnaSelecionadaProduto = index switch

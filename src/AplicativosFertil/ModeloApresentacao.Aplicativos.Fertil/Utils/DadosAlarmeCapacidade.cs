@@ -59,7 +59,7 @@ namespace Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil.U
         }
 
 
-        public float PorcentagemNivelAlarme => Math.Clamp(this.KgNivelAlarme / this.CapacidadeDoTanque * 100, 0, 100);
+        public float PorcentagemNivelAlarme => this.CapacidadeDoTanque > 0 ? Math.Clamp(this.KgNivelAlarme / this.CapacidadeDoTanque * 100, 0, 100) : 0;
 
         protected void RaisePropertyChanged(string propertyName)
         {

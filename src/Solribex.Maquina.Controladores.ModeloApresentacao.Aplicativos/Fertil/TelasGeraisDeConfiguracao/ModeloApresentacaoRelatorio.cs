@@ -138,8 +138,6 @@ public partial class ModeloApresentacaoRelatorio : PresentationModelBase<Identid
         }
 
         Indicadores.Rendimento /= count;
-        Indicadores.VelocidadeMinima /= count;
-        Indicadores.VelocidadeMaxima /= count;
         Indicadores.VelocidadeMedia /= count;
 
         GerarPorcentagem();
@@ -147,13 +145,22 @@ public partial class ModeloApresentacaoRelatorio : PresentationModelBase<Identid
 
     private void SomaIndicadores(IndicadoresFertil indicadoresFertil)
     {
+        if (Indicadores.VelocidadeMinima == null)
+        {
+            Indicadores.VelocidadeMinima = indicadoresFertil.VelocidadeMinima;
+        }
+        else
+        {
+            Indicadores.VelocidadeMinima = Math.Min(Indicadores.VelocidadeMinima.Value, indicadoresFertil.VelocidadeMinima ?? float.MaxValue);
+        }
+
         if(Indicadores.VelocidadeMaxima == null)
         {
             Indicadores.VelocidadeMaxima = indicadoresFertil.VelocidadeMaxima;
         }
         else
         {
-            Indicadores.VelocidadeMaxima += indicadoresFertil.VelocidadeMaxima ?? 0f;
+            Indicadores.VelocidadeMaxima = Math.Max(Indicadores.VelocidadeMaxima.Value, indicadoresFertil.VelocidadeMaxima ?? 0f);
         }
 
         if (Indicadores.VelocidadeMedia == null)

@@ -155,6 +155,7 @@ public class ModeloApresentacaoConfiguracaoTanque : PresentationModelBase<Tuple<
 
             if (!resultDispositivoAplicandoFertil.TryGetValue(out var dispositivoAplicandoFertil, out var avisosDispositivoAplicandoFertil))
             {
+                await messageDialog.ShowAsync(StringsFertil.DispositivoControlandoNaoEncontrado).WithSync();
                 return;
             }
 
@@ -167,6 +168,7 @@ public class ModeloApresentacaoConfiguracaoTanque : PresentationModelBase<Tuple<
 
             if (!resultDispositivoControlandoFertil.TryGetValue(out dispositivoControlandoFertil, out avisosDispositivoControlandoFertil))
             {
+                await messageDialog.ShowAsync(StringsFertil.DispositivoControlandoNaoEncontrado).WithSync();
                 return;
             }
         }

@@ -156,20 +156,24 @@ public class ModeloApresentacaoListaDeAlarmes : PresentationModelBase<Identidade
         }
     }
 
+    [PropertyChanged.DoNotCheckEquality]
     public string SortColumnName
     {
         get => sortColumn;
         set
         {
             if (string.Equals(sortColumn, value, StringComparison.Ordinal))
+            {
+                OnSortColumnNameChanged();
                 return;
+            }
 
             sortColumn = value;
             OnSortColumnNameChanged();
             OnPropertyChanged(nameof(SortColumnName));
         }
     }
-    private string tipoDeAlarmeSelecionado;
+    private string tipoDeAlarmeSelecionado = "---";
     public string TipoDeAlarmeSelecionado
     {
         get => tipoDeAlarmeSelecionado;
@@ -411,6 +415,9 @@ public class ModeloApresentacaoListaDeAlarmes : PresentationModelBase<Identidade
         listTodasAlarmes = sortAscending
             ? listTodasAlarmes.OrderBy(item => item.GetType().GetProperty(SortColumnName).GetValue(item, null)).ToList()
             : listTodasAlarmes.OrderByDescending(item => item.GetType().GetProperty(SortColumnName).GetValue(item, null)).ToList();
+        listaTodosAlarmesAtual = sortAscending
+            ? listaTodosAlarmesAtual.OrderBy(item => item.GetType().GetProperty(SortColumnName).GetValue(item, null)).ToList()
+            : listaTodosAlarmesAtual.OrderByDescending(item => item.GetType().GetProperty(SortColumnName).GetValue(item, null)).ToList();
 
         if(EscolhaGeral == StringsFertil.ApresentacaoRelatorioGeral) 
             LoadPagedItems();
@@ -421,6 +428,9 @@ public class ModeloApresentacaoListaDeAlarmes : PresentationModelBase<Identidade
     private async Task FuncaoEventoApontamentoAlarmeAlterada(
         ApontamentoAlarmeAlterada<SensoresFertil> notification, CancellationToken cancellationToken)
     {
+        await ContextSwitcher
+            .SwitchTo(synchronizationContext);
+
         listTodasAlarmes.Insert(0, new AlarmData(notification.ApontamentoAlarme.Identidade.IdentidadeAlarme,
             notification.ApontamentoAlarme.Identidade.DataHora.ToDateTime(),false,
             notification.ApontamentoAlarme.IdentidadeSessaoDeTrabalho));
@@ -429,9 +439,6 @@ public class ModeloApresentacaoListaDeAlarmes : PresentationModelBase<Identidade
             listaTodosAlarmesAtual.Insert(0, new AlarmData(notification.ApontamentoAlarme.Identidade.IdentidadeAlarme,
                 notification.ApontamentoAlarme.Identidade.DataHora.ToDateTime(),false,
                 notification.ApontamentoAlarme.IdentidadeSessaoDeTrabalho));
-        
-        await ContextSwitcher
-            .SwitchTo(synchronizationContext);
         
         if(!TiposDeAlarme.Contains(listTodasAlarmes[0].Name))
         {
@@ -447,6 +454,9 @@ public class ModeloApresentacaoListaDeAlarmes : PresentationModelBase<Identidade
     private async Task FuncaoEventoApontamentoAlarmeResumidoAlterada(
         ApontamentoAlarmeResumidoAlterada<SensoresFertil> notification, CancellationToken cancellationToken)
     {
+        await ContextSwitcher
+            .SwitchTo(synchronizationContext);
+
         listTodasAlarmes.Insert(0, new AlarmData(notification.ApontamentoAlarmeResumido.Identidade.IdentidadeAlarme,
             notification.ApontamentoAlarmeResumido.Identidade.DataHora.ToDateTime(),true,
             notification.ApontamentoAlarmeResumido.IdentidadeSessaoDeTrabalho));
@@ -455,9 +465,6 @@ public class ModeloApresentacaoListaDeAlarmes : PresentationModelBase<Identidade
             listaTodosAlarmesAtual.Insert(0, new AlarmData(notification.ApontamentoAlarmeResumido.Identidade.IdentidadeAlarme,
                 notification.ApontamentoAlarmeResumido.Identidade.DataHora.ToDateTime(),true,
                 notification.ApontamentoAlarmeResumido.IdentidadeSessaoDeTrabalho));
-        
-        await ContextSwitcher
-            .SwitchTo(synchronizationContext);
         
         if(!TiposDeAlarme.Contains(listTodasAlarmes[0].Name))
         {

@@ -409,10 +409,17 @@ namespace Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil.T
                     {
                         this.trabalhoPorAplicacao.InformacaoPlanejamento = informacaoSerializada;
                     }
+                    else
+                    {
+                        this.BordeTravarShown = false;
+                        await this.messageDialog.ShowAsync(StringsFertil.ErroAoSalvarConfiguracaoDeDoseTeorica, avisoSerializacao.ToString(), EventLevel.Critical).WithSync();
+                        return;
+                    }
                 }
                 var aviso = await this.bus.Send(new AlterarTrabalhoPorAplicacao(this.sessaoDoDispositivo.Identidade.IdentidadeDispositivo, this.trabalhoPorAplicacao)).WithSync();
                 if (aviso != AvisosTrabalhoPorAplicacao.Nenhum)
                 {
+                    this.BordeTravarShown = false;
                     await this.messageDialog.ShowAsync(StringsFertil.ErroAoSalvarConfiguracaoDeDoseTeorica, aviso.ToString(), EventLevel.Critical).WithSync();
                     return;
                 }
@@ -475,13 +482,13 @@ namespace Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil.T
 
         private async Task FuncaoNavegarMapa(object? produto)
         {
-            ModeloApresentacaoConfiguracaoProduto p1Envio = this.Produto1;
-            ModeloApresentacaoConfiguracaoProduto p2Envio = this.Produto2;
-            ModeloApresentacaoConfiguracaoProduto p3Envio = this.Produto3;
+            ModeloApresentacaoConfiguracaoProduto p1Envio = new() { NomeDoProduto = this.Produto1.NomeDoProduto, Zona = this.Produto1.Zona };
+            ModeloApresentacaoConfiguracaoProduto p2Envio = new() { NomeDoProduto = this.Produto2.NomeDoProduto, Zona = this.Produto2.Zona };
+            ModeloApresentacaoConfiguracaoProduto p3Envio = new() { NomeDoProduto = this.Produto3.NomeDoProduto, Zona = this.Produto3.Zona };
 
-            p1Envio.InformacaoShapePoligono = p1Envio.InformacaoShapePoligono == null ? null : CarregarShape(p1Envio.InformacaoShapePoligono, p1Envio.ColumnaSelecionadaMapaProduto);
-            p2Envio.InformacaoShapePoligono = p2Envio.InformacaoShapePoligono == null ? null : CarregarShape(p2Envio.InformacaoShapePoligono, p2Envio.ColumnaSelecionadaMapaProduto);
-            p3Envio.InformacaoShapePoligono = p3Envio.InformacaoShapePoligono == null ? null : CarregarShape(p3Envio.InformacaoShapePoligono, p3Envio.ColumnaSelecionadaMapaProduto);
+            p1Envio.InformacaoShapePoligono = this.Produto1.InformacaoShapePoligono == null ? null : CarregarShape(this.Produto1.InformacaoShapePoligono, this.Produto1.ColumnaSelecionadaMapaProduto);
+            p2Envio.InformacaoShapePoligono = this.Produto2.InformacaoShapePoligono == null ? null : CarregarShape(this.Produto2.InformacaoShapePoligono, this.Produto2.ColumnaSelecionadaMapaProduto);
+            p3Envio.InformacaoShapePoligono = this.Produto3.InformacaoShapePoligono == null ? null : CarregarShape(this.Produto3.InformacaoShapePoligono, this.Produto3.ColumnaSelecionadaMapaProduto);
 
             await this.navigationController.PushAsync(this.fabricaApresentacaoDoseTeoricaMapa.Create(), new ModeloApresentacaoConfiguracaoProduto[] { p1Envio, p2Envio, p3Envio }).WithSync();
         }
