@@ -169,7 +169,10 @@ public class ModeloApresentacaoTesteRPMMaximoHidraulico : PresentationModelBase<
         AvisosControlador aviso = await bus.Send(comando).WithSync();
 
         if (aviso != AvisosControlador.ComandoExecutado )
+        {
+            ModeloAplicacaoControladorFertilMotorHidraulico.TesteEmDesenvolvimentoRpm = false;
             return;
+        }
 
         EventCalibracaoInicializando.Invoke(this, EventArgs.Empty);
 
@@ -209,6 +212,8 @@ public class ModeloApresentacaoTesteRPMMaximoHidraulico : PresentationModelBase<
             return;
 
         ModeloAplicacaoControladorFertilMotorHidraulico.TesteEmDesenvolvimentoRpm = false;
+        timer.Stop();
+        timer.Elapsed -= OnTimerElapsed;
 
         ComandoFertilTestRpm comando = new(ModeloAplicacaoControladorFertilMotorHidraulico.Controlador.Identidade.IdentidadeDispositivo, ModeloAplicacaoControladorFertilMotorHidraulico.Controlador.Identidade, Cadastro.DominioControlador.Mensagens.ModuloBase.ComponentesTeorico.LocalControlador.Fertil, 0, new (0f), Mensagens.Fertil.EnumProduto.Hidraulica);
         AvisosControlador aviso = await bus.Send(comando).WithSync();

@@ -83,7 +83,6 @@ namespace Solribex.Maquina.Embarcado.Componentes.Mensagens.ModuloBasico.Sensores
         PosicaoControlador,
         SensorDeAreaCampoPreciso,
         SistemasGps,
-        SistemasGns,
         SistemasGnss,
         Analogico,
         SimuladorArquivo,

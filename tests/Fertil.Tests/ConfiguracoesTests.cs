@@ -8,6 +8,7 @@ using Solribex.Maquina.Controladores.ModeloAplicacao.Fertil.Utils;
 using Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil.ModuloHidraulicoAplicativo;
 using Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil.TelasMenus;
 using Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil.TelasGeraisDeConfiguracao;
+using Solribex.Maquina.Mensagens.ModuloControlador.DispositivosControlando;
 using Solribex.Maquina.Mensagens.ModuloControlador.TiposControlador.Dados;
 using Solribex.Presentation.View;
 using Solribex.Presentation.View.UseCase;
@@ -58,7 +59,10 @@ public class ConfiguracoesTests
         ambiente.Pressionar(ambiente.Tela<ModeloApresentacaoTelaSelecaoInstalacaoOperacaoFertil>().BtnDoses);
         var doses = ambiente.Tela<ModeloApresentacaoConfiguracaoDoseTeoricaHidraulico>();
         (doses.Dose1, doses.Dose2, doses.Dose3) = (150, 0, 90);
-        ambiente.Pressionar(doses.ComandoSalvar);
+        var gravacoes = 0;
+        using (bus.RegisterEventHandler<DispositivoControlandoAlterado>((_, _) => { gravacoes++; return Task.CompletedTask; }))
+            ambiente.Pressionar(doses.ComandoSalvar);
+        Assert.Equal(1, gravacoes);
         ambiente.Pressionar(doses.ComandoVoltar);
         ambiente.Pressionar(ambiente.Tela<ModeloApresentacaoTelaSelecaoInstalacaoOperacaoFertil>().ComandoVoltar);
 

@@ -225,7 +225,11 @@ public class ModeloApresentacaoTesteVolumeHidraulico
 		
 	    ModeloAplicacaoControladorFertilMotorHidraulico.TesteEmDesenvolvimentoVolume = true;
 		    
-	    if (ParametrosAplicativoSpreader.RpmCalibracao <= ModeloAplicacaoControladorFertilMotorHidraulico.Parametros.RpmLimiteMinimoP1) return;
+	    if (ParametrosAplicativoSpreader.RpmCalibracao is null || ParametrosAplicativoSpreader.RpmCalibracao <= ModeloAplicacaoControladorFertilMotorHidraulico.Parametros.RpmLimiteMinimoP1)
+	    {
+		    ModeloAplicacaoControladorFertilMotorHidraulico.TesteEmDesenvolvimentoVolume = false;
+		    return;
+	    }
 
 	    ModeloAplicacaoControladorFertilMotorHidraulico.ComandoFertilVolume.Peso = new Kilogram(this.PesoColetado);
 	    
@@ -261,7 +265,9 @@ public class ModeloApresentacaoTesteVolumeHidraulico
     private void FuncaoComandoPararTesteFertilPeso()
     {
 	    if (ModeloAplicacaoControladorFertilMotorHidraulico.Controlador == null || ParametrosAplicativoSpreader == null) return;
-		    
+
+	    timer.Stop();
+	    timer.Elapsed -= OnTimerElapsed;
 	    ModeloAplicacaoControladorFertilMotorHidraulico.ComandoFertilVolume.Peso = new Kilogram(0f);
 	    ModeloAplicacaoControladorFertilMotorHidraulico.ComandoFertilVolume.RpmTeste = 0f;
 		    

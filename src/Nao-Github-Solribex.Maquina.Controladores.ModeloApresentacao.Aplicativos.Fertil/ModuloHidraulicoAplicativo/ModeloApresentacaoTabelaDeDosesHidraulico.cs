@@ -165,7 +165,6 @@ public partial class ModeloApresentacaoTabelaDeDosesHidraulico : PresentationMod
         }
 
         Dose = ModeloAplicacaoControladorFertilMotorHidraulico.Parametros.Dose1 ?? 1;
-        DoseSelecionada = Dose.ToString( CultureInfo.InvariantCulture );
         RpmMaxima = Parametros.RpmLimiteMaximoP1 is not (null or 0) ? Parametros.RpmLimiteMaximoP1.Value : 200;
         RpmMinima = Parametros.RpmLimiteMinimoP1 is not (null or 0) ? Parametros.RpmLimiteMinimoP1.Value : 10;
         Calibracao = Parametros.CalibracaoProdutoUm is not (null or 0) ? Parametros.CalibracaoProdutoUm.Value : 1;

@@ -163,6 +163,10 @@ public class ModeloApresentacaoConfiguracoesGpsHidraulico : PresentationModelBas
             TipoAntenaSelecionado = DispositivoAplicativo.Parametros.TipoAntena ?? TipoSensorPosicao.SensorDeAreaCampoPreciso;
             BaundrateSelecionado = DispositivoAplicativo.Parametros.Baudrate ?? 115200;
         }
+        else
+        {
+            await MessageDialog.ShowAsync("Erro ao obter informaçoes", retornoDispositivoAvisos.ToString()).WithSync();
+        }
 
     }
 
@@ -178,7 +182,7 @@ public class ModeloApresentacaoConfiguracoesGpsHidraulico : PresentationModelBas
         {
             return;
         }
-        await SelecaoTipoSensorPosicao.SelecionarTipoSensorPosicao(DispositivoAplicativo, DispositivoAplicativo.Parametros.TipoAntena!.Value, false, true).WithSync();
+        await SelecaoTipoSensorPosicao.SelecionarTipoSensorPosicao(DispositivoAplicativo, DispositivoAplicativo.Parametros.TipoAntena ?? TipoSensorPosicao.SensorDeAreaCampoPreciso, false, true).WithSync();
         DispositivoAplicativo.Parametros.Porta = PortaSerialSelecionada;
         DispositivoAplicativo.Parametros.Baudrate = BaundrateSelecionado;
         DispositivoAplicativo.Parametros.TipoAntena = TipoAntenaSelecionado;

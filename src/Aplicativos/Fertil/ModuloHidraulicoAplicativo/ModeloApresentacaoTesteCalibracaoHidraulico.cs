@@ -114,7 +114,11 @@ public class ModeloApresentacaoTesteCalibracaoHidraulico : PresentationModelBase
 
         var rpmCalibracao = ParametrosAplicativoSpreader.RpmCalibracao ?? 300;
         var quantidadeDeGirosNoTesteMotor = ParametrosAplicativoSpreader.QuantidadeDeGirosNoTesteMotor ?? 50;
-        if (rpmCalibracao <= ModeloAplicacaoControladorFertilMotorHidraulico.Parametros.RpmLimiteMinimoP1) return;
+        if (rpmCalibracao <= ModeloAplicacaoControladorFertilMotorHidraulico.Parametros.RpmLimiteMinimoP1)
+        {
+            ModeloAplicacaoControladorFertilMotorHidraulico.TesteEmDesenvolvimentoCalibra = false;
+            return;
+        }
         var comando = new ComandoFertilPeso(ModeloAplicacaoControladorFertilMotorHidraulico.Controlador.Identidade.IdentidadeDispositivo, ModeloAplicacaoControladorFertilMotorHidraulico.Controlador.Identidade, LocalControlador.Principal, rpmCalibracao, quantidadeDeGirosNoTesteMotor, EnumProduto.PRODUTO_UM);
         await bus.Send(comando).NoSync();
 
@@ -137,6 +141,8 @@ public class ModeloApresentacaoTesteCalibracaoHidraulico : PresentationModelBase
     private async Task FuncaoComandoPararTesteFertilPeso()
     {
         if (ModeloAplicacaoControladorFertilMotorHidraulico.Controlador == null || ParametrosAplicativoSpreader == null) return;
+        timer.Stop();
+        timer.Elapsed -= OnTimerElapsed;
         var comando = new ComandoFertilPeso(ModeloAplicacaoControladorFertilMotorHidraulico.Controlador.Identidade.IdentidadeDispositivo, ModeloAplicacaoControladorFertilMotorHidraulico.Controlador.Identidade, LocalControlador.Principal, 0, 0, EnumProduto.PRODUTO_UM);
         ModeloAplicacaoControladorFertilMotorHidraulico.TesteEmDesenvolvimentoCalibra = false;
         await bus.Send(comando).NoSync();

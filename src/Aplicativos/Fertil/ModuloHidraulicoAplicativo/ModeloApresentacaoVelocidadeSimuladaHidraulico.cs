@@ -211,7 +211,7 @@ public class ModeloApresentacaoVelocidadeSimuladaHidraulico : PresentationModelB
             return;
         }
 
-        VelocidadeSimulada = ComandoFertilVelocidadeSimulada.VelocidadeSimulada.Value + numero;
+        VelocidadeSimulada = VelocidadeSimulada + numero;
         ComandoFertilVelocidadeSimulada.VelocidadeSimulada = new Mathematics.Model.Dimensions.Speed.KilometrePerHour(VelocidadeSimulada);
 
         if (ModeloAplicacaoControladorFertilMotorHidraulico.StatusSimulado)
@@ -253,7 +253,7 @@ public class ModeloApresentacaoVelocidadeSimuladaHidraulico : PresentationModelB
             ComandoFertilVelocidadeSimulada.VelocidadeSimulada = new Mathematics.Model.Dimensions.Speed.KilometrePerHour(VelocidadeSimulada);
              ComandoFertilVelocidadeSimulada.Dose1 = Dose;
 
-            await AlterarComandoVelocidadeSimulada().WithSync();
+            if (!await AlterarComandoVelocidadeSimulada().WithSync()) return;
 
 
         }
@@ -263,7 +263,7 @@ public class ModeloApresentacaoVelocidadeSimuladaHidraulico : PresentationModelB
             ComandoFertilVelocidadeSimulada.Dose1 = -1;
             ComandoFertilVelocidadeSimulada.Dose2 = -1;
             ComandoFertilVelocidadeSimulada.Dose3 = -1;
-            await AlterarComandoVelocidadeSimulada().WithSync();
+            if (!await AlterarComandoVelocidadeSimulada().WithSync()) return;
 
 
         }
@@ -277,7 +277,7 @@ public class ModeloApresentacaoVelocidadeSimuladaHidraulico : PresentationModelB
         await navigationController.PopAsync(this).WithSync();
     }
 
-    private async Task AlterarComandoVelocidadeSimulada()
+    private async Task<bool> AlterarComandoVelocidadeSimulada()
     {
         var aviso = await bus.Send(ComandoFertilVelocidadeSimulada).WithSync();
 
@@ -285,6 +285,7 @@ public class ModeloApresentacaoVelocidadeSimuladaHidraulico : PresentationModelB
         {
             await messageDialog.ShowAsync(aviso.ToString(), "Erro: Comando Teste RPM Com erro", EventLevel.Error).NoSync();
         }
+        return aviso == AvisosControlador.Sucesso;
     }
 
     private async Task TaskAlterarDose(object obj)

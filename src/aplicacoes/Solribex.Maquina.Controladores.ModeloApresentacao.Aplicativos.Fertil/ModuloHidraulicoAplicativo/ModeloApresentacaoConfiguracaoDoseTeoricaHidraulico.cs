@@ -46,7 +46,7 @@ namespace Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil.M
 
             this.ComandoSalvar = new SynchronizedCommand(FuncaoSalvar);
 
-            this.ShowPopupSalvar = new SynchronizedCommand(FuncaoSalvar);
+            this.ShowPopupSalvar = new SynchronizedCommand(() => { });
 
             this.navigationController = navigationController;
             this.messageDialog = messageDialog;
@@ -201,6 +201,11 @@ namespace Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil.M
                 dispositivoControlando).WithSync();
 
             var consulta = p;
+            if (consulta != AvisosDispositivoControlando.Nenhum)
+            {
+                await messageDialog.ShowAsync("Erro ao salvar o dispositivo controlando", consulta.ToString()).WithSync();
+                return;
+            }
             SynchronizationContext.Send(_ =>
             {
                 if (consulta == AvisosDispositivoControlando.Nenhum)

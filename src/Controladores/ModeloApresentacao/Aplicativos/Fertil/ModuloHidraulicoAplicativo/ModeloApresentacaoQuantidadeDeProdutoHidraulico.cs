@@ -110,11 +110,14 @@ public class ModeloApresentacaoQuantidadeDeProdutoHidraulico : PresentationModel
 
     protected override Task OnRunFinishing()
     {
+        ModeloAplicacaoControladorFertilMotorHidraulico.PropertyChanged -= OnIndicadoresPropertyMudou;
         return Task.CompletedTask;
     }
 
     protected override Task OnRunStarting(Solribex.Void input)
     {
+        ModeloAplicacaoControladorFertilMotorHidraulico.PropertyChanged += OnIndicadoresPropertyMudou;
+        UpdateProgressBarValue();
         return Task.CompletedTask;
     }
 

@@ -319,6 +319,11 @@ public class ModeloApresentacaoListaDeAlarmesHidraulico : PresentationModelBase<
 
                 break;
         }
+
+        if (CurrentPage > TotalPages)
+        {
+            CurrentPage = TotalPages;
+        }
     }
 
     /// <summary>

@@ -107,7 +107,7 @@ namespace Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil.M
             if (!Mapa2DInitialized)
                 return;
 
-            if (this.TipoSensorPosicao != TipoSensorPosicao.SistemasGns || initialize)
+            if (this.TipoSensorPosicao != TipoSensorPosicao.SistemasGnss || initialize)
                 ComandoInicializar.Execute(null);
         }
 
