@@ -80,6 +80,7 @@ public class DoseTeoricaTests
         ambiente.Pressionar(mapa.ComandoVoltar);
 
         ambiente.Pressionar(doses.ComandoSalvar);
+        ambiente.AguardarAte(() => ambiente.Dialogo.Mensagens.Count == 2);
         pasta.Delete(true);
         ambiente.Pressionar(doses.ComandoVoltar);
         var recarregada = Abrir();

@@ -1,4 +1,6 @@
+using System.Globalization;
 using NetTopologySuite.Features;
+using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloSpreader.DispositivoAplicativos;
 using NetTopologySuite.Geometries;
 using NetTopologySuite.IO.Esri;
 using Solribex.Mathematics.Model.GeoMapping;
@@ -57,6 +59,35 @@ public class EletricoTests
     }
 
     [Fact]
+    public void ConfiguracaoDoAplicativoMostraAsSecoesEGuardaOsNumerosComoMostrados()
+    {
+        var ambiente = new Ambiente();
+        ambiente.IniciarTrabalho(2);
+        var modelo = ambiente.Tela<ModeloApresentacaoSeletorFertilEletricoMapas>().ModeloAplicacaoControladorFertilMotorEletrico;
+        var controlador = modelo.Controlador;
+        var configuracao = ambiente.Abrir<ModeloApresentacaoConfiguracaoDoAplicativoEletrico>();
+        ambiente.Executar(configuracao.UpdateParametrosAplicativo);
+        ambiente.AguardarAte(() => configuracao.RpmNoTesteDoMotor == "300");
+        Assert.Equal(1, configuracao.QuantidadeSessao);
+
+        var cultura = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("pt-BR");
+        try
+        {
+            configuracao.VelocidadeTeoricaDoTrabalho = "7.5";
+            ambiente.Pressionar(configuracao.ComandoSalvar);
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = cultura;
+        }
+        var dispositivo = ambiente.Composicao.Registro.IdentidadeDispositivo;
+        ambiente.AguardarAte(() => ambiente.Obter(() => RepositorioDispositivoAplicativoSpreader.ObterOuInicializar(ambiente.Composicao.Bus, dispositivo, dispositivo))
+            .Value.Parametros.VelocidadeTeorica == 7.5f);
+        Assert.Same(controlador, modelo.Controlador);
+    }
+
+    [Fact]
     public void QuantidadeDeProdutoConfiguraOTanqueEletricoEAbastece()
     {
         var ambiente = new Ambiente();
@@ -72,6 +103,7 @@ public class EletricoTests
         quantidade.Abastecer = 80;
         ambiente.Pressionar(quantidade.ComandoAbastecer);
         Assert.Equal(80f, modelo.Indicadores.QuantidadeProduto1);
+        Assert.Equal(80, quantidade.ProgressBarValue);
         ambiente.Pressionar(quantidade.ComandoConfigurar);
         Assert.Equal(100f, ambiente.Tela<ModeloApresentacaoConfiguracaoDoReservatorio>().CapacidadeDoTanque);
     }
@@ -103,7 +135,7 @@ public class EletricoTests
     }
 
     [Fact]
-    public void CalibracaoEletricaRecusaPesoVazioEGuardaOPesoPorVolta()
+    public void CalibracaoEletricaEOTesteDeRpmParamOMotorERecusaPesoVazioEGuardaOPesoPorVolta()
     {
         var ambiente = new Ambiente();
         ambiente.IniciarTrabalho(2);
@@ -114,6 +146,15 @@ public class EletricoTests
 
         ambiente.Pressionar(calibracao.ComandoIniciarTesteFertilPeso);
         ambiente.AguardarAte(() => modelo.Sensores.RpmRealUm == 300);
+        ambiente.Pressionar(calibracao.ComandoPararTesteFertilPeso);
+        ambiente.AguardarAte(() => modelo.Sensores.RpmRealUm == 0, 3);
+
+        var rpm = ambiente.Abrir<ModeloApresentacaoTesteRPMMaximoEletrico>();
+        ambiente.Pressionar(rpm.ComandoIniciarTesteFertilTestRpm);
+        ambiente.AguardarAte(() => modelo.Sensores.RpmRealUm == 1000);
+        ambiente.Pressionar(rpm.ComandoPararTesteFertilTestRpm);
+        ambiente.AguardarAte(() => modelo.Sensores.RpmRealUm == 0, 3);
+        ambiente.Executar(() => ambiente.Composicao.Navegacao.PopAsync(rpm));
 
         calibracao.PesoTotalColetado = "";
         ambiente.Pressionar(calibracao.ComandoSalvarNovaCalibracao);
@@ -135,11 +176,14 @@ public class EletricoTests
         Feature Quadrado(double x, double dose) => new(fabrica.CreatePolygon([new(x, -22), new(x + 0.001, -22), new(x + 0.001, -21.999),
             new(x, -21.999), new(x, -22)]), new AttributesTable { { "DOSE", dose } });
         Shapefile.WriteAllFeatures([Quadrado(-47, 100), Quadrado(-46.99, 300)], caminho);
+        var uniforme = Path.Combine(pasta.FullName, "uniforme.shp");
+        Shapefile.WriteAllFeatures([Quadrado(-47, 150), Quadrado(-46.99, 150)], uniforme);
 
         var ambiente = new Ambiente();
         ambiente.IniciarTrabalho(2);
         var doses = ambiente.Abrir<ModeloApresentacaoConfiguracaoDoseTeoricaEletrico>();
         doses.ShapeMap = new ShapeMap(caminho);
+        var mapaUniforme = new ShapeMap(uniforme);
         pasta.Delete(true);
         ambiente.Pressionar(doses.VisualizarMapa);
 
@@ -150,5 +194,13 @@ public class EletricoTests
         Assert.Null(mapa.DefaultInfoList[^1].MaxValue);
         ambiente.Pressionar(mapa.VoltarTelaDoseTeorica);
         Assert.Same(doses, ambiente.Topo);
+
+        doses.ShapeMap = mapaUniforme;
+        ambiente.Executar(() => _ = doses.SavingShape());
+        var navegacao = ambiente.Abrir<ModeloApresentacaoNavegacaoEletrico>();
+        var carga = Task.CompletedTask;
+        ambiente.Executar(() => carga = navegacao.CarregarShapeAoInicializar());
+        Assert.True(carga.IsCompletedSuccessfully);
+        Assert.Equal([150f, 150f], Assert.Single(navegacao.ImportedPolygonos).Poligonos.Select(p => p.Coluna1));
     }
 }

@@ -47,7 +47,7 @@ public class HidraulicoTests
         ambiente.Pressionar(teste.ComandoPararTesteFertilPeso);
         ambiente.AguardarAte(() => modelo.Sensores.RpmRealUm == 0);
         Assert.False(modelo.TesteEmDesenvolvimentoCalibra);
-        Thread.Sleep(5000);
+        ambiente.Composicao.Contexto.Run(Task.Delay(5000));
         ambiente.Executar(() => { });
         Assert.Equal(1, finalizados);
 

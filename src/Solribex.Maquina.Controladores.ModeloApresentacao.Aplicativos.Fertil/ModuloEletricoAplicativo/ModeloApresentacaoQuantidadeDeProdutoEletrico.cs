@@ -120,15 +120,18 @@ public class ModeloApresentacaoQuantidadeDeProdutoEletrico
     
     protected override Task OnRunFinishing()
     {
+        ModeloAplicacaoControladorFertilMotorEletrico.PropertyChanged -= OnIndicadoresPropertyChanged;
         return CompletedTask;
     }
 
     protected override Task OnRunStarting(Void input)
     {
+        ModeloAplicacaoControladorFertilMotorEletrico.PropertyChanged += OnIndicadoresPropertyChanged;
+        UpdateProgressBarValue();
         return CompletedTask;
     }
 
-    private async void TaskBtnVoltar()
+    private async Task TaskBtnVoltar()
     {
         await navigationController.PopAsync(this).WithSync();
     }
@@ -154,7 +157,7 @@ public class ModeloApresentacaoQuantidadeDeProdutoEletrico
         UpdateProgressBarValue();
     }
     
-    private async void TaskConfigurar()
+    private async Task TaskConfigurar()
     {
         await navigationController.PushAsync(apresentacaoConfiguracaoReservatorio, new[] { new IdentidadeTipoControlador(Maquina.Mensagens.ModuloControlador.TiposAplicacao.Dados.IdentidadeTipoAplicacao.Fertil, 2) }).WithSync();
     }

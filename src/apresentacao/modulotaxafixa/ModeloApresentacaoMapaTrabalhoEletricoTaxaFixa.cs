@@ -45,6 +45,8 @@ public class ModeloApresentacaoMapaTrabalhoEletricoTaxaFixa : PresentationModelB
 
   public void SetMonitorDispositivos(MonitorDispositivos monitor)
   {
+    if (this.MonitorDispositivos != null)
+      this.MonitorDispositivos.MonitorDispositivosTrabalhandoPorAplicacao.DispositivosTrabalhandoPorAplicacao.CollectionChanged -= new NotifyCollectionChangedEventHandler(this.OnDispositivosTrabalhandoPorAplicacao_CollectionMudou);
     this.MonitorDispositivos = monitor;
     if (this.MonitorDispositivos == null)
       return;

@@ -187,11 +187,11 @@ public class ModeloApresentacaoTesteCalibracaoEletricoTaxaFixa : PresentationMod
         {
             await ContextSwitcher.SwitchTo(synchronizationContext);
 
-            await Task.Delay(1000).NoSync();
+            await Task.Delay(1000).WithSync();
 
             ProgressBarWidth += progress;
 
-            await Task.Delay(0).NoSync();
+            await Task.Delay(0).WithSync();
 
             if (!cancelTestRequested) continue;
 

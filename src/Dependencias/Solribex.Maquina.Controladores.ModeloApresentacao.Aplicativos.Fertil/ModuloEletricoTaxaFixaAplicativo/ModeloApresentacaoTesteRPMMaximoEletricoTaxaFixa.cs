@@ -49,6 +49,12 @@ public class ModeloApresentacaoTesteRPMMaximoEletricoTaxaFixa : PresentationMode
         this.disposable = disposable;
     }
 
+    protected override void Dispose(bool disposing)
+    {
+        base.Dispose(disposing);
+        disposable?.Dispose();
+    }
+
 
     public ICommand ComandoIniciarTesteFertilTestRpm
     {

@@ -109,13 +109,12 @@ public class ModeloApresentacaoRelatorioEletricoTaxaFixa : PresentationModelBase
     }
     protected async override Task OnRunFinishing()
     {
-
+        this.ModeloAplicacaoControladorFertilMotorEletricoTaxaFixa.PropertyChanged -= this.Indicadores_PropertyChanged;
     }
 
     protected async override Task OnRunStarting(Void input)
     {
-
-
+        this.ModeloAplicacaoControladorFertilMotorEletricoTaxaFixa.PropertyChanged += this.Indicadores_PropertyChanged;
     }
 
     public void SetMonitorDispositivos(MonitorDispositivos monitor)
@@ -143,7 +142,7 @@ public class ModeloApresentacaoRelatorioEletricoTaxaFixa : PresentationModelBase
     private void Indicadores_PropertyChanged(object? sender, System.ComponentModel.PropertyChangedEventArgs e)
     {
         var now = (int)DateTime.Now.TimeOfDay.TotalSeconds;
-        if (now - this.timeIndicador < 1)
+        if (now >= this.timeIndicador && now - this.timeIndicador < 1)
             return;
 
         this.timeIndicador = now;
@@ -151,6 +150,8 @@ public class ModeloApresentacaoRelatorioEletricoTaxaFixa : PresentationModelBase
             return;
 
         var TempoTotal = (this.ModeloAplicacaoControladorFertilMotorEletricoTaxaFixa.Indicadores.TempoEmTranslado ?? Second.Zero) + (this.ModeloAplicacaoControladorFertilMotorEletricoTaxaFixa.Indicadores.TempoProdutivo ?? Second.Zero) + (this.ModeloAplicacaoControladorFertilMotorEletricoTaxaFixa.Indicadores.TempoImprodutivo ?? Second.Zero);
+        if (TempoTotal.Value == 0)
+            return;
         var porcentagemTrabalhado = ((this.ModeloAplicacaoControladorFertilMotorEletricoTaxaFixa.Indicadores.TempoProdutivo ?? Second.Zero).Value * 100) / TempoTotal.Value;
         var porcentagemEnTranslado = ((this.ModeloAplicacaoControladorFertilMotorEletricoTaxaFixa.Indicadores.TempoEmTranslado ?? Second.Zero).Value * 100) / TempoTotal.Value;
         var porcentagemParado = ((this.ModeloAplicacaoControladorFertilMotorEletricoTaxaFixa.Indicadores.TempoImprodutivo ?? Second.Zero).Value * 100) / TempoTotal.Value;

@@ -203,6 +203,10 @@ public class ModeloApresentacaoConfiguracoesGpsEletricoTaxaFixa: PresentationMod
             this.TipoAntenaSelecionado = DispositivoAplicativo.Parametros.TipoAntena ?? TipoSensorPosicao.Interno;
             this.BaundrateSelecionado = DispositivoAplicativo.Parametros.Baudrate ?? 115200;
         }
+        else
+        {
+            await MessageDialog.ShowAsync("Erro ao obter informaçoes", aviso.ToString()).WithSync();
+        }
     }
 
     protected async Task TaskAlterarSensorPreciso()
@@ -216,7 +220,7 @@ public class ModeloApresentacaoConfiguracoesGpsEletricoTaxaFixa: PresentationMod
             return;
         
 
-        await SelecaoTipoSensorPosicao.SelecionarTipoSensorPosicao(this.DispositivoAplicativo, (TipoSensorPosicao)this.DispositivoAplicativo.Parametros.TipoAntena, false).WithSync();
+        await SelecaoTipoSensorPosicao.SelecionarTipoSensorPosicao(this.DispositivoAplicativo, this.DispositivoAplicativo.Parametros.TipoAntena ?? TipoSensorPosicao.Interno, false).WithSync();
 
 
         this.DispositivoAplicativo.Parametros.Porta = this.PortaSerialSelecionada;

@@ -190,7 +190,7 @@ public class ModeloApresentacaoTesteCalibracaoEletrico : PresentationModelBase<V
                                             LocalControlador.AplicativoLocal, rpmCalibracao, quantidadeDeGirosNoTesteMotor,
                                             EnumProduto.Adubo);
         
-        await bus.Send(comando).NoSync();
+        await bus.Send(comando).WithSync();
         var tempoParaMotorRodar = new Mathematics.Model.Dimensions.Time.Second(quantidadeDeGirosNoTesteMotor / rpmCalibracao * 60f);
 
         ProgressBarWidth = 0;
@@ -203,7 +203,7 @@ public class ModeloApresentacaoTesteCalibracaoEletrico : PresentationModelBase<V
 
             ProgressBarWidth += progress;
 
-            await Task.Delay(0).NoSync();
+            await Task.Delay(0).WithSync();
 
             if(cancelTestRequested)
             {
@@ -229,8 +229,8 @@ public class ModeloApresentacaoTesteCalibracaoEletrico : PresentationModelBase<V
                                                                                          .IdentidadeDispositivo,
                                             ModeloAplicacaoControladorFertilMotorEletrico.Controlador.Identidade,
                                             LocalControlador.AplicativoLocal,
-                                            ParametrosAplicativoSpreader.RpmCalibracao ?? 300f,
-                                            ParametrosAplicativoSpreader.QuantidadeDeGirosNoTesteMotor ?? 50,
+                                            0,
+                                            0,
                                             EnumProduto.Adubo);
         await bus.Send(comando).NoSync();
     }

@@ -49,6 +49,12 @@ public class ModeloApresentacaoTesteRPMMaximoEletrico : PresentationModelBase<Vo
         disposable = disp;
     }
 
+    protected override void Dispose(bool disposing)
+    {
+        base.Dispose(disposing);
+        disposable?.Dispose();
+    }
+
     /// <summary>
     ///  Trata o eventos de dispositivo aplicativo alterado e atualiza a propriedade ParametroAplicativoSpreader
     /// </summary>
@@ -194,8 +200,8 @@ public class ModeloApresentacaoTesteRPMMaximoEletrico : PresentationModelBase<Vo
         var comando = new ComandoFertilTestRpm(ModeloAplicacaoControladorFertilMotorEletrico.Controlador.Identidade
                                                                                             .IdentidadeDispositivo,
                                                ModeloAplicacaoControladorFertilMotorEletrico.Controlador.Identidade,
-                                               LocalControlador.AplicativoLocal, 1000,
-                                               new Mathematics.Model.Dimensions.Time.Second(10),
+                                               LocalControlador.AplicativoLocal, 0,
+                                               new Mathematics.Model.Dimensions.Time.Second(0),
                                                EnumProduto.Adubo);
         await bus.Send(comando).NoSync();
     }

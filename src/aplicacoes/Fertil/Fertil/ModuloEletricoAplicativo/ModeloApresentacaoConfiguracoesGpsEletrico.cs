@@ -228,7 +228,7 @@ public class ModeloApresentacaoConfiguracoesGpsEletrico : PresentationModelBase<
 			return;
 		}
 
-		await SelecaoTipoSensorPosicao.SelecionarTipoSensorPosicao(DispositivoAplicativo, DispositivoAplicativo.Parametros.TipoAntena.Value, false).WithSync();
+		await SelecaoTipoSensorPosicao.SelecionarTipoSensorPosicao(DispositivoAplicativo, DispositivoAplicativo.Parametros.TipoAntena ?? TipoSensorPosicao.HughesSt900, false).WithSync();
 
 		DispositivoAplicativo.Parametros.Porta = PortaSerialSelecionada;
 		DispositivoAplicativo.Parametros.Baudrate = BaundrateSelecionado;

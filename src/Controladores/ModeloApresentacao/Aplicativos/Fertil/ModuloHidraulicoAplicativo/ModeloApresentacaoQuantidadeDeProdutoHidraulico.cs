@@ -121,7 +121,7 @@ public class ModeloApresentacaoQuantidadeDeProdutoHidraulico : PresentationModel
         return Task.CompletedTask;
     }
 
-    private async void TaskBtnVoltar()
+    private async Task TaskBtnVoltar()
     {
         await this.navigationController.PopAsync(this).WithSync();
     }
@@ -147,7 +147,7 @@ public class ModeloApresentacaoQuantidadeDeProdutoHidraulico : PresentationModel
         UpdateProgressBarValue();
     }
 
-    private async void TaskConfigurar()
+    private async Task TaskConfigurar()
     {
         this.apresentacaoConfiguracaoReservatorioTaxaFixa ??= this.fabricaApresentacaoConfiguracaoReservatorioTaxaFixa.Create();
         await this.navigationController.PushAsync(this.apresentacaoConfiguracaoReservatorioTaxaFixa).WithSync();

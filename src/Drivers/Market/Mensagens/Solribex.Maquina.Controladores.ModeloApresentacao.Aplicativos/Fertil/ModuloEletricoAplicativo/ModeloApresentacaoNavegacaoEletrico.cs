@@ -153,7 +153,7 @@ public class ModeloApresentacaoNavegacaoEletrico : PresentationModelBase<Void, V
         var consultaTrabalho = new ObterInformacaoTrabalho<InformacaoShapePoligono>(
             ModeloAplicacaoControladorFertilMotorEletrico.Controlador.Identidade.IdentidadeDispositivo,
             trabalhoPorAplicacao.InformacaoPlanejamento);
-        var resultadoTrabalho = await Bus.Send(consultaTrabalho).NoSync();
+        var resultadoTrabalho = await Bus.Send(consultaTrabalho).WithSync();
 
         if (resultadoTrabalho.TryGetValue(out var informacaoShapePoligono, out var avisosTrabalho))
         {
@@ -187,7 +187,7 @@ public class ModeloApresentacaoNavegacaoEletrico : PresentationModelBase<Void, V
                     new Color(255, 164, 1),
                     new Color(246, 114, 0),
                     new Color(226, 6, 19),
-                ], min, max, 1, new Paint(0, Colors.Transparent, adaptiveColor: true));
+                ], min, max > min ? max : min + 1, 1, new Paint(0, Colors.Transparent, adaptiveColor: true));
             InformacaoShapePoligono.Legenda = legendaCustomStrategy;
             QuantidadeMaximaGeometriasKdTree = InformacaoShapePoligono.Poligonos.Count;
             ImportedPolygonos.Add(InformacaoShapePoligono);

@@ -289,6 +289,7 @@ namespace Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil.M
             {
                 var largura = (int)this.ModeloAplicacaoControladorFertilMotorEletrico.Controlador.ConfiguracaoControlador.SessaoDeTrabalho.Secoes.Sum(x => x.Largura.Value);
                 this.LarguraDoTrabalho = largura.ToString(System.Globalization.CultureInfo.InvariantCulture);
+                this.QuantidadeSessao = this.ModeloAplicacaoControladorFertilMotorEletrico.Controlador.ConfiguracaoControlador.SessaoDeTrabalho.Secoes.Count;
             }
         }
 
@@ -313,17 +314,17 @@ namespace Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil.M
 
             if (consultaDispAplicativo.TryGetValue(out DispositivoAplicativo<ParametrosAplicativoSpreader>? dispositivoAplicativo, out AvisosDispositivoAplicativo? aviso))
             {
-                if (float.TryParse(this.RpmNoTesteDoMotor, out var rpmMotor))
+                if (float.TryParse(this.RpmNoTesteDoMotor, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var rpmMotor))
                 {
                     dispositivoAplicativo.Parametros.RpmCalibracao = rpmMotor;
                 }
 
-                if (float.TryParse(this.VelocidadeTeoricaDoTrabalho, out var velocidadeTeorica))
+                if (float.TryParse(this.VelocidadeTeoricaDoTrabalho, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var velocidadeTeorica))
                 {
                     dispositivoAplicativo.Parametros.VelocidadeTeorica = velocidadeTeorica;
                 }
 
-                if (int.TryParse(this.QuantidadeDeGirosNoTesteMotor, out var quantidadeDeGirosNoTesteMotor))
+                if (int.TryParse(this.QuantidadeDeGirosNoTesteMotor, System.Globalization.NumberStyles.Integer, System.Globalization.CultureInfo.InvariantCulture, out var quantidadeDeGirosNoTesteMotor))
                 {
                     dispositivoAplicativo.Parametros.QuantidadeDeGirosNoTesteMotor = quantidadeDeGirosNoTesteMotor;
                 }
@@ -332,7 +333,7 @@ namespace Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil.M
              }
 
             // Enviar configuração de secções/assessões para o módulo controlador.
-            if (this.ModeloAplicacaoControladorFertilMotorEletrico.Identidade != null && this.MonitorDispositivos != null)
+            if (this.ModeloAplicacaoControladorFertilMotorEletrico.Identidade != null && this.MonitorDispositivos != null && this.ModeloAplicacaoControladorFertilMotorEletrico.Controlador != null)
             {
                 if (this.QuantidadeSessao != this.ModeloAplicacaoControladorFertilMotorEletrico.Controlador.ConfiguracaoControlador.SessaoDeTrabalho.Secoes.Count)
                 {
@@ -354,7 +355,7 @@ namespace Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil.M
                     await this.ReiniciarControlador().WithSync();
 
                     // Atualizar as sessões no model de aplicação
-                    var parametrosAplicacao = this.ModeloAplicacaoControladorFertilMotorEletrico.Controlador.ConfiguracaoControlador.SessaoDeTrabalho.Secoes[0].Largura;
+                    var parametrosAplicacao = this.ModeloAplicacaoControladorFertilMotorEletrico.Parametros;
 
                     for (var x = 0; x < larguraSecao.Length; x++)
                     {

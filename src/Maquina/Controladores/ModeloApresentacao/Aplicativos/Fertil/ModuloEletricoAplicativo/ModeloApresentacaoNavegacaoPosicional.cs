@@ -218,16 +218,15 @@ namespace Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil.M
 
         protected override async Task OnRunStarting(Collection<Tuple<TypeOfCommand, ICommand>> input)
         {
-            if (this.identidadeSessaoDoDispositivo != null)
+            if (this.identidadeSessaoDoDispositivo == null)
             {
-                return;
-            }
-            var consulta = await this.bus.Send(new ObterSessaoDoDispositivo()).WithSync();
-            if (consulta.TryGetValue(out var sessaoDoDispositivo, out var avisos) &&
-                avisos == AvisosSessaoDoDispositivo.Nenhum)
-            {
-                this.identidadeSessaoDoDispositivo = sessaoDoDispositivo.Identidade;
-                this.identidadeTrabalho = sessaoDoDispositivo.Comando.IdentidadeTrabalho;
+                var consulta = await this.bus.Send(new ObterSessaoDoDispositivo()).WithSync();
+                if (consulta.TryGetValue(out var sessaoDoDispositivo, out var avisos) &&
+                    avisos == AvisosSessaoDoDispositivo.Nenhum)
+                {
+                    this.identidadeSessaoDoDispositivo = sessaoDoDispositivo.Identidade;
+                    this.identidadeTrabalho = sessaoDoDispositivo.Comando.IdentidadeTrabalho;
+                }
             }
             this.MonitorDispositivos.MonitorDispositivosTrabalhandoPorAplicacao
                 .DispositivosTrabalhandoPorAplicacao.CollectionChanged +=
