@@ -104,7 +104,7 @@ public class ModeloApresentacaoConfiguracaoFertilHidraulico : ModeloApresentacao
         if (disp == null)
             await selecaoTipoSensorPosicao.SelecionarTipoSensorPosicao(sessaoDoDispositivo.Identidade.IdentidadeDispositivo, TipoSensorPosicao, true, true).WithSync();
         else
-            await selecaoTipoSensorPosicao.SelecionarTipoSensorPosicao(disp, disp.Parametros.TipoAntena.Value == TipoSensorPosicao.PosicaoControlador ? tipoSensor : disp.Parametros.TipoAntena.Value, true, true).WithSync();
+            await selecaoTipoSensorPosicao.SelecionarTipoSensorPosicao(disp, disp.Parametros.TipoAntena == TipoSensorPosicao.PosicaoControlador ? tipoSensor : disp.Parametros.TipoAntena ?? TipoSensorPosicao, true, true).WithSync();
         sensorPosicaoInicializado = true;
     }
 
@@ -116,7 +116,7 @@ public class ModeloApresentacaoConfiguracaoFertilHidraulico : ModeloApresentacao
         if (disp == null)
             await selecaoTipoSensorPosicao.SelecionarTipoSensorPosicao(sessaoDoDispositivo.Identidade.IdentidadeDispositivo, TipoSensorPosicao, false, true).WithSync();
         else
-            await selecaoTipoSensorPosicao.SelecionarTipoSensorPosicao(disp, disp.Parametros.TipoAntena.Value == TipoSensorPosicao.PosicaoControlador ? tipoSensor : disp.Parametros.TipoAntena.Value, false, true).WithSync();
+            await selecaoTipoSensorPosicao.SelecionarTipoSensorPosicao(disp, disp.Parametros.TipoAntena == TipoSensorPosicao.PosicaoControlador ? tipoSensor : disp.Parametros.TipoAntena ?? TipoSensorPosicao, false, true).WithSync();
         sensorPosicaoInicializado = false;
     }
     private async Task<Cadastro.DominioCapacidade.Mensagens.ModuloBase.DispositivosAplicativo.DispositivoAplicativo<Cadastro.DominioCapacidade.Mensagens.ModuloSpreader.Aplicativos.ParametrosAplicativoSpreader>?> TaskObterDispositivoAplicativo()

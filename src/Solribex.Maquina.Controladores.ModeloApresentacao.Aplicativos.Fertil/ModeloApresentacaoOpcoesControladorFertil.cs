@@ -33,7 +33,7 @@ public class ModeloApresentacaoOpcoesControladorFertil : AplicativoFertil<Modelo
     {
         await NavigationController.PopAsync(this).WithSync();
     }
-    private async void TaskBtnConfiguracao()
+    private async Task TaskBtnConfiguracao()
     {
         apresentacaoSelecaoTelaConfiguracao ??= fabricaApresentacaoSelecaoTelaConfiguracao.Create();
         await NavigationController.PushAsync(apresentacaoSelecaoTelaConfiguracao, Cadastro.DominioCapacidade.Mensagens.ModuloBase.Aplicativos.FabricaIdentidadeAplicativo.Spreader).WithSync();

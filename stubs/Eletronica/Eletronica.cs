@@ -108,13 +108,26 @@ public sealed class Eletronica
 
     public const float RpmMaximoDoMotor = 1500;
 
-    public AlterarSensorPosicao? SensorPosicao { get; private set; }
+    private readonly Dictionary<Type, AlterarSensorPosicao> sensoresPosicao = [];
+
+    public IReadOnlyList<AlterarSensorPosicao> SensoresPosicao
+    {
+        get
+        {
+            lock (sensoresPosicao)
+                return [.. sensoresPosicao.Values];
+        }
+    }
 
     private AvisosComponenteSimulado AlterarSensor(AlterarSensorPosicao comando)
     {
         if (!conectada)
             return AvisosComponenteSimulado.RedeDesconectada;
-        SensorPosicao = comando.Ligar ? comando : null;
+        lock (sensoresPosicao)
+            if (comando.Ligar)
+                sensoresPosicao[comando.GetType()] = comando;
+            else
+                sensoresPosicao.Remove(comando.GetType());
         return AvisosComponenteSimulado.Nenhum;
     }
 

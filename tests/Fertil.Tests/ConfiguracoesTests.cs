@@ -1,5 +1,9 @@
 using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloSpreader.DispositivoAplicativos;
 using Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloFertil.DispositivosControlando;
+using Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil.InicializacaoDados;
+using Solribex.Maquina.Embarcado.Componentes.Mensagens.ModuloBasico.SensoresPosicao.Dados;
+using Solribex.Maquina.Embarcado.Componentes.Mensagens.ModuloSimulado.ModuloBasico;
+using Solribex.Maquina.Mensagens.ModuloOperacao.SessoesDoDispositivo;
 using Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloFertil.TiposControlador;
 using Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil.Configuracao;
 using Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil.Configuracao.Instalacao.Instalacao;
@@ -33,6 +37,9 @@ public class ConfiguracoesTests
 
         ambiente.Pressionar(instalacao.BtnTanque);
         var tanque = ambiente.Tela<ModeloApresentacaoConfiguracaoDoReservatorio>();
+        ambiente.Pressionar(tanque.ComandoSalvar);
+        Assert.Equal(0f, ambiente.Obter(() => RepositorioDispositivoControlandoFertil.Obter(bus, dispositivo, dispositivo, IdentidadeTipoControladorFertil.Hidraulico))
+            .Value.Parametros.NivelDoAlarme);
         tanque.CapacidadeDoTanque = 500;
         tanque.KgNivelAlarme = 100;
         ambiente.Pressionar(tanque.ComandoSalvar);
@@ -86,6 +93,35 @@ public class ConfiguracoesTests
         var aplicativoGuardado = ambiente.Obter(() => RepositorioDispositivoAplicativoSpreader.ObterOuInicializar(bus, dispositivo, dispositivo));
         Assert.True(aplicativoGuardado.TryGetValue(out var dispositivoAplicativo, out _));
         Assert.Equal(250f, dispositivoAplicativo.Parametros.RpmCalibracao);
+    }
+
+    [Fact]
+    public void SensorDePosicaoSerialUsaOsDadosGuardadosECadaSensorLigadoEhDesligado()
+    {
+        var ambiente = new Ambiente();
+        var bus = ambiente.Composicao.Bus;
+        var dispositivo = ambiente.Composicao.Registro.IdentidadeDispositivo;
+        var aplicativo = ambiente.Obter(() => RepositorioDispositivoAplicativoSpreader.ObterOuInicializar(bus, dispositivo, dispositivo)).Value;
+        (aplicativo.Parametros.Porta, aplicativo.Parametros.Baudrate, aplicativo.Parametros.TipoAntena) = ("/dev/ttyGps", null, null);
+        ambiente.Obter(() => RepositorioDispositivoAplicativoSpreader.Alterar(bus, dispositivo, aplicativo));
+        var sessao = ambiente.Obter(() => bus.Send(new ObterSessaoDoDispositivo())).Value;
+        var selecao = ambiente.Composicao.Container.Resolve<SelecaoTipoSensorPosicao>();
+        void Selecionar(Func<Task> selecionar)
+        {
+            var tarefa = selecionar();
+            ambiente.Composicao.Contexto.Run(tarefa);
+            tarefa.GetAwaiter().GetResult();
+        }
+
+        Selecionar(() => selecao.SelecionarTipoSensorPosicao(sessao, TipoSensorPosicao.PortaSerialGPGGA));
+        var preciso = Assert.IsType<AlterarSensorPosicaoPrecisoSerial>(Assert.Single(ambiente.Composicao.Eletronica.SensoresPosicao));
+        Assert.Equal(("/dev/ttyGps", 115200u), (preciso.Porta, preciso.Baudrate));
+
+        Selecionar(() => selecao.SelecionarTipoSensorPosicao(aplicativo, TipoSensorPosicao.PortaSerialGPGGA));
+        Selecionar(() => selecao.SelecionarTipoSensorPosicao(aplicativo, TipoSensorPosicao.PortaSerialGPGGA, false));
+        Selecionar(() => selecao.SelecionarTipoSensorPosicao(dispositivo, TipoSensorPosicao.SimuladorArquivo));
+        Selecionar(() => selecao.SelecionarTipoSensorPosicao(dispositivo, TipoSensorPosicao.SimuladorArquivo, false));
+        Assert.Same(preciso, Assert.Single(ambiente.Composicao.Eletronica.SensoresPosicao));
     }
 
     [Fact]

@@ -5,6 +5,7 @@ using Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil;
 using Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil.Configuracao;
 using Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil.ModuloHidraulicoAplicativo;
 using Solribex.Maquina.Controladores.Mensagens.Fertil;
+using Solribex.Maquina.Controladores.Mensagens.Fertil.ComandoFertilEspecifico;
 using Solribex.Maquina.Mensagens.ModuloControlador.TiposControlador.Dados;
 using Solribex.Maquina.Controladores.ModeloAplicacao.Fertil.Utils;
 using Solribex.Maquina.Mensagens.ModuloControlador.Alarmes.Dados;
@@ -111,6 +112,9 @@ public class HidraulicoTests
         ambiente.AguardarAte(() => modelo.ListaApontamentoAlarmes.Count == 1);
         Assert.True(modelo.Indicadores.QuantidadeProduto1 <= 5f);
         Assert.Equal("NivelBaixoDoTanque", modelo.ListaApontamentoAlarmes[0].Identidade.IdentidadeAlarme.Nome);
+        ambiente.Obter(() => ambiente.Composicao.Bus.Send(new ComandoAbastecerTanque(modelo.Identidade.IdentidadeDispositivo, modelo.Identidade,
+            EnumProduto.PRODUTO_UM, 10, true)));
+        ambiente.AguardarAte(() => modelo.ListaApontamentoAlarmes.Count == 2);
 
         ambiente.Pressionar(modelo.ComandoAlterarStatusSecao, 0);
         ambiente.AguardarAte(() => modelo.Sensores.RpmRealUm == 0);
@@ -120,7 +124,7 @@ public class HidraulicoTests
         ambiente.Pressionar(navegacao.ComandoAlterarStatus);
         Assert.False(modelo.Controlador!.StatusControlador.Status);
         ambiente.AguardarAte(() => modelo.Sensores.RpmRealUm == 0);
-        Assert.Single(modelo.ListaApontamentoAlarmes);
+        Assert.Equal(2, modelo.ListaApontamentoAlarmes.Count);
     }
 
     [Fact]

@@ -1,4 +1,5 @@
 using Solribex.Maquina.Apresentacao.ModeloApresentacao.GerenciarTrabalho;
+using Solribex.Maquina.Apresentacao.ModeloApresentacaoAplicativos;
 using Solribex.Maquina.Apresentacao.ModeloApresentacaoAplicativos.ConfiguracaoAplicativo;
 using Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil;
 
@@ -29,6 +30,17 @@ public class InicioTests
 
         ambiente.Pressionar(inicial.BtnNavegacao);
         ambiente.Tela<ModeloApresentacaoGerenciamentoTrabalho>();
+    }
+
+    [Fact]
+    public void OpcoesDoControladorAbremAConfiguracaoUmaSoVez()
+    {
+        var ambiente = new Ambiente();
+        ambiente.IniciarTrabalho(1);
+        var opcoes = Assert.Single(ambiente.Composicao.Navegacao.Stack.OfType<ModeloApresentacaoOpcoesControladorFertil>());
+        ambiente.Pressionar(opcoes.BtnConfiguracao!);
+        ambiente.Pressionar(opcoes.BtnConfiguracao!);
+        Assert.Single(ambiente.Composicao.Navegacao.Stack.OfType<ModeloApresentacaoSelecaoTelaConfiguracao>());
     }
 
     [Fact]

@@ -82,7 +82,10 @@ public abstract class ModeloAplicacaoControladorFertil : Controladores.ModeloApl
             if (comando.Identidade != Identidade)
                 return;
             if (comando.Produto == EnumProduto.PRODUTO_UM)
+            {
                 Indicadores.QuantidadeProduto1 = comando.Quantidade;
+                alarmeNivelAtivo = false;
+            }
             else if (comando.Produto == EnumProduto.PRODUTO_DOIS)
                 Indicadores.QuantidadeProduto2 = comando.Quantidade;
             else

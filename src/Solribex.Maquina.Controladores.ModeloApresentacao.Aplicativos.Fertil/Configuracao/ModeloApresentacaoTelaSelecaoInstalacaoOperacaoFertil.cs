@@ -118,7 +118,7 @@ public class ModeloApresentacaoTelaSelecaoInstalacaoOperacaoFertil:
 
     private void FuncaoBtnSimular()
     {
-        IdentidadeTipoControlador[] identidadeTipoControlador = new IdentidadeTipoControlador[1];
+        IdentidadeTipoControlador[] identidadeTipoControlador = identidadesTiposControlador;
         navigationController.PushAsync(apresentacaoVelocidadeSimuladaHidraulico, identidadeTipoControlador).WithSync();
     }
 

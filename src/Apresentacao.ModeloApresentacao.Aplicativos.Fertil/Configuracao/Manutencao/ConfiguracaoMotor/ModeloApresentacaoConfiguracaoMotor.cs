@@ -281,6 +281,8 @@ namespace Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil.C
                     ShowPopupSalvar.Execute(null);
                 }
             }, null);
+            if (acterizacao != AvisosDispositivoControlando.ParametroEncontrado_DispositivoControlandoAlterado)
+                await messageDialog.ShowAsync("Erro ao salvar o dispositivo controlando", acterizacao.ToString()).WithSync();
         }
     }
 }

@@ -164,8 +164,8 @@ namespace Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil.I
             var aviso = await bus.Send(new AlterarSensorPosicaoSerial(dispositivoAplicativo.Identidade.IdentidadeDispositivo,
                                                                       false,
                                                                       dispositivoAplicativo.Parametros.Porta ?? "dev/ttyHSL1",
-                                                                      dispositivoAplicativo.Parametros.Baudrate.Value,
-                                                                      true,dispositivoAplicativo.Parametros.TipoAntena.Value));
+                                                                      dispositivoAplicativo.Parametros.Baudrate ?? 115200,
+                                                                      true,dispositivoAplicativo.Parametros.TipoAntena ?? TipoSensorPosicao.PortaSerialGPGGA));
         }
         private Task FinalizarSetupFlightGearVeiculo(Solribex.Dominio.Mensagens.ModuloCapacidade.Dados.IdentidadeDispositivo identidadeDispositivo)        {
             return Task.CompletedTask;
@@ -180,7 +180,7 @@ namespace Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil.I
         }
         private async Task  InicializarSetupPortaSerialVeiculo(DispositivoAplicativo<ParametrosAplicativoSpreader> dispositivoAplicativo)
         {
-            var avisosComponenteSimulado = await bus.Send(new AlterarSensorPosicaoPrecisoSerial(dispositivoAplicativo.Identidade.IdentidadeDispositivo,
+            var avisosComponenteSimulado = await bus.Send(new AlterarSensorPosicaoSerial(dispositivoAplicativo.Identidade.IdentidadeDispositivo,
                                                                                                   true,
                                                                                                   dispositivoAplicativo.Parametros.Porta ?? "dev/ttyHSL1",
                                                                                                   dispositivoAplicativo.Parametros.Baudrate ?? 115200,
@@ -252,7 +252,7 @@ namespace Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil.I
                                                                                sessaoDoDispositivo.Identidade.IdentidadeDispositivo,
                                                                                sessaoDoDispositivo.Identidade.IdentidadeDispositivo);
             AvisosComponenteSimulado avisosComponenteSimulado;
-            if (dispositivoAplicativo != new DispositivoAplicativo<ParametrosAplicativoSpreader>())
+            if (consultaDispAplicativo.TryGetValue(out DispositivoAplicativo<ParametrosAplicativoSpreader> dispositivoAplicativo, out AvisosDispositivoAplicativo avisos))
             {
                 avisosComponenteSimulado = await bus.Send(new AlterarSensorPosicaoPrecisoSerial(sessaoDoDispositivo.Identidade.IdentidadeDispositivo,
                                                                          true,
@@ -315,7 +315,7 @@ namespace Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil.I
         {
             Requires.NotNull(sessaoDoDispositivo, nameof(sessaoDoDispositivo));
 
-            var avisoSimulador = await bus.Send(new AlterarSensorPosicaoPrecisoArquivo(sessaoDoDispositivo, 100, string.Empty));
+            var avisoSimulador = await bus.Send(new AlterarSensorPosicaoArquivo(sessaoDoDispositivo, 50, string.Empty));
 
             if (avisoSimulador != AvisosComponenteSimulado.Nenhum)
             {

@@ -89,7 +89,7 @@ public class ModeloApresentacaoTelaSelecaoInstalacaoInstalacaoGpsFertil : Presen
         }
     }
 
-    private void FuncaoBtnConfiguracaoAntena() => this.navigationController.PushAsync<ModeloApresentacaoConfiguracoesGps, IdentidadeAplicativo>(this.apresentacaoConfiguracoesGps, FabricaIdentidadeAplicativo.Spreader).WithSync();
+    private async Task FuncaoBtnConfiguracaoAntena() => await this.navigationController.PushAsync<ModeloApresentacaoConfiguracoesGps, IdentidadeAplicativo>(this.apresentacaoConfiguracoesGps, FabricaIdentidadeAplicativo.Spreader).WithSync();
 
     private async Task<DispositivoAplicativo<ParametrosAplicativoSpreader>?> TaskObterDispositivoAplicativo()
     {

@@ -204,7 +204,7 @@ public class ModeloApresentacaoConfiguracaoDoReservatorio : PresentationModelBas
         }
 
         dispositivoControlando.Parametros.CapacidadeDoTanqueP1 = CapacidadeDoTanque;
-        dispositivoControlando.Parametros.NivelDoAlarme = KgNivelAlarme / CapacidadeDoTanque * 100;
+        dispositivoControlando.Parametros.NivelDoAlarme = CapacidadeDoTanque > 0 ? KgNivelAlarme / CapacidadeDoTanque * 100 : 0;
         var result = await RepositorioDispositivoControlandoFertil
                 .Alterar(bus, dispositivoControlando.Identidade.IdentidadeDispositivo, dispositivoControlando)
                 .WithSync();

@@ -97,7 +97,7 @@ public class ModeloApresentacaoSeletorFertilEletricoMapas : ModeloApresentacaoCo
             await selecaoTipoSensorPosicao.SelecionarTipoSensorPosicao(sessaoDoDispositivo.Identidade.IdentidadeDispositivo, TipoSensorPosicao, true).WithSync();
         else
             await selecaoTipoSensorPosicao.SelecionarTipoSensorPosicao(disp
-                , disp.Parametros.TipoAntena.Value == TipoSensorPosicao.SemSensor ? tipoSensor : disp.Parametros.TipoAntena.Value, true).WithSync();
+                , disp.Parametros.TipoAntena == TipoSensorPosicao.SemSensor ? tipoSensor : disp.Parametros.TipoAntena ?? TipoSensorPosicao, true).WithSync();
 
         sensorPosicaoInicializado = true;
     }
@@ -112,7 +112,7 @@ public class ModeloApresentacaoSeletorFertilEletricoMapas : ModeloApresentacaoCo
             await selecaoTipoSensorPosicao.SelecionarTipoSensorPosicao(sessaoDoDispositivo.Identidade.IdentidadeDispositivo, TipoSensorPosicao, false).WithSync();
         else
             await selecaoTipoSensorPosicao.SelecionarTipoSensorPosicao(disp
-                , disp.Parametros.TipoAntena.Value == TipoSensorPosicao.SemSensor ? tipoSensor : disp.Parametros.TipoAntena.Value, false).WithSync();
+                , disp.Parametros.TipoAntena == TipoSensorPosicao.SemSensor ? tipoSensor : disp.Parametros.TipoAntena ?? TipoSensorPosicao, false).WithSync();
 
         sensorPosicaoInicializado = false;
     }

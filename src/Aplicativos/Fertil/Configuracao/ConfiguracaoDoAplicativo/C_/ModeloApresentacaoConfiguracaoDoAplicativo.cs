@@ -215,6 +215,7 @@ namespace Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil.C
             else
             {
                 await this.messageDialog.ShowAsync("Sessao do Dispositivo fechada", aviso.ToString()).WithSync();
+                await navigationController.PopAsync(this).WithSync();
                 return;
             }
 
@@ -302,6 +303,10 @@ namespace Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil.C
                 }
 
             }, null);
+            if (consulta != AvisosDispositivoControlando.Ok)
+            {
+                await this.messageDialog.ShowAsync("Erro ao salvar o dispositivo controlando", consulta.ToString()).WithSync();
+            }
         }
         private async Task FuncaoVoltar()
         {

@@ -185,9 +185,9 @@ namespace Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil.T
 
 
         //função do comando configuração antena
-        private void FuncaoBtnConfiguracaoAntena()
+        private async Task FuncaoBtnConfiguracaoAntena()
         {
-            navigationController.PushAsync(fabricaApresentacaoConfiguracoesGps.Create()).WithSync();
+            await navigationController.PushAsync(fabricaApresentacaoConfiguracoesGps.Create()).WithSync();
 
         }
 

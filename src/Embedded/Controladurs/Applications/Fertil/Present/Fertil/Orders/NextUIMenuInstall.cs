@@ -181,7 +181,7 @@ namespace Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil.T
             await navigationController.PushAsync(fabricaApresentacaoTelaSelecaoInstalacaoManutencaoFertil.Create(), identidadesTiposControlador[0]).WithSync();
         }
 
-        private async void FuncaoBtnRelatorio()
+        private async Task FuncaoBtnRelatorio()
         {
             idTrabalho = await navigationController.PushAsync(fabricaTelaGerenciarTrabalho.Create(), idTrabalho).WithSync();
 
