@@ -118,8 +118,7 @@ public class ModeloApresentacaoTelaSelecaoInstalacaoOperacaoFertil:
 
     private void FuncaoBtnSimular()
     {
-        IdentidadeTipoControlador[] identidadeTipoControlador = identidadesTiposControlador;
-        navigationController.PushAsync(apresentacaoVelocidadeSimuladaHidraulico, identidadeTipoControlador).WithSync();
+        navigationController.PushAsync(apresentacaoVelocidadeSimuladaHidraulico, identidadesTiposControlador).WithSync();
     }
 
     private void FuncaoTanque()

@@ -380,13 +380,12 @@ namespace Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil.T
             var resposta = await RepositorioDispositivoControlandoFertil.Alterar(bus,
                 this.dispositivoControlando.Identidade.IdentidadeDispositivo, this.dispositivoControlando);
 
-            if (resposta != AvisosDispositivoControlando.Nenhum)
+            if (resposta == AvisosDispositivoControlando.Nenhum) ShowPopupSalvar.Execute(null);
+            else
             {
                 await this.messageDialog.ShowAsync(StringsFertil.ErroAoSalvarODispositivoControlando, resposta.ToString(), EventLevel.Error);
                 return;
             }
-
-            if (resposta == AvisosDispositivoControlando.Nenhum) ShowPopupSalvar.Execute(null);
             
             IsSalvarEnabled = false;
         }

@@ -22,6 +22,7 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Input;
+using Solribex.Maquina.Controladores.ModeloAplicacao.Fertil.Resources;
 
 namespace Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil.ModuloHidraulicoAplicativo
 {
@@ -203,7 +204,7 @@ namespace Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil.M
             var consulta = p;
             if (consulta != AvisosDispositivoControlando.Nenhum)
             {
-                await messageDialog.ShowAsync("Erro ao salvar o dispositivo controlando", consulta.ToString()).WithSync();
+                await messageDialog.ShowAsync(StringsFertil.ErroAoSalvarODispositivoControlando, consulta.ToString()).WithSync();
                 return;
             }
             SynchronizationContext.Send(_ =>

@@ -19,6 +19,7 @@ using Solribex.Maquina.Mensagens.ModuloOperacao.SessoesDoDispositivo.Dados;
 using Solribex.Mathematics.Model.Dimensions.Length;
 using Solribex.Presentation.View;
 using Solribex.Presentation.View.UseCase;
+using Solribex.Maquina.Controladores.ModeloAplicacao.Fertil.Resources;
 
 namespace Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil.Configuracao.
     Manutencao
@@ -282,7 +283,7 @@ namespace Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil.C
                 }
             }, null);
             if (acterizacao != AvisosDispositivoControlando.ParametroEncontrado_DispositivoControlandoAlterado)
-                await messageDialog.ShowAsync("Erro ao salvar o dispositivo controlando", acterizacao.ToString()).WithSync();
+                await messageDialog.ShowAsync(StringsFertil.ErroAoSalvarODispositivoControlando, acterizacao.ToString()).WithSync();
         }
     }
 }

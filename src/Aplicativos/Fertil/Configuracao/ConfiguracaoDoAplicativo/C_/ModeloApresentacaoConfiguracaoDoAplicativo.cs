@@ -24,6 +24,7 @@ using Solribex.Maquina.Mensagens.ModuloOperacao.SessoesDoDispositivo.Dados;
 using Solribex.Presentation.View;
 using Solribex.Presentation.View.UseCase;
 using Void = Solribex.Void;
+using Solribex.Maquina.Controladores.ModeloAplicacao.Fertil.Resources;
 
 namespace Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil.Configuracao.Instalacao.Instalacao
 {
@@ -305,7 +306,7 @@ namespace Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil.C
             }, null);
             if (consulta != AvisosDispositivoControlando.Ok)
             {
-                await this.messageDialog.ShowAsync("Erro ao salvar o dispositivo controlando", consulta.ToString()).WithSync();
+                await this.messageDialog.ShowAsync(StringsFertil.ErroAoSalvarODispositivoControlando, consulta.ToString()).WithSync();
             }
         }
         private async Task FuncaoVoltar()
