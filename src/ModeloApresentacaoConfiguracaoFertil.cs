@@ -221,7 +221,7 @@ namespace Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil
                     consulataTrabalhoPorAplicacao.InformacaoExecucao.Clone(), consulataTrabalhoPorAplicacao.DataInicio, consulataTrabalhoPorAplicacao.DataFim, consulataTrabalhoPorAplicacao.MetaSensor, consulataTrabalhoPorAplicacao.MetaAlarme, consulataTrabalhoPorAplicacao.MetaIndicador,
                 consulataTrabalhoPorAplicacao.ResumoSensor, consulataTrabalhoPorAplicacao.ResumoAlarme, consulataTrabalhoPorAplicacao.ResumoIndicador);
 
-                var bbb = await this.Bus.Send(new AlterarTrabalhoPorAplicacao(consulataTrabalhoPorAplicacao.Identidade.IdentidadeTrabalho.
+                await this.Bus.Send(new AlterarTrabalhoPorAplicacao(consulataTrabalhoPorAplicacao.Identidade.IdentidadeTrabalho.
              IdentidadeDispositivo, consulataTrabalhoPorAplicacao.CriarTrabalhoPorAplicacao()), CancellationToken.None).WithSync();
 
             }
@@ -245,7 +245,7 @@ namespace Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil
                 this.ModeloAplicacaoControladorFertil.Identidade, this.ComandoFertilVolume.Secao, this.ComandoFertilVolume.Peso,
                 this.ComandoFertilVolume.RpmTeste, this.ComandoFertilVolume.EnumProduto);
 
-            var comand = await this.Bus.Send(this.ComandoFertilVolume).WithSync();
+            await this.Bus.Send(this.ComandoFertilVolume).WithSync();
         }
 
         private async Task TaskComandoFertilVelocidadeSimulada()
@@ -254,7 +254,7 @@ namespace Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil
                 this.ModeloAplicacaoControladorFertil.Identidade, this.ComandoFertilVelocidadeSimulada.VelocidadeSimulada, this.ComandoFertilVelocidadeSimulada.Dose1,
                 this.ComandoFertilVelocidadeSimulada.Dose2, this.ComandoFertilVelocidadeSimulada.Dose3);
 
-            var comand = await this.Bus.Send(this.ComandoFertilVelocidadeSimulada).WithSync();
+            await this.Bus.Send(this.ComandoFertilVelocidadeSimulada).WithSync();
 
         }
         private async Task TaskComandoFertilPeso()
@@ -264,7 +264,7 @@ namespace Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil
                 this.ComandoFertilPeso.QuantidadeDeVoltas, this.ComandoFertilPeso.EnumProduto);
 
 
-            var comand = await this.Bus.Send(this.ComandoFertilPeso).WithSync();
+            await this.Bus.Send(this.ComandoFertilPeso).WithSync();
         }
 
         private async Task TaskComandoFertilRpm()
@@ -274,7 +274,7 @@ namespace Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil
                 this.ComandoFertilTestRpm.TempoParaMotorRodar, this.ComandoFertilTestRpm.EnumProduto);
 
 
-            var comand = await this.Bus.Send(this.ComandoFertilTestRpm).WithSync();
+            await this.Bus.Send(this.ComandoFertilTestRpm).WithSync();
         }
     }
 }

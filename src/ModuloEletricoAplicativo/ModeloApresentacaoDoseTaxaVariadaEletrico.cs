@@ -208,7 +208,7 @@ namespace Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil.M
 			foreach (var add in legendaCustomStrategy.Legendas)
 			{
 				add.Porcentual = add.Quantity / sum;
-				list.Add(new DefaultSubtitleTemp($"#{add.Color.Alpha:X2}{add.Color.Red:X2}{add.Color.Green:X2}{add.Color.Blue:X2}", (float?)float.Round((float)add.MinValue),(Math.Abs(add.MaxValue - float.MaxValue) > 0.01f)?(float?)float.Round((float)add.MaxValue):null,(float?)float.Round(areaHectare*add.Porcentual/10000), (float?)float.Round(add.Porcentual*100)));
+				list.Add(new DefaultSubtitleTemp($"#{add.Color.Alpha:X2}{add.Color.Red:X2}{add.Color.Green:X2}{add.Color.Blue:X2}", float.Round((float)add.MinValue),(Math.Abs(add.MaxValue - float.MaxValue) > 0.01f)?float.Round((float)add.MaxValue):null,float.Round(areaHectare*add.Porcentual/10000), float.Round(add.Porcentual*100)));
 			}
 
 			DefaultInfoList = list;

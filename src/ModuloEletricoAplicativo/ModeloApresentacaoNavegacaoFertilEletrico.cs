@@ -177,7 +177,7 @@ public class ModeloApresentacaoNavegacaoFertilEletrico : PresentationModelBase<V
 
 			trabalhoPorAplicacao = new TrabalhoPorAplicacao<MetasSensorFertil, MetasAlarmeFertil, MetasIndicadorFertil>(trabalhoPorAplicacao.Identidade.Clone(),informacaoSerializada!,trabalhoPorAplicacao.InformacaoExecucao.Clone(),trabalhoPorAplicacao.DataInicio,trabalhoPorAplicacao.DataFim,trabalhoPorAplicacao.MetaSensor,trabalhoPorAplicacao.MetaAlarme,trabalhoPorAplicacao.MetaIndicador,trabalhoPorAplicacao.ResumoSensor,trabalhoPorAplicacao.ResumoAlarme,trabalhoPorAplicacao.ResumoIndicador);
 
-			var bbb = await Solribex.TaskExtensions.WithSync(Bus.Send(new AlterarTrabalhoPorAplicacao(trabalhoPorAplicacao.Identidade.IdentidadeTrabalho.IdentidadeDispositivo, trabalhoPorAplicacao.CriarTrabalhoPorAplicacao()),CancellationToken));
+			await Solribex.TaskExtensions.WithSync(Bus.Send(new AlterarTrabalhoPorAplicacao(trabalhoPorAplicacao.Identidade.IdentidadeTrabalho.IdentidadeDispositivo, trabalhoPorAplicacao.CriarTrabalhoPorAplicacao()),CancellationToken));
 		}
                 
 	}

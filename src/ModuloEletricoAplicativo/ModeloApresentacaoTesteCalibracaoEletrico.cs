@@ -112,7 +112,7 @@ public class ModeloApresentacaoTesteCalibracaoEletrico : PresentationModelBase<V
                                                                     .SessaoDoDispositivo.Identidade
                                                                     .IdentidadeDispositivo)
                                           .NoSync();
-        if(consultaDispAplicativo.TryGetValue(out var dispositivoAplicativo, out var @as))
+        if(consultaDispAplicativo.TryGetValue(out var dispositivoAplicativo, out var avisos))
         {
             ParametrosAplicativoSpreader
                 = ParametrosAplicativoSpreader.Criar(dispositivoAplicativo!.Parametros.ListarParametros());

@@ -216,7 +216,7 @@ public class ModeloApresentacaoTesteRPMMaximoEletrico : PresentationModelBase<Vo
                                                                     .SessaoDoDispositivo.Identidade
                                                                     .IdentidadeDispositivo)
                                           .NoSync();
-        if(consultaDispAplicativo.TryGetValue(out var dispositivoAplicativo, out var @as))
+        if(consultaDispAplicativo.TryGetValue(out var dispositivoAplicativo, out var avisos))
         {
             return dispositivoAplicativo!;
         }

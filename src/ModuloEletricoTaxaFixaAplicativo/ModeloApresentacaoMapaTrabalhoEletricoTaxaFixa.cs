@@ -34,7 +34,7 @@ public class ModeloApresentacaoMapaTrabalhoEletricoTaxaFixa : PresentationModelB
     get => monitorDispositivos;
     set
     {
-      if (object.Equals((object)monitorDispositivos, (object)value))
+      if (Equals(monitorDispositivos, value))
         return;
       monitorDispositivos = value;
       OnPropertyChanged("MonitorDispositivos");

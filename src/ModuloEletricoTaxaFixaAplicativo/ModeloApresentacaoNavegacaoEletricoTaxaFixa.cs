@@ -50,7 +50,7 @@ public class ModeloApresentacaoNavegacaoEletricoTaxaFixa : PresentationModelBase
     this.apresentacaoQuantidadeDeProduto = apresentacaoQuantidadeDeProduto;
     this.navigationController = navigationController;
     this.MonitorDispositivos = new MonitorDispositivos(bus, synchronizationContext);
-    this.ComandoAbastecer = new SynchronizedCommand(new Func<Task>(this.FuncaoAbastecer), SynchronizationBehavior.Exclusive, true);
+    this.ComandoAbastecer = new SynchronizedCommand(this.FuncaoAbastecer, SynchronizationBehavior.Exclusive, true);
   }
 
   public ModeloAplicacaoControladorFertilMotorEletricoTaxaFixa ModeloAplicacaoControladorFertilMotorEletricoTaxaFixa { get; }
@@ -66,7 +66,7 @@ public class ModeloApresentacaoNavegacaoEletricoTaxaFixa : PresentationModelBase
     get => monitorDispositivos;
     private set
     {
-      if (object.Equals((object)monitorDispositivos, (object)value))
+      if (Equals(monitorDispositivos, value))
         return;
       monitorDispositivos = value;
       OnPropertyChanged("MonitorDispositivos");
@@ -110,14 +110,14 @@ public class ModeloApresentacaoNavegacaoEletricoTaxaFixa : PresentationModelBase
     get => comandoAbastecer;
     set
     {
-      if (object.Equals((object)comandoAbastecer, (object)value))
+      if (Equals(comandoAbastecer, value))
         return;
       comandoAbastecer = value;
       OnPropertyChanged("ComandoAbastecer");
     }
   }
 
-  public ICommand ComandoAlterarStatus => ((ModeloAplicacaoControlador)this.ModeloAplicacaoControladorFertilMotorEletricoTaxaFixa).ComandoAlterarStatus;
+  public ICommand ComandoAlterarStatus => this.ModeloAplicacaoControladorFertilMotorEletricoTaxaFixa.ComandoAlterarStatus;
 
   [DebuggerBrowsable(DebuggerBrowsableState.Never)]
   private InformacaoShapePoligono informacaoShapePoligono;
@@ -126,7 +126,7 @@ public class ModeloApresentacaoNavegacaoEletricoTaxaFixa : PresentationModelBase
     get => informacaoShapePoligono;
     private set
     {
-      if (object.Equals((object)informacaoShapePoligono, (object)value))
+      if (Equals(informacaoShapePoligono, value))
         return;
       informacaoShapePoligono = value;
       OnPropertyChanged("InformacaoShapePoligono");

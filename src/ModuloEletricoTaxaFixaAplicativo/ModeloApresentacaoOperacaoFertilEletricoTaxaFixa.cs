@@ -21,10 +21,10 @@ public class ModeloApresentacaoOperacaoFertilEletricoTaxaFixa : PresentationMode
     this.NavigationController = navigationController;
     this.modeloApresentacaoQuantidadeDeProdutoTaxaFixa = modeloApresentacaoQuantidadeDeProdutoTaxaFixa;
     this.ModeloAplicacaoControladorFertilMotorEletricoTaxaFixa = modeloAplicacaoControladorFertilMotorEletricoTaxaFixa;
-    this.ComandoAbrirAbastecimento = new SynchronizedCommand(new Func<Task>(this.FuncaoNavegarTelaAbastecimento), SynchronizationBehavior.Exclusive, true);
-    this.ComandoDoseUm = new SynchronizedCommand(new Func<Task>(this.TaskComandoDoseUm), SynchronizationBehavior.Exclusive, true);
-    this.ComandoDoseDois = new SynchronizedCommand(new Func<Task>(this.TaskComandoDoseDois), SynchronizationBehavior.Exclusive, true);
-    this.ComandoDoseTres = new SynchronizedCommand(new Func<Task>(this.TaskComandoDoseTres), SynchronizationBehavior.Exclusive, true);
+    this.ComandoAbrirAbastecimento = new SynchronizedCommand(this.FuncaoNavegarTelaAbastecimento, SynchronizationBehavior.Exclusive, true);
+    this.ComandoDoseUm = new SynchronizedCommand(this.TaskComandoDoseUm, SynchronizationBehavior.Exclusive, true);
+    this.ComandoDoseDois = new SynchronizedCommand(this.TaskComandoDoseDois, SynchronizationBehavior.Exclusive, true);
+    this.ComandoDoseTres = new SynchronizedCommand(this.TaskComandoDoseTres, SynchronizationBehavior.Exclusive, true);
   }
 
   [DebuggerBrowsable(DebuggerBrowsableState.Never)]
@@ -34,7 +34,7 @@ public class ModeloApresentacaoOperacaoFertilEletricoTaxaFixa : PresentationMode
     get => comandoAbrirAbastecimento;
     set
     {
-      if (object.Equals((object)comandoAbrirAbastecimento, (object)value))
+      if (Equals(comandoAbrirAbastecimento, value))
         return;
       comandoAbrirAbastecimento = value;
       OnPropertyChanged("ComandoAbrirAbastecimento");
@@ -48,7 +48,7 @@ public class ModeloApresentacaoOperacaoFertilEletricoTaxaFixa : PresentationMode
     get => comandoDoseUm;
     set
     {
-      if (object.Equals((object)comandoDoseUm, (object)value))
+      if (Equals(comandoDoseUm, value))
         return;
       comandoDoseUm = value;
       OnPropertyChanged("ComandoDoseUm");
@@ -62,7 +62,7 @@ public class ModeloApresentacaoOperacaoFertilEletricoTaxaFixa : PresentationMode
     get => comandoDoseDois;
     set
     {
-      if (object.Equals((object)comandoDoseDois, (object)value))
+      if (Equals(comandoDoseDois, value))
         return;
       comandoDoseDois = value;
       OnPropertyChanged("ComandoDoseDois");
@@ -76,7 +76,7 @@ public class ModeloApresentacaoOperacaoFertilEletricoTaxaFixa : PresentationMode
     get => comandoDoseTres;
     set
     {
-      if (object.Equals((object)comandoDoseTres, (object)value))
+      if (Equals(comandoDoseTres, value))
         return;
       comandoDoseTres = value;
       OnPropertyChanged("ComandoDoseTres");
@@ -93,22 +93,22 @@ public class ModeloApresentacaoOperacaoFertilEletricoTaxaFixa : PresentationMode
 
   private Task TaskComandoDoseUm()
   {
-    ((ComandoFertil) ((ModeloAplicacaoControlador) this.ModeloAplicacaoControladorFertilMotorEletricoTaxaFixa).ComandoAtual).DoseProduto1 = ((ModeloAplicacaoControladorFertil) this.ModeloAplicacaoControladorFertilMotorEletricoTaxaFixa).ParametrosEditavel.Dose1.Value;
-    ((ModeloAplicacaoControlador) this.ModeloAplicacaoControladorFertilMotorEletricoTaxaFixa).ComandoAlterarComando.Execute((object) null);
+    ((ComandoFertil) this.ModeloAplicacaoControladorFertilMotorEletricoTaxaFixa.ComandoAtual).DoseProduto1 = this.ModeloAplicacaoControladorFertilMotorEletricoTaxaFixa.ParametrosEditavel.Dose1.Value;
+    this.ModeloAplicacaoControladorFertilMotorEletricoTaxaFixa.ComandoAlterarComando.Execute(null);
     return Task.CompletedTask;
   }
 
   private Task TaskComandoDoseDois()
   {
-    ((ComandoFertil) ((ModeloAplicacaoControlador) this.ModeloAplicacaoControladorFertilMotorEletricoTaxaFixa).ComandoAtual).DoseProduto1 = ((ModeloAplicacaoControladorFertil) this.ModeloAplicacaoControladorFertilMotorEletricoTaxaFixa).ParametrosEditavel.Dose2.Value;
-    ((ModeloAplicacaoControlador) this.ModeloAplicacaoControladorFertilMotorEletricoTaxaFixa).ComandoAlterarComando.Execute((object) null);
+    ((ComandoFertil) this.ModeloAplicacaoControladorFertilMotorEletricoTaxaFixa.ComandoAtual).DoseProduto1 = this.ModeloAplicacaoControladorFertilMotorEletricoTaxaFixa.ParametrosEditavel.Dose2.Value;
+    this.ModeloAplicacaoControladorFertilMotorEletricoTaxaFixa.ComandoAlterarComando.Execute(null);
     return Task.CompletedTask;
   }
 
   private Task TaskComandoDoseTres()
   {
-    ((ComandoFertil) ((ModeloAplicacaoControlador) this.ModeloAplicacaoControladorFertilMotorEletricoTaxaFixa).ComandoAtual).DoseProduto1 = ((ModeloAplicacaoControladorFertil) this.ModeloAplicacaoControladorFertilMotorEletricoTaxaFixa).ParametrosEditavel.Dose3.Value;
-    ((ModeloAplicacaoControlador) this.ModeloAplicacaoControladorFertilMotorEletricoTaxaFixa).ComandoAlterarComando.Execute((object) null);
+    ((ComandoFertil) this.ModeloAplicacaoControladorFertilMotorEletricoTaxaFixa.ComandoAtual).DoseProduto1 = this.ModeloAplicacaoControladorFertilMotorEletricoTaxaFixa.ParametrosEditavel.Dose3.Value;
+    this.ModeloAplicacaoControladorFertilMotorEletricoTaxaFixa.ComandoAlterarComando.Execute(null);
     return Task.CompletedTask;
   }
 

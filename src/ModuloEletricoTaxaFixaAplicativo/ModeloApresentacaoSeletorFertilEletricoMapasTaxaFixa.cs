@@ -97,7 +97,7 @@ public class ModeloApresentacaoSeletorFertilEletricoMapasTaxaFixa : ModeloAprese
     }
     private async Task<DispositivoAplicativo<ParametrosAplicativoSpreader>?> TaskObterDispositivoAplicativo()
     {
-        var consultaDispAplicativo = await RepositorioDispositivoAplicativoSpreader.ObterOuInicializar(Bus, ((ModeloAplicacaoControlador)ModeloAplicacaoControladorFertilMotorEletricoTaxaFixa).SessaoDoDispositivo.Identidade.IdentidadeDispositivo, ((ModeloAplicacaoControlador)ModeloAplicacaoControladorFertilMotorEletricoTaxaFixa).SessaoDoDispositivo.Identidade.IdentidadeDispositivo, default).NoSync();
+        var consultaDispAplicativo = await RepositorioDispositivoAplicativoSpreader.ObterOuInicializar(Bus, ModeloAplicacaoControladorFertilMotorEletricoTaxaFixa.SessaoDoDispositivo.Identidade.IdentidadeDispositivo, ModeloAplicacaoControladorFertilMotorEletricoTaxaFixa.SessaoDoDispositivo.Identidade.IdentidadeDispositivo, default).NoSync();
 
         if (consultaDispAplicativo.TryGetValue(out var dispositivoAplicativo, out AvisosDispositivoAplicativo aviso))
         {

@@ -189,8 +189,6 @@ public class ModeloApresentacaoConfiguracaoDoAplicativoHidraulico : Presentation
             return;
         if (monitorDispositivos == null) return;
 
-        var larguraDasSecoes = ModeloAplicacaoControladorFertilMotorHidraulico.Controlador?.ConfiguracaoControlador.SessaoDeTrabalho.Secoes.FirstOrDefault()?.Largura;
-        int quantidadeSecoesVeiculo = ModeloAplicacaoControladorFertilMotorHidraulico.Controlador?.ConfiguracaoControlador.SessaoDeTrabalho.Secoes.Count ?? 0;
         if (ModeloAplicacaoControladorFertilMotorHidraulico.ParametrosEditavel.NomeProdutoP1 != ModeloAplicacaoControladorFertilMotorHidraulico.Parametros.NomeProdutoP1)
         {
             ModeloAplicacaoControladorFertilMotorHidraulico.ComandoAlteraParametroFertil.Execute(true);

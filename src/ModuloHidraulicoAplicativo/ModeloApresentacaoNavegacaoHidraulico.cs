@@ -17,7 +17,6 @@ using Solribex.Maquina.Mensagens.ModuloEmbarcado.Componentes.Dados;
 using Solribex.Presentation.View;
 using Solribex.Presentation.View.UseCase;
 using Solribex.Presentation.View.UseCase.PresentationModels;
-using Other = Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloFertil.Sensores.FabricaIdentidadeSensorFertil;
 using Color = Solribex.Mathematics.Model.Drawing.Color;
 using Paint = Solribex.Mathematics.Model.Drawing.Paint;
 
@@ -86,9 +85,9 @@ public partial class ModeloApresentacaoNavegacaoHidraulico : PresentationModelBa
             [ (5f, new Color(150, 255, 193, 64)),
                 (10f, new Color(150, 226, 6, 19))]
             );
-        monitorDispositivos.IdentidadeSensor = Other.ErroDaDoseUm;
+        monitorDispositivos.IdentidadeSensor = FabricaIdentidadeSensorFertil.ErroDaDoseUm;
         monitorDispositivos.Legenda =
-            (Mathematics.Model.Drawing.LegendWithPaint)legendaStrategy;
+            legendaStrategy;
     }
 
     private bool _perspectiveMode;
@@ -227,8 +226,8 @@ public partial class ModeloApresentacaoNavegacaoHidraulico : PresentationModelBa
                 {
                     item.ColecaoTelemetriaContinua.LegendaSecao = true;
                     item.ColecaoTelemetriaContinua.Legenda = 
-                        (Mathematics.Model.Drawing.LegendWithPaint)legendaStrategy;
-                    item.ColecaoTelemetriaContinua.IdentidadeSensor = Other.ErroDaDoseUm;
+                        legendaStrategy;
+                    item.ColecaoTelemetriaContinua.IdentidadeSensor = FabricaIdentidadeSensorFertil.ErroDaDoseUm;
                 }
                 break;
         }

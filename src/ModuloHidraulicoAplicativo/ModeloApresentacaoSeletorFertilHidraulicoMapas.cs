@@ -144,10 +144,10 @@ namespace Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil.M
         async System.Threading.Tasks.Task<DispositivoAplicativo<ParametrosAplicativoSpreader>> TaskObterDispositivoAplicativo()
         {
             var consultaDispAplicativo = await RepositorioDispositivoAplicativoSpreader.ObterOuInicializar(this.Bus,
-                ((Solribex.Maquina.Controladores.ModeloAplicacao.ModeloAplicacaoControlador)ModeloAplicacaoControladorFertilMotorHidraulico).SessaoDoDispositivo.Identidade.IdentidadeDispositivo,
-                ((Solribex.Maquina.Controladores.ModeloAplicacao.ModeloAplicacaoControlador)ModeloAplicacaoControladorFertilMotorHidraulico).SessaoDoDispositivo.Identidade.IdentidadeDispositivo).NoSync();
+                ModeloAplicacaoControladorFertilMotorHidraulico.SessaoDoDispositivo.Identidade.IdentidadeDispositivo,
+                ModeloAplicacaoControladorFertilMotorHidraulico.SessaoDoDispositivo.Identidade.IdentidadeDispositivo).NoSync();
 
-            if (consultaDispAplicativo.TryGetValue(out DispositivoAplicativo<ParametrosAplicativoSpreader>? dispositivoAplicativo, out var @do))
+            if (consultaDispAplicativo.TryGetValue(out DispositivoAplicativo<ParametrosAplicativoSpreader>? dispositivoAplicativo, out var avisos))
             {
                 return dispositivoAplicativo;
             }

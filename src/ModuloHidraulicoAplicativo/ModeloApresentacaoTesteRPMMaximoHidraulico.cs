@@ -230,7 +230,7 @@ public class ModeloApresentacaoTesteRPMMaximoHidraulico : PresentationModelBase<
                                                                     bus,
                                                                     ModeloAplicacaoControladorFertilMotorHidraulico.SessaoDoDispositivo.Identidade.IdentidadeDispositivo,
                                                                     ModeloAplicacaoControladorFertilMotorHidraulico.SessaoDoDispositivo.Identidade.IdentidadeDispositivo).NoSync();
-        if (consultaDispAplicativo.TryGetValue(out var dispositivoAplicativo, out var by))
+        if (consultaDispAplicativo.TryGetValue(out var dispositivoAplicativo, out var avisos))
         {
             return dispositivoAplicativo;
         }

@@ -1,6 +1,5 @@
 using System;
 using System.Threading.Tasks;
-using NumeroVariavel = System.Nullable<float>;
 using System.Windows.Input;
 using System.Threading;
 using System.Timers;

@@ -32,7 +32,6 @@ using Solribex.Mathematics.Model.Geographic;
 using Solribex.Mathematics.Model.GeoMapping;
 using Solribex.Presentation.View;
 using Solribex.Presentation.View.UseCase;
-using SignOnCommand = Solribex.Presentation.View.SynchronizedCommand;
 
 namespace Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil.TelasGeraisDeConfiguracao
 {
@@ -122,11 +121,11 @@ namespace Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil.T
             this.Produto2.NomeDoProduto = StringsFertil.Produto2;
             this.Produto3.NomeDoProduto = StringsFertil.Produto3;
 
-            this.ComandoImportarMapaProduto = new SignOnCommand(FuncaoComandoImportarMapaProduto, SynchronizationBehavior.Synchronously, allowReentrance: false);
-            this.ComandoRemoverMapaProduto = new SignOnCommand(FuncaoComandoRemoverMapaProduto, SynchronizationBehavior.Synchronously, allowReentrance: false);
-            this.ComandoSalvar = new SignOnCommand(FuncaoSalvar, SynchronizationBehavior.Synchronously, allowReentrance: false);
-            this.ComandoVoltar = new SignOnCommand(Voltar, SynchronizationBehavior.Synchronously, allowReentrance: false);
-            this.ComandoNavegarMapa = new SignOnCommand(FuncaoNavegarMapa, SynchronizationBehavior.Synchronously, allowReentrance: false);
+            this.ComandoImportarMapaProduto = new SynchronizedCommand(FuncaoComandoImportarMapaProduto, SynchronizationBehavior.Synchronously, allowReentrance: false);
+            this.ComandoRemoverMapaProduto = new SynchronizedCommand(FuncaoComandoRemoverMapaProduto, SynchronizationBehavior.Synchronously, allowReentrance: false);
+            this.ComandoSalvar = new SynchronizedCommand(FuncaoSalvar, SynchronizationBehavior.Synchronously, allowReentrance: false);
+            this.ComandoVoltar = new SynchronizedCommand(Voltar, SynchronizationBehavior.Synchronously, allowReentrance: false);
+            this.ComandoNavegarMapa = new SynchronizedCommand(FuncaoNavegarMapa, SynchronizationBehavior.Synchronously, allowReentrance: false);
             this.SynchronizationContext = synchronizationContext;
         }
 

@@ -78,18 +78,18 @@ namespace Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil.T
             double totalPoligono = 0;
             double totalSoma = 0;
 
-            var poligonosFlutter =
+            var poligonosEmMetros =
                 InformacaoShapePoligono.Poligonos.Select(p =>
                 {
                     var poligonoGeo = p.Poligono;
-                    var poligono = UtmConversions.ToUtm(ref poligonoGeo, (UtmZone)Zona);
+                    var poligono = UtmConversions.ToUtm(ref poligonoGeo, Zona);
 
                     return poligono.ToMetrePolygon();
                 }).ToList();
 
             for (var i = 0; i <valores.Count; i++)
             {                
-                areaf = poligonosFlutter[index: i].Area().DoubleToFloat();
+                areaf = poligonosEmMetros[index: i].Area().DoubleToFloat();
 
                 if (valores[index: i] > 0 && areaf > 0)
                 {
@@ -102,10 +102,10 @@ namespace Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil.T
 
             TotalProduto = totalSoma.DoubleToFloat();
 
-            double minXClosedLine = poligonosFlutter.Min(polygon => polygon.PolyLine2D.Points.Select(p => p.Y).Min());
-            double maxXClosedLine = poligonosFlutter.Max(polygon => polygon.PolyLine2D.Points.Select(p => p.Y).Max());
-            double minYClosedLine = poligonosFlutter.Min(polygon => polygon.PolyLine2D.Points.Select(p => p.X).Min());
-            double maxYClosedLine = poligonosFlutter.Max(polygon => polygon.PolyLine2D.Points.Select(p => p.X).Max());
+            double minXClosedLine = poligonosEmMetros.Min(polygon => polygon.PolyLine2D.Points.Select(p => p.Y).Min());
+            double maxXClosedLine = poligonosEmMetros.Max(polygon => polygon.PolyLine2D.Points.Select(p => p.Y).Max());
+            double minYClosedLine = poligonosEmMetros.Min(polygon => polygon.PolyLine2D.Points.Select(p => p.X).Min());
+            double maxYClosedLine = poligonosEmMetros.Max(polygon => polygon.PolyLine2D.Points.Select(p => p.X).Max());
 
             Point2D boundsMinClosedLine = new Point2D(minYClosedLine, minXClosedLine);
             Point2D boundsMaxClosedLine = new Point2D(maxYClosedLine, maxXClosedLine);
@@ -129,7 +129,7 @@ namespace Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil.T
 
             var polygonConverted = informacaoShapePoligonoDistance.Poligonos[0].Poligono;
 
-            var polygonConvertedUtm = UtmConversions.ToUtm(ref polygonConverted, (UtmZone)Zona).ToMetrePolygon();
+            var polygonConvertedUtm = UtmConversions.ToUtm(ref polygonConverted, Zona).ToMetrePolygon();
 
             double minXClosedLineDest = polygonConvertedUtm.PolyLine2D.Points.Select(p => p.Y).Min();
             double maxXClosedLineDest = polygonConvertedUtm.PolyLine2D.Points.Select(p => p.Y).Max();

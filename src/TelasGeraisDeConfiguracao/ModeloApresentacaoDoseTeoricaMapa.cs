@@ -709,15 +709,15 @@ public class ModeloApresentacaoDoseTeoricaMapa: PresentationModelBase<ModeloApre
 
 			if (identidadeMapaLayerImutavel[selected] is not null)
 			{
-				var retorno1 = await bus.Send(new AlterarVisibilidadeLayerImutavel(identidadeMapaLayerImutavel[selected]!, false)).NoSync();
+				await bus.Send(new AlterarVisibilidadeLayerImutavel(identidadeMapaLayerImutavel[selected]!, false)).NoSync();
 			}
 
 			if (identidadeMapaLayerImutavel[mapIndex] is not null)
 			{
-				var retorno2 = await bus.Send(new AlterarVisibilidadeLayerImutavel(identidadeMapaLayerImutavel[mapIndex]!, true)).NoSync();
+				await bus.Send(new AlterarVisibilidadeLayerImutavel(identidadeMapaLayerImutavel[mapIndex]!, true)).NoSync();
 			}
 
-			var retorno = await bus.Send(new RedesenharMapa(identidadeMapa)).NoSync();
+			await bus.Send(new RedesenharMapa(identidadeMapa)).NoSync();
 
 			#region Caixa de texto com itens da legenda
 

@@ -211,18 +211,18 @@ namespace Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil.T
 
 			var todasSessoesDeTrabalho = pagina.Resultados.ToArray();
             
-            var idems = new List<PolygonKdTreeElement>();
+            var elementos = new List<PolygonKdTreeElement>();
             
             for (uint i = 0; i < trabalho.Andamento.PoligonosPercorridos.Count; i++)
             {
                 var polygon = trabalho.Andamento.PoligonosPercorridos[(int)i];
-                var div = new PolygonKdTreeElement(polygon, i);
-                idems.Add(div);
+                var elemento = new PolygonKdTreeElement(polygon, i);
+                elementos.Add(elemento);
             }
             
             foreach (var sessaoDeTrabalho in todasSessoesDeTrabalho)
             {
-                var resultadoInd = IndicadoresCalc.IndiciadoresCalcProcess(trabalho.Maquina.TipoDeMaquina, sessaoDeTrabalho, trabalho.Andamento.PoligonosPercorridos.AsReadOnly(), trabalho.Andamento.PoligonosNaoPercorridos.AsReadOnly(), idems);
+                var resultadoInd = IndicadoresCalc.IndiciadoresCalcProcess(trabalho.Maquina.TipoDeMaquina, sessaoDeTrabalho, trabalho.Andamento.PoligonosPercorridos.AsReadOnly(), trabalho.Andamento.PoligonosNaoPercorridos.AsReadOnly(), elementos);
                 
 				if(resultadoInd != null)
 					this.indicadoresGeral += resultadoInd;

@@ -14,7 +14,7 @@ using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens;
 using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloBase;
 using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloFertilizacao;
 using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloFertilizacao.ConfiguracaoAplicativos;
-using RepositorioDispositivoAplicativoFertilizacao = Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloSpreader.DispositivoAplicativos.RepositorioDispositivoAplicativoSpreader;
+using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloSpreader.DispositivoAplicativos;
 using Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloBase.TiposAplicacao;
 using Solribex.Maquina.Controladores.ModeloAplicacao.Fertil.Resources;
 using Solribex.Maquina.Mensagens.ModuloCapacidade.ConfiguracaoAplicativos;
@@ -333,7 +333,7 @@ public class ModeloApresentacaoTelaInicialFertil : PresentationModelBase<Void, V
 
         // Consultar o tipo de aplicativo e aplicar configurações conforme o tipo
 
-        var consultaTipoAplicativo = await RepositorioDispositivoAplicativoFertilizacao.ObterOuInicializar(bus, identidadeSessaoDoDispositivo!.IdentidadeDispositivo, identidadeSessaoDoDispositivo!.IdentidadeDispositivo);
+        var consultaTipoAplicativo = await RepositorioDispositivoAplicativoSpreader.ObterOuInicializar(bus, identidadeSessaoDoDispositivo!.IdentidadeDispositivo, identidadeSessaoDoDispositivo!.IdentidadeDispositivo);
         if (consultaTipoAplicativo.TryGetValue(out var dispositivoAplicativo, out var avisosConsulta)
             && avisosConsulta == AvisosDispositivoAplicativo.Nenhum)
         {

@@ -121,7 +121,7 @@ namespace Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil.T
                         .WithSync()
                     );
 
-                    if (!resultToObterControlador.TryGetValue(out var contaminacFertilRecuperado, out var avisosParaObter))
+                    if (!resultToObterControlador.TryGetValue(out var dispositivoControlandoFertil, out var avisosParaObter))
                     {
                         var resultToObterAplicador =
                         (await RepositorioDispositivoAplicandoFertil.ObterOuInicializar(bus, 
@@ -140,13 +140,13 @@ namespace Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil.T
                             identidadeDispositivoControlando.IdentidadeDispositivo, 
                             (IdentidadeTipoControladorFertil)idControlador.Valor, 
                             new Metre(3)).WithSync();
-                        if (!resultToResultado.TryGetValue(out contaminacFertilRecuperado, out avisosParaObter))
+                        if (!resultToResultado.TryGetValue(out dispositivoControlandoFertil, out avisosParaObter))
                         {
                             return;
                         }
                     }
 
-                    ComPlanejamento = contaminacFertilRecuperado.Parametros.DosePlanejada == true;
+                    ComPlanejamento = dispositivoControlandoFertil.Parametros.DosePlanejada == true;
                 }
             }
         }

@@ -185,7 +185,7 @@ namespace Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil.C
 
         protected override async Task OnRunStarting(IdentidadeTipoControlador[] input)
         {
-            var filterTrators = input.FirstOrDefault(x =>
+            var tipoControladorFertil = input.FirstOrDefault(x =>
                 x.IdentidadeTipoAplicacao == Maquina.Mensagens.ModuloControlador.TiposAplicacao.Dados.IdentidadeTipoAplicacao.Fertil);
             var consultaSessao = await bus.Send(new ObterSessaoDoDispositivo()).WithSync();
             if (!consultaSessao.TryGetValue(out var sessaoDoDispositivo, out var avisoS)) {
@@ -195,11 +195,11 @@ namespace Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil.C
             }
 
             this.identidadeDispositivo = sessaoDoDispositivo.Identidade.IdentidadeDispositivo;
-            if (filterTrators != null) {
+            if (tipoControladorFertil != null) {
                 var consulta = await RepositorioDispositivoControlandoFertil.Obter(bus,
                     identidadeDispositivo,
                     identidadeDispositivo,
-                    (IdentidadeTipoControladorFertil)filterTrators.Valor);
+                    (IdentidadeTipoControladorFertil)tipoControladorFertil.Valor);
                 if (consulta.TryGetValue(out this.dispositivoControlando,
                         out var aviso)) {
                     NumMotores = dispositivoControlando.Secoes.Count;
@@ -229,7 +229,7 @@ namespace Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil.C
                     var consultaC = await RepositorioDispositivoControlandoFertil.ObterOuInicializar(bus,
                         sessaoDoDispositivo.Identidade.IdentidadeDispositivo,
                         sessaoDoDispositivo.Identidade.IdentidadeDispositivo,
-                        (IdentidadeTipoControladorFertil)filterTrators.Valor, 
+                        (IdentidadeTipoControladorFertil)tipoControladorFertil.Valor, 
                         new Metre(3));
                     if (consultaC.TryGetValue(out this.dispositivoControlando, out var avisoC)) {
                         NumMotores = dispositivoControlando.Secoes.Count;
@@ -274,16 +274,16 @@ namespace Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil.C
             dispositivoControlando.Parametros.IntegralP1 =Integral;
             dispositivoControlando.Parametros.DerivativaP1 =Derivativo;
             dispositivoControlando.Parametros.AberturaInicialValvulaP1 = PotenciaInicial;
-            var acterizacao = await RepositorioDispositivoControlandoFertil.Alterar(bus, dispositivoControlando.
+            var avisosAlteracao = await RepositorioDispositivoControlandoFertil.Alterar(bus, dispositivoControlando.
                     Identidade.IdentidadeDispositivo,
                 dispositivoControlando).WithSync();
             synchronizationContext.Send(_ => {
-                if (acterizacao == AvisosDispositivoControlando.ParametroEncontrado_DispositivoControlandoAlterado) {
+                if (avisosAlteracao == AvisosDispositivoControlando.ParametroEncontrado_DispositivoControlandoAlterado) {
                     ShowPopupSalvar.Execute(null);
                 }
             }, null);
-            if (acterizacao != AvisosDispositivoControlando.ParametroEncontrado_DispositivoControlandoAlterado)
-                await messageDialog.ShowAsync(StringsFertil.ErroAoSalvarODispositivoControlando, acterizacao.ToString()).WithSync();
+            if (avisosAlteracao != AvisosDispositivoControlando.ParametroEncontrado_DispositivoControlandoAlterado)
+                await messageDialog.ShowAsync(StringsFertil.ErroAoSalvarODispositivoControlando, avisosAlteracao.ToString()).WithSync();
         }
     }
 }

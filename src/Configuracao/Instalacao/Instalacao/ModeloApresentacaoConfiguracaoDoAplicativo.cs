@@ -239,7 +239,7 @@ namespace Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil.C
                         TipoControlador = "Motor Elétrico";
                         break;
                 }
-                var  result2 = await RepositorioDispositivoControlandoFertil.Obter(bus, identidadeDispositivo, identidadeDispositivo, (IdentidadeTipoControladorFertil)(int)identidadeTipoControlador.Valor).WithSync();
+                var  result2 = await RepositorioDispositivoControlandoFertil.Obter(bus, identidadeDispositivo, identidadeDispositivo, (IdentidadeTipoControladorFertil)identidadeTipoControlador.Valor).WithSync();
                 if (result2.TryGetValue(out dispositivoControlando, out var avisoControlando))
                 {
                     QuantidadeSessao = dispositivoControlando.Secoes.Count;
@@ -254,7 +254,7 @@ namespace Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil.C
                     var result3 = await RepositorioDispositivoAplicandoFertil.ObterOuInicializar(bus, identidadeDispositivo, identidadeDispositivo).WithSync();
                     if (result3.TryGetValue(out var dispositivoAplicando, out var aviso3))
                     {
-                        result2 = await RepositorioDispositivoControlandoFertil.ObterOuInicializar(bus, identidadeDispositivo, identidadeDispositivo, (IdentidadeTipoControladorFertil)(int)identidadeTipoControlador.Valor, new Mathematics.Model.Dimensions.Length.Metre(3)).WithSync();
+                        result2 = await RepositorioDispositivoControlandoFertil.ObterOuInicializar(bus, identidadeDispositivo, identidadeDispositivo, (IdentidadeTipoControladorFertil)identidadeTipoControlador.Valor, new Mathematics.Model.Dimensions.Length.Metre(3)).WithSync();
                         if (result2.TryGetValue(out dispositivoControlando, out var aviso4))
                         {
                             QuantidadeSessao = dispositivoControlando.Secoes.Count;
