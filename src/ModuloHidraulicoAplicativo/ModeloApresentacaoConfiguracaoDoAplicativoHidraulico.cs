@@ -169,17 +169,17 @@ public class ModeloApresentacaoConfiguracaoDoAplicativoHidraulico : Presentation
             .ObterOuInicializar(bus, ModeloAplicacaoControladorFertilMotorHidraulico.SessaoDoDispositivo.Identidade.IdentidadeDispositivo, ModeloAplicacaoControladorFertilMotorHidraulico.SessaoDoDispositivo.Identidade.IdentidadeDispositivo).NoSync();
         if (consultaDispAplicativo.TryGetValue(out var dispositivoAplicativo, out _))
         {
-            if (float.TryParse(RpmNoTesteDoMotor, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var y))
+            if (float.TryParse(RpmNoTesteDoMotor, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var rpmMotor))
             {
-                dispositivoAplicativo.Parametros.RpmCalibracao = (y);
+                dispositivoAplicativo.Parametros.RpmCalibracao = rpmMotor;
             }
-            if (float.TryParse(VelocidadeTeoricaDoTrabalho, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var x))
+            if (float.TryParse(VelocidadeTeoricaDoTrabalho, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var velocidadeTeorica))
             {
-                dispositivoAplicativo.Parametros.VelocidadeTeorica = (x);
+                dispositivoAplicativo.Parametros.VelocidadeTeorica = velocidadeTeorica;
             }
-            if (int.TryParse(QuantidadeDeGirosNoTesteMotor, out var z))
+            if (int.TryParse(QuantidadeDeGirosNoTesteMotor, out var quantidadeDeGirosNoTesteMotor))
             {
-                dispositivoAplicativo.Parametros.QuantidadeDeGirosNoTesteMotor = (z);
+                dispositivoAplicativo.Parametros.QuantidadeDeGirosNoTesteMotor = quantidadeDeGirosNoTesteMotor;
             }
             await RepositorioDispositivoAplicativoSpreader
                 .Alterar(bus, ModeloAplicacaoControladorFertilMotorHidraulico.SessaoDoDispositivo.Identidade.IdentidadeDispositivo, dispositivoAplicativo).NoSync();

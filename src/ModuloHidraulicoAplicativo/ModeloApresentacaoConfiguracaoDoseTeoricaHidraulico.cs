@@ -129,20 +129,20 @@ namespace Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil.M
 
         protected override async Task OnRunStarting(IdentidadeTipoControlador[] input)
         {
-            var x = input.FirstOrDefault(x => x.IdentidadeTipoAplicacao == IdentidadeTipoAplicacao.Fertil);
-            if (x != null)
+            var tipoControlador = input.FirstOrDefault(x => x.IdentidadeTipoAplicacao == IdentidadeTipoAplicacao.Fertil);
+            if (tipoControlador != null)
             {
-                var s = await bus.Send(new ObterSessaoDoDispositivo()).WithSync();
-                if (s.TryGetValue(out var sessao, out var consultaSessao))
+                var resultadoSessao = await bus.Send(new ObterSessaoDoDispositivo()).WithSync();
+                if (resultadoSessao.TryGetValue(out var sessao, out var consultaSessao))
                 {
-                    var ic = new IdentidadeDispositivoControlando(sessao.Identidade.IdentidadeDispositivo, x);
+                    var identidadeDispositivoControlando = new IdentidadeDispositivoControlando(sessao.Identidade.IdentidadeDispositivo, tipoControlador);
 
-                    var r = await RepositorioDispositivoControlandoFertil.Obter(bus,
-                        ic.IdentidadeDispositivo,
-                        ic.IdentidadeDispositivo,
-                        (IdentidadeTipoControladorFertil)x.Valor).WithSync();
+                    var resultadoControlando = await RepositorioDispositivoControlandoFertil.Obter(bus,
+                        identidadeDispositivoControlando.IdentidadeDispositivo,
+                        identidadeDispositivoControlando.IdentidadeDispositivo,
+                        (IdentidadeTipoControladorFertil)tipoControlador.Valor).WithSync();
 
-                    if (r.TryGetValue(out dispositivoControlando, out var consultaDispositivoControlando))
+                    if (resultadoControlando.TryGetValue(out dispositivoControlando, out var consultaDispositivoControlando))
                     {
                         Dose1 = dispositivoControlando.Parametros.Dose1.GetValueOrDefault();
                         Dose2 = dispositivoControlando.Parametros.Dose2.GetValueOrDefault();
@@ -150,15 +150,15 @@ namespace Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil.M
                     }
                     else
                     {
-                        var a = await RepositorioDispositivoAplicandoFertil.ObterOuInicializar(bus, ic.IdentidadeDispositivo, ic.IdentidadeDispositivo)
+                        var resultadoAplicando = await RepositorioDispositivoAplicandoFertil.ObterOuInicializar(bus, identidadeDispositivoControlando.IdentidadeDispositivo, identidadeDispositivoControlando.IdentidadeDispositivo)
                             .WithSync();
 
 
 
-                        if (a.TryGetValue(out var aplicandoFertil, out var consultaDispositivoAplicando))
+                        if (resultadoAplicando.TryGetValue(out var aplicandoFertil, out var consultaDispositivoAplicando))
                         {
-                            var configurarControladoDispositivoDoAplicando = await RepositorioDispositivoControlandoFertil.ObterOuInicializar(bus, ic.IdentidadeDispositivo, ic.IdentidadeDispositivo,
-                              (IdentidadeTipoControladorFertil)x.Valor,
+                            var configurarControladoDispositivoDoAplicando = await RepositorioDispositivoControlandoFertil.ObterOuInicializar(bus, identidadeDispositivoControlando.IdentidadeDispositivo, identidadeDispositivoControlando.IdentidadeDispositivo,
+                              (IdentidadeTipoControladorFertil)tipoControlador.Valor,
                               [new Solribex.Mathematics.Model.Dimensions.Length.Metre(3)]
                               ).WithSync();
 

@@ -236,9 +236,9 @@ public class ModeloApresentacaoConfiguracoesGpsHidraulico : PresentationModelBas
         {
             ListaPortasSeriais.Clear();
             var lista = (x as List<string>)!;
-            foreach (var por in lista)
+            foreach (var porta in lista)
             {
-                ListaPortasSeriais.Add(por);
+                ListaPortasSeriais.Add(porta);
             }
 
             if (ListaPortasSeriais.Count == 0)

@@ -21,8 +21,7 @@ using Solribex.Presentation.View;
 using Solribex.Presentation.View.UseCase;
 using Solribex.Maquina.Controladores.ModeloAplicacao.Fertil.Resources;
 
-namespace Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil.Configuracao.
-    Manutencao
+namespace Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil.Configuracao.Manutencao
 {
     public partial class ModeloApresentacaoConfiguracaoMotor : PresentationModelBase<IdentidadeTipoControlador[],
         Void>
