@@ -312,10 +312,10 @@ namespace Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil
 
                 if (sessaoDoDispositivo.Comando.IdentidadeVeiculo != null)
                 {
-                    var consultaFertil = await bus.Send(new ObterVeiculo(identidadeSessaoDoDispositivo.IdentidadeDispositivo,
+                    var consultaVeiculo = await bus.Send(new ObterVeiculo(identidadeSessaoDoDispositivo.IdentidadeDispositivo,
                                                 sessaoDoDispositivo.Comando.IdentidadeVeiculo)).WithSync();
-                    if (consultaFertil.TryGetValue(out Veiculo veiculo, out AvisosVeiculo avisosFertil) &&
-                        avisosFertil == AvisosVeiculo.Nenhum)
+                    if (consultaVeiculo.TryGetValue(out Veiculo veiculo, out AvisosVeiculo avisosVeiculo) &&
+                        avisosVeiculo == AvisosVeiculo.Nenhum)
                     {
                         NomeVeiculo = veiculo.Nome;
                     }

@@ -403,8 +403,8 @@ public class ModeloApresentacaoTelaInicialFertil : PresentationModelBase<Void, V
 
             if (sessaoDoDispositivo.Comando.IdentidadeVeiculo != null)
             {
-                var consultaFertil = await bus.Send(new ObterVeiculo(identidadeSessaoDoDispositivo!.IdentidadeDispositivo, sessaoDoDispositivo.Comando.IdentidadeVeiculo));
-                if (consultaFertil.TryGetValue(out var veiculo, out var avisosFertil) && avisosFertil == AvisosVeiculo.Nenhum)
+                var consultaVeiculo = await bus.Send(new ObterVeiculo(identidadeSessaoDoDispositivo!.IdentidadeDispositivo, sessaoDoDispositivo.Comando.IdentidadeVeiculo));
+                if (consultaVeiculo.TryGetValue(out var veiculo, out var avisosVeiculo) && avisosVeiculo == AvisosVeiculo.Nenhum)
                 {
                     NomeVeiculo = veiculo.Nome;
                 }

@@ -134,13 +134,13 @@ namespace Solribex.Maquina.Controladores.ModeloApresentacao.Aplicativos.Fertil.T
                             return;
                         }
 
-                        var resultToResultado = 
+                        var resultToObterOuInicializarControlador = 
                             await RepositorioDispositivoControlandoFertil.ObterOuInicializar(bus,
                             identidadeDispositivoControlando.IdentidadeDispositivo,
                             identidadeDispositivoControlando.IdentidadeDispositivo, 
                             (IdentidadeTipoControladorFertil)idControlador.Valor, 
                             new Metre(3)).WithSync();
-                        if (!resultToResultado.TryGetValue(out dispositivoControlandoFertil, out avisosParaObter))
+                        if (!resultToObterOuInicializarControlador.TryGetValue(out dispositivoControlandoFertil, out avisosParaObter))
                         {
                             return;
                         }
